@@ -1,0 +1,7 @@
+namespace SRDebugger
+{
+	/// <summary>
+	/// Receives whether the action succeeded.
+	/// </summary>
+	public delegate void ActionCompleteCallback(bool success);
+}
