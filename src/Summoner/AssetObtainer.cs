@@ -4,7 +4,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using ULogger;
 using Summoner;
 
 namespace Summoner
@@ -171,7 +170,7 @@ public class AssetObtainer : IDisposable
         }
         if (_name2info[name].type != "UnityEngine.GameObject")
         {
-            ULogger.ULogger.LogError("It is not an GameObject, can not load from here !");
+            ULogger.LogError("It is not an GameObject, can not load from here !");
             if (callback != null)
                 callback(null);
             return;
@@ -384,7 +383,7 @@ public class AssetObtainer : IDisposable
         }
         if (_name2info[name].type != "UnityEngine.GameObject")
         {
-            ULogger.ULogger.LogError("It is not an GameObject, can not load from here !");
+            ULogger.LogError("It is not an GameObject, can not load from here !");
             return null;
         }
         // On the first call the pool is seeded with a template from LoadAssetSync. Every call then

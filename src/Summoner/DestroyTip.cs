@@ -56,7 +56,7 @@ public class DestroyTip : MonoBehaviour
         {
             if (!Pooled)
             {
-                ULogger.ULogger.LogWarning(string.Format("Can not destory this gameObject {0} yourself !", gameObject.name));
+                ULogger.LogWarning(string.Format("Can not destory this gameObject {0} yourself !", gameObject.name));
             }
             else
             {

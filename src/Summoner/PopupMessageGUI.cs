@@ -35,6 +35,7 @@ namespace Summoner
                     if (messages[i].lifeTime <= 0)
                     {
                         messages.RemoveAt(i);
+                        i--;
                     }
                 }
             }

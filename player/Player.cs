@@ -1,0 +1,101 @@
+// The host's part: plays a scene, as Unity's player would. The scene is a GameObject with the
+// component the first argument names; options set its inspector values and script one input per frame.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+public static class Player
+{
+    public static int Main(string[] args)
+    {
+        return Run(args, true);
+    }
+
+    /// <summary>Plays the scene the arguments describe; paced runs keep frames to real time.</summary>
+    public static int Run(string[] args, bool paced)
+    {
+        if (args.Length == 0 || args[0].StartsWith("--"))
+        {
+            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--dump]");
+            return 2;
+        }
+        Type script = FindScript(args[0]);
+        if (script == null)
+        {
+            Console.Error.WriteLine("no MonoBehaviour named " + args[0]);
+            return 2;
+        }
+
+        int frames = 30;
+        bool dump = false;
+        var sets = new List<KeyValuePair<string, string>>();
+        var inputs = new Queue<Action>();
+        for (int i = 1; i < args.Length; i++)
+        {
+            string option = args[i];
+            string value = i + 1 < args.Length ? args[i + 1] : null;
+            switch (option)
+            {
+                case "--frames": frames = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
+                case "--press": inputs.Enqueue(() => Engine.Press(value)); i++; break;
+                case "--type": inputs.Enqueue(() => Engine.Type(value)); i++; break;
+                case "--set":
+                    int eq = value.IndexOf('=');
+                    sets.Add(new KeyValuePair<string, string>(value.Substring(0, eq), value.Substring(eq + 1)));
+                    i++;
+                    break;
+                case "--dump": dump = true; break;
+                default:
+                    Console.Error.WriteLine("unknown option " + option);
+                    return 2;
+            }
+        }
+
+        Engine.Reset();
+        var scene = new GameObject(script.Name);
+        scene.SetActive(false);
+        Component component = scene.AddComponent(script);
+        foreach (var set in sets) SetField(component, set.Key, set.Value);
+        scene.SetActive(true);
+
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        for (int frame = 1; frame <= frames && !Engine.QuitRequested; frame++)
+        {
+            if (Engine.PendingInput == null && inputs.Count > 0) inputs.Dequeue()();
+            Engine.RunFrame();
+            if (paced)
+            {
+                int wait = (int)(frame * 1000 * UnityEngine.Time.FrameLength - clock.ElapsedMilliseconds);
+                if (wait > 0) Thread.Sleep(wait);
+            }
+        }
+        if (Engine.PendingInput != null) Console.WriteLine("[Player] input not taken: " + Engine.PendingInput);
+        if (inputs.Count > 0) Console.WriteLine("[Player] " + inputs.Count + " input(s) left unplayed");
+        if (dump) Engine.Dump(Console.Out);
+        Engine.Quit();
+        return 0;
+    }
+
+    private static Type FindScript(string name)
+    {
+        Assembly game = typeof(Summoner.ULogger).Assembly;
+        return game.GetTypes().FirstOrDefault(t => typeof(MonoBehaviour).IsAssignableFrom(t) && (t.FullName == name || t.Name == name));
+    }
+
+    /// <summary>Sets an inspector value of the scene's component, converted to the field's type.</summary>
+    private static void SetField(Component component, string name, string text)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        FieldInfo field = null;
+        for (Type t = component.GetType(); t != null && field == null; t = t.BaseType)
+            field = t.GetField(name, flags | BindingFlags.DeclaredOnly);
+        if (field == null) throw new ArgumentException("no field " + name + " on " + component.GetType().Name);
+        Type type = field.FieldType;
+        object value = type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        field.SetValue(component, value);
+    }
+}
