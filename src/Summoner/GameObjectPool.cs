@@ -17,6 +17,7 @@ namespace Summoner
     {
       _pool = new Queue<GameObject>();
       _prefab = prefab;
+      Prefab = prefab;
       // An inactive prefab produces inactive clones, so pre-pooled copies are never active. The
       // controller activates copies it rents out.
       _prefab.SetActive(false);

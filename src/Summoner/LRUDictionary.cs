@@ -98,20 +98,16 @@ namespace Summoner {
         {
             get
             {
-                // The key moves to the front before the lookup, so a missing key throws from the
-                // dictionary while the key stays in the list.
+                // A missing key throws from the dictionary before the order changes.
+                TValue value = _dictionary[key];
                 _linkedList.Remove(key);
                 _linkedList.AddFirst(key);
 
-                return _dictionary[key];
+                return value;
             }
             set
             {
-                // Setting through the indexer never evicts, so Count can go past Capacity until
-                // the next Set.
-                _linkedList.Remove(key);
-                _linkedList.AddFirst(key);
-                _dictionary[key] = value;
+                Set(key, value);
             }
         }
 

@@ -76,7 +76,7 @@ namespace Summoner
 
         public static long GetSystemTimeLong()
         {
-            return (long)(ServerTime + Time.realtimeSinceStartup - ValidStartGameTime);
+            return (long)(ServerTime + (Time.realtimeSinceStartup - ValidStartGameTime) * 1000);
         }
 
 		public static long GetSystemTimeStampUTC()
@@ -117,7 +117,7 @@ namespace Summoner
 
         public static long LocalToTimeStamp(this DateTime time)
         {
-            TimeSpan ts = time - new DateTime(1970, 1, 1).AddHours(-GmtHour);
+            TimeSpan ts = time - new DateTime(1970, 1, 1).AddHours(GmtHour);
             return (long)ts.TotalMilliseconds;
         }
 
