@@ -20,7 +20,7 @@ public static class Player
     {
         if (args.Length == 0 || args[0].StartsWith("--"))
         {
-            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--dump]");
+            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--net-path URL] [--update-path URL] [--dump]");
             return 2;
         }
         Type script = FindScript(args[0]);
@@ -31,6 +31,9 @@ public static class Player
         }
 
         int frames = 30;
+        // No run calls the addresses the code names: both servers default to this machine.
+        Summoner.AssetPath.NetPath = "http://127.0.0.1:8080";
+        Summoner.AssetPath.UpdatePath = "http://127.0.0.1:8080";
         bool dump = false;
         var sets = new List<KeyValuePair<string, string>>();
         var inputs = new Queue<Action>();
@@ -49,6 +52,8 @@ public static class Player
                     i++;
                     break;
                 case "--dump": dump = true; break;
+                case "--net-path": Summoner.AssetPath.NetPath = value; i++; break;
+                case "--update-path": Summoner.AssetPath.UpdatePath = value; i++; break;
                 default:
                     Console.Error.WriteLine("unknown option " + option);
                     return 2;

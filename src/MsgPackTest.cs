@@ -17,25 +17,29 @@ public class MsgPackMapTest : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // The schema mirrors MapClass: one "map" field named dict whose values carry FailClass's
-        // str and number fields.
+        // The schema mirrors MapClass: one "map" field named dict whose values, through subtype,
+        // are a "pack" of FailClass's str and number fields.
         protocols = new List<ProtocolData>
         {
             new ProtocolData()
             {
                 name = "dict",
                 type = "map",
-                packinfo = new List<ProtocolData>()
+                subtype = new SubType()
                 {
-                    new ProtocolData()
+                    type = "pack",
+                    packinfo = new List<ProtocolData>()
                     {
-                        name = "str",
-                        type = "string"
-                    },
-                    new ProtocolData()
-                    {
-                        name = "number",
-                        type = "int"
+                        new ProtocolData()
+                        {
+                            name = "str",
+                            type = "string"
+                        },
+                        new ProtocolData()
+                        {
+                            name = "number",
+                            type = "int"
+                        }
                     }
                 }
             }

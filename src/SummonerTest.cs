@@ -17,24 +17,29 @@ public class MsgPackTest : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // The entry names match the field names of ArrayClass and FailClass.
+        // The entry names match the field names of ArrayClass and FailClass. A list reads its items
+        // through subtype, here a "pack" of FailClass's fields.
         protocols = new List<ProtocolData>
         {
             new ProtocolData()
             {
                 name = "faillist",
                 type = "list",
-                packinfo = new List<ProtocolData>()
+                subtype = new SubType()
                 {
-                    new ProtocolData()
+                    type = "pack",
+                    packinfo = new List<ProtocolData>()
                     {
-                        name = "str",
-                        type = "string"
-                    },
-                    new ProtocolData()
-                    {
-                        name = "number",
-                        type = "int"
+                        new ProtocolData()
+                        {
+                            name = "str",
+                            type = "string"
+                        },
+                        new ProtocolData()
+                        {
+                            name = "number",
+                            type = "int"
+                        }
                     }
                 }
             }

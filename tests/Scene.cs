@@ -20,7 +20,7 @@ public static class Scene
     {
         TextWriter old = Console.Out;
         var writer = new StringWriter();
-        Console.SetOut(writer);
+        Console.SetOut(TextWriter.Synchronized(writer));
         try
         {
             action();
@@ -41,5 +41,17 @@ public static class Scene
     public static void Frames(int count)
     {
         for (int i = 0; i < count; i++) Engine.RunFrame();
+    }
+
+    /// <summary>Runs frames, giving background work time, until the condition holds (10 s at most).</summary>
+    public static void Until(Func<bool> condition)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(clock.ElapsedMilliseconds < 10000, "timed out waiting");
+            Engine.RunFrame();
+            System.Threading.Thread.Sleep(2);
+        }
     }
 }

@@ -134,7 +134,7 @@ public class AssetObtainer : IDisposable
     /// A copy under DocumentsPath takes priority over the packaged one, so a downloaded file
     /// overrides the shipped file of the same name.
     /// </summary>
-    string GetConfigLoadPath(string filename, string ext)
+    internal string GetConfigLoadPath(string filename, string ext)
     {
         string fullpath = "";
         if (File.Exists(Path.Combine(AssetPath.DocumentsPath, filename + ext)))
@@ -251,6 +251,14 @@ public class AssetObtainer : IDisposable
     /// </summary>
     void OnAssetLoaded(object obj)
     {
+        if (obj == null)
+        {
+            // A failed load: the caller gets null and the queue goes on.
+            _curmission.callback(_curmission.parameter == null ? null : new LoadParam() { parameter = _curmission.parameter });
+            _waitting = false;
+            CheckLoadList();
+            return;
+        }
         if(!_lruRef.ContainsKey(_curmission.name))
         {
             // A new entry starts at count 1 and records the catalogue RamSize so the LRU has a

@@ -61,11 +61,12 @@ namespace Summoner
             WWW www = new WWW(url);
             while (!www.isDone)
                 yield return null;
-            // On failure the error is logged and the callback is not called, so callers get no
-            // notice of the failure.
+            // On failure the error is logged and the callback gets null.
             if (!string.IsNullOrEmpty(www.error))
             {
                 Debug.LogError(www.error);
+                if (callback != null)
+                    callback(null);
             }
             else if (callback != null)
                 callback(www.text);
@@ -91,6 +92,8 @@ namespace Summoner
             if (!string.IsNullOrEmpty(www.error))
             {
                 Debug.LogError(www.error);
+                if (callback != null)
+                    callback(null);
             }
             else if (callback != null)
                 callback(www.bytes);
@@ -119,7 +122,7 @@ namespace Summoner
             if (request != null)
             {
                 // Waits on the operation as a nested coroutine, so the asset is read only after
-                // the load finishes; if the manager returns null, the callback never runs.
+                // the load finishes.
                 yield return StartCoroutine(request);
                 if (callback != null)
                 {
@@ -144,6 +147,11 @@ namespace Summoner
                             callback(new LoadParam() { obj = o, parameter = parameter });
                     }
                 }
+            }
+            else if (callback != null)
+            {
+                // The bundle can't be read: the caller gets null.
+                callback(null);
             }
         }
         /// <summary>
@@ -195,6 +203,8 @@ namespace Summoner
             if (!string.IsNullOrEmpty(www.error))
             {
                 Debug.LogError(www.error);
+                if (callback != null)
+                    callback(null);
             }
             else
             {

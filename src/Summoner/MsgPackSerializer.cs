@@ -96,14 +96,15 @@ namespace Summoner
                         }
                         else
                         {
-                            var ms = new MemoryStream();
-                            var itemPacker = Packer.Create(ms);
                             if (format.subtype.type == T_LIST || format.subtype.type == T_MAP ||
                                 format.subtype.type == T_PACK)
                             {
                                 var byteArrList = new List<byte[]>();
                                 foreach (var item in (object[])value)
                                 {
+                                    // Each item gets its own stream, as in the "pack" branch above.
+                                    var ms = new MemoryStream();
+                                    var itemPacker = Packer.Create(ms);
                                     format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
                                     PackInDeed((IDictionary<string, object>)item, itemPacker,
                                         new ProtocolData
@@ -144,15 +145,15 @@ namespace Summoner
                         }
                         else
                         {
-                            var ms = new MemoryStream();
-                            var itemPacker = Packer.Create(ms);
-
                             if (format.subtype.type == T_LIST || format.subtype.type == T_MAP ||
                                 format.subtype.type == T_PACK)
                             {
                                 var dataDic = new Dictionary<string, object>();
                                 foreach (var item in (IDictionary<string, object>)value)
                                 {
+                                    // Each item gets its own stream, as in the "pack" branch above.
+                                    var ms = new MemoryStream();
+                                    var itemPacker = Packer.Create(ms);
                                     format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
                                     PackInDeed((IDictionary<string, object>)item.Value, itemPacker,
                                         new ProtocolData

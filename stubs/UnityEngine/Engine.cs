@@ -19,6 +19,7 @@ namespace UnityEngine
         private static readonly HashSet<Component> s_Started = new HashSet<Component>();
         private static readonly HashSet<Component> s_Enabled = new HashSet<Component>();
         private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
 
         /// <summary>Set by Application.Quit(): the host ends the run.</summary>
         public static bool QuitRequested { get; internal set; }
@@ -42,6 +43,8 @@ namespace UnityEngine
             s_Awoken.Clear();
             s_Started.Clear();
             s_Enabled.Clear();
+            s_Assets.Clear();
+            AssetBundle.UnloadAll();
             QuitRequested = false;
             Time.Reset();
             GUI.Reset();
@@ -154,9 +157,40 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Registers an asset the host built, as the editor saved it, under its asset name.
+        /// A GameObject leaves the scene: it is a prefab, which gets no messages.</summary>
+        public static void RegisterAsset(string name, Object asset)
+        {
+            asset.name = name;
+            s_Assets[name] = asset;
+            if (asset is GameObject go)
+            {
+                var list = new List<GameObject>();
+                Subtree(go, list, false);
+                foreach (GameObject g in list)
+                {
+                    s_Objects.Remove(g);
+                    g.m_InScene = false;
+                    foreach (Component c in g.m_Components)
+                    {
+                        s_Awoken.Remove(c);
+                        s_Started.Remove(c);
+                        s_Enabled.Remove(c);
+                        StopAllCoroutines(c);
+                    }
+                }
+            }
+        }
+
+        internal static Object FindAsset(string name)
+        {
+            return s_Assets.TryGetValue(name, out Object asset) && Object.IsAlive(asset) ? asset : null;
+        }
+
         internal static void Register(GameObject go)
         {
             s_Objects.Add(go);
+            go.m_InScene = true;
         }
 
         internal static int RootIndex(GameObject go)
@@ -166,7 +200,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
-            if (c.m_GameObject.activeInHierarchy) Wake(c);
+            if (c.m_GameObject.m_InScene && c.m_GameObject.activeInHierarchy) Wake(c);
         }
 
         private static void Wake(Component c)
@@ -200,6 +234,7 @@ namespace UnityEngine
 
         internal static void ActiveChanged(GameObject go, bool active)
         {
+            if (!go.m_InScene) return;
             var list = new List<GameObject>();
             Subtree(go, list, true);
             foreach (GameObject g in list)

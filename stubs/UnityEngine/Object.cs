@@ -57,6 +57,8 @@ namespace UnityEngine
             if (IsAlive(obj)) Engine.DestroyNow(obj);
         }
 
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
+
         public static void DontDestroyOnLoad(Object target) { }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -107,6 +109,7 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Component> m_Components = new List<Component>();
         [NonSerialized] internal Transform m_Transform;
         [NonSerialized] internal bool m_ActiveSelf = true;
+        [NonSerialized] internal bool m_InScene;
         [NonSerialized] private string m_Tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
