@@ -61,6 +61,7 @@ public static class Player
         }
 
         Engine.Reset();
+        System.IO.Directory.CreateDirectory(Application.dataPath);
         var scene = new GameObject(script.Name);
         scene.SetActive(false);
         Component component = scene.AddComponent(script);
@@ -72,11 +73,9 @@ public static class Player
         {
             if (Engine.PendingInput == null && inputs.Count > 0) inputs.Dequeue()();
             Engine.RunFrame();
-            if (paced)
-            {
-                int wait = (int)(frame * 1000 * UnityEngine.Time.FrameLength - clock.ElapsedMilliseconds);
-                if (wait > 0) Thread.Sleep(wait);
-            }
+            // Unpaced runs still give background work (downloads, file reads) a moment each frame.
+            int wait = paced ? (int)(frame * 1000 * UnityEngine.Time.FrameLength - clock.ElapsedMilliseconds) : 1;
+            if (wait > 0) Thread.Sleep(wait);
         }
         if (Engine.PendingInput != null) Console.WriteLine("[Player] input not taken: " + Engine.PendingInput);
         if (inputs.Count > 0) Console.WriteLine("[Player] " + inputs.Count + " input(s) left unplayed");

@@ -19,6 +19,8 @@ public class TestAvroData : MonoBehaviour
         // Registered here and removed in OnApplicationQuit, so the label is drawn every GUI frame
         // while this object lives.
         OnGUIUtil.AddGUI(ShowLogUI);
+        // The record is written first, so the read below finds the file.
+        SaveSchema();
         StartCoroutine(LoadSchemaByWWW());
     }
 
@@ -76,7 +78,7 @@ public class TestAvroData : MonoBehaviour
             }
 
             // Close the reader
-            reader.Close();
+            reader.Dispose();
         }
     }
 

@@ -30,7 +30,7 @@ public class AssetTests
         using (var world = new World())
         {
             string first = Scene.Capture(world.InitAssets);
-            Assert.Equal(new[] { "/assetinfos.json", "/protocols.json", "/login.json", "/StreamingAssets", "/StreamingAssets.manifest" }, Requests(first));
+            Assert.Equal(new[] { "/assetinfos.json", "/protocols.json", "/login.json", "/config.txt", "/StreamingAssets", "/StreamingAssets.manifest" }, Requests(first));
             foreach (string file in new[] { "assetinfos.json", "protocols.json", "login.json", "StreamingAssets" })
                 Assert.True(File.Exists(Path.Combine(AssetPath.DocumentsPath, file)), file);
 

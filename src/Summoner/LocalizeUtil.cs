@@ -75,7 +75,7 @@ namespace Summoner
                 Instance._transList.Clear ();
                 switch (language) {
                 case SystemLanguage.English:
-                    LiteCollection<LanguageENDef> en_collect = DBMgr.GetConfigTableCollection<LanguageENDef>("LanguageEN");
+                    ILiteCollection<LanguageENDef> en_collect = DBMgr.GetConfigTableCollection<LanguageENDef>("LanguageEN");
 
                     foreach (LanguageENDef entry in en_collect.FindAll())
                     {
@@ -85,7 +85,7 @@ namespace Summoner
                     break;
                 case SystemLanguage.Chinese:
                 case SystemLanguage.ChineseSimplified:
-                    LiteCollection<LanguageSCHDef> sch_collect = DBMgr.GetConfigTableCollection<LanguageSCHDef>("LanguageSCH");
+                    ILiteCollection<LanguageSCHDef> sch_collect = DBMgr.GetConfigTableCollection<LanguageSCHDef>("LanguageSCH");
 
                     foreach (LanguageSCHDef entry in sch_collect.FindAll())
                     {

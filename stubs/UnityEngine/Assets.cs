@@ -114,6 +114,8 @@ namespace UnityEngine
             string match = Directory.GetFiles(dir, Path.GetFileName(file) + ".*").OrderBy(f => f).FirstOrDefault();
             return match == null ? null : new TextAsset(Path.GetFileName(path), File.ReadAllBytes(match));
         }
+
+        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
     }
 
     public sealed class AssetBundleManifest : Object

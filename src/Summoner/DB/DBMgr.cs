@@ -155,7 +155,7 @@ namespace Summoner.DB
                 ParameterExpression param = Expression.Parameter(typeof(T), "x");                
                 // LiteDB cannot map Avro's Schema property, so it is excluded once per type.
                 // _typeset prevents the mapping from being registered again.
-                BsonMapper.Global.Entity<T>().Ignore(Expression.Lambda<Func<T, Avro.Schema>>(Expression.Property(param, typeof(Avro.Specific.ISpecificRecord).GetMethod("get_Schema")), param));
+                BsonMapper.Global.Entity<T>().Ignore(Expression.Lambda<Func<T, Avro.Schema>>(Expression.Property(param, "Schema"), param));
                 Instance._typeset.Add(typeof(T));
             }
         }
@@ -178,7 +178,7 @@ namespace Summoner.DB
             }
 
             // 必须在运行时完成 AVro 的类型绑定，否则无法获得 Schema 类型信息！
-            if (typeof(T).IsClass && !typeof(T).Equals(typeof(BsonValue)))
+            if (typeof(T).IsClass && !typeof(T).Equals(typeof(BsonValue)) && !typeof(T).Equals(typeof(string)))
             {
                 if (typeof(T).GetInterface(typeof(Avro.Specific.ISpecificRecord).Name) != null)
                 {
@@ -190,7 +190,7 @@ namespace Summoner.DB
                     Instance.SetValue(Instance._document, fullpath, BsonMapper.Global.ToDocument<T>(value));
             }
             else
-                Instance.SetValue(Instance._document, fullpath, new BsonValue(value));
+                Instance.SetValue(Instance._document, fullpath, ((object)value as BsonValue ?? new BsonValue(value)));
 
             Instance.onValueChanged?.Invoke(fullpath);
         }
@@ -210,9 +210,8 @@ namespace Summoner.DB
             }
             else
             {
-                // The value is converted through its string form, so T must be parseable from
-                // ToString(). A missing path gives null and throws here.
-                return (T)Convert.ChangeType(value.ToString(), typeof(T));
+                // The stored value is converted to T. A missing path gives null and throws here.
+                return (T)Convert.ChangeType(value.RawValue, typeof(T));
             }
         }
 
@@ -221,7 +220,7 @@ namespace Summoner.DB
             Instance._document.Clear();
         }
 
-        public static LiteCollection<T> GetConfigTableCollection<T>(string tableName) where T : new()
+        public static ILiteCollection<T> GetConfigTableCollection<T>(string tableName) where T : new()
         {         
             if (Instance._configdb.CollectionExists(tableName))
             {
@@ -234,7 +233,7 @@ namespace Summoner.DB
             }
         }
 
-        public static LiteCollection<T> GetProfileTableCollection<T>(string tableName) where T : new()
+        public static ILiteCollection<T> GetProfileTableCollection<T>(string tableName) where T : new()
         {
             if (Instance._profiledb.CollectionExists(tableName))
             {
@@ -249,9 +248,7 @@ namespace Summoner.DB
 
         static void SetConfigAvroValue<T>(string fullpath, T value) where T : Avro.Specific.ISpecificRecord
         {
-            // 给 Avro 类型定义 LiteDB 数据映射关系的时候，忽略掉 Schema 字段
-            ParameterExpression param = Expression.Parameter(typeof(T), "x");            
-            BsonMapper.Global.Entity<T>().Ignore(Expression.Lambda<Func<T, Avro.Schema>>(Expression.Property(param, typeof(Avro.Specific.ISpecificRecord).GetMethod("get_Schema")), param));
+            CheckAvroType<T>();
 
             Instance.SetConfigDBValue(Instance._configdb, fullpath, BsonMapper.Global.ToDocument<T>(value));
         }
@@ -265,7 +262,7 @@ namespace Summoner.DB
             }
 
             // 必须在运行时完成 AVro 的类型绑定，否则无法获得 Schema 类型信息！
-            if (typeof(T).IsClass && !typeof(T).Equals(typeof(BsonValue)))
+            if (typeof(T).IsClass && !typeof(T).Equals(typeof(BsonValue)) && !typeof(T).Equals(typeof(string)))
             {
                 if (typeof(T).GetInterface(typeof(Avro.Specific.ISpecificRecord).Name) != null)
                 {
@@ -277,7 +274,7 @@ namespace Summoner.DB
                     Instance.SetConfigDBValue(Instance._configdb, fullpath, BsonMapper.Global.ToDocument<T>(value));
             }
             else
-                Instance.SetConfigDBValue(Instance._configdb, fullpath, new BsonValue(value));
+                Instance.SetConfigDBValue(Instance._configdb, fullpath, ((object)value as BsonValue ?? new BsonValue(value)));
         }
 
         static T GetConfigAvroValue<T>(string fullpath) where T : Avro.Specific.ISpecificRecord
@@ -337,12 +334,10 @@ namespace Summoner.DB
                 // rejected here, yet listeners are still notified below.
                 if (parts.Length > 2)
                 {
-                    // 给 Avro 类型定义 LiteDB 数据映射关系的时候，忽略掉 Schema 字段
-                    ParameterExpression param = Expression.Parameter(typeof(T), "x");
-                    BsonMapper.Global.Entity<T>().Ignore(Expression.Lambda<Func<T, Avro.Schema>>(Expression.Property(param, typeof(Avro.Specific.ISpecificRecord).GetMethod("get_Schema")), param));
+                    CheckAvroType<T>();
 
                     BsonDocument document = BsonMapper.Global.ToDocument<T>(value);
-                    document.Set(_IDtip, parts[parts.Length - 1].Trim());
+                    document[_IDtip] = parts[parts.Length - 1].Trim();
 
                     Instance.SetProfileDBValue(Instance._profiledb, fullpath, document);
                 }
@@ -385,14 +380,14 @@ namespace Summoner.DB
 
                     if (value is string || typeof(T).Equals(typeof(BsonValue)) || typeof(T).IsSubclassOf(typeof(BsonValue)))
                     {
-                        Instance.SetProfileDBValue(Instance._profiledb, fullpath, new BsonValue(value));
+                        Instance.SetProfileDBValue(Instance._profiledb, fullpath, ((object)value as BsonValue ?? new BsonValue(value)));
                     }
                     else
                     {
                         BsonDocument document = BsonMapper.Global.ToDocument<T>(value);
                         // The last path segment becomes the sub-document's _id. The reader removes
                         // it again when mapping nested documents.
-                        document.Set(_IDtip, parts[parts.Length - 1].Trim());
+                        document[_IDtip] = parts[parts.Length - 1].Trim();
                         Instance.SetProfileDBValue(Instance._profiledb, fullpath, document);
                     }
 
@@ -402,7 +397,7 @@ namespace Summoner.DB
                     ULogger.LogError("It is not a path !");
             }
             else
-                Instance.SetProfileDBValue(Instance._profiledb, fullpath, new BsonValue(value));
+                Instance.SetProfileDBValue(Instance._profiledb, fullpath, ((object)value as BsonValue ?? new BsonValue(value)));
 
             Instance.onValueChanged?.Invoke(fullpath);
         }
@@ -498,7 +493,7 @@ namespace Summoner.DB
 
         private void SetDBValue(LiteDBUnity db, string tableName, object id, string[] parts, BsonValue value)
         {
-            LiteCollection<BsonDocument> table = db.GetCollection(tableName);
+            ILiteCollection<BsonDocument> table = db.GetCollection(tableName);
             BsonDocument document = null;
             if (table != null)
             {
@@ -514,7 +509,7 @@ namespace Summoner.DB
                 }
                 else
                 {
-                    (value as BsonDocument).Set(_IDtip, new BsonValue(id));
+                    (value as BsonDocument)[_IDtip] = new BsonValue(id);
                     db.Insert<BsonDocument>(tableName, (BsonDocument)value);
                 }
             }
@@ -538,7 +533,7 @@ namespace Summoner.DB
                 if (document == null)
                 {
                     document = new BsonDocument();
-                    document.Set(_IDtip, new BsonValue(id));
+                    document[_IDtip] = new BsonValue(id);
                     SetValue(document, path, value);
                     db.Insert<BsonDocument>(tableName, document);
                 }
@@ -598,7 +593,7 @@ namespace Summoner.DB
         {
             if (parts.Length == 2)
             {
-                LiteCollection<BsonDocument> table = db.GetCollection(tableName);
+                ILiteCollection<BsonDocument> table = db.GetCollection(tableName);
                 // FindById returns null for a missing row, and document is dereferenced without a
                 // check.
                 BsonDocument document = table.FindById(new BsonValue(id));
@@ -616,7 +611,7 @@ namespace Summoner.DB
             }
             else
             {
-                LiteCollection<BsonDocument> table = db.GetCollection(tableName);
+                ILiteCollection<BsonDocument> table = db.GetCollection(tableName);
                 string path = "";
                 for (int i = 2; i < parts.Length; i++)
                 {
@@ -707,8 +702,6 @@ namespace Summoner.DB
                 {
                     int idx = parts[i].IndexOf("[");
                     string nodename = parts[i].Substring(0, idx);
-                    // A bracketed segment whose name is absent is skipped without creating it, so
-                    // the write falls through to the next segment at the same level.
                     if (node.ContainsKey(nodename))
                     {
                         string str = parts[i].Substring(idx + 1);
@@ -765,10 +758,17 @@ namespace Summoner.DB
                                 if (!node[nodename].AsDocument[str].IsDocument)
                                 {
                                     ULogger.LogError(string.Format("No more property {0} here", parts[i + 1]));
+                                    break;
                                 }
                                 node = node[nodename].AsDocument[str].AsDocument;
                             }
                         }
+                    }
+                    else
+                    {
+                        // A missing bracketed segment ends the walk: nothing is written.
+                        ULogger.LogError(string.Format("No more property {0} here", nodename));
+                        break;
                     }
                 }
             }
@@ -783,9 +783,12 @@ namespace Summoner.DB
             {
                 if (!parts[i].Contains("["))
                 {
-                    // A missing plain key does not stop the lookup. The loop moves on to the next
-                    // segment at the same level, so a mistyped path can still return a value.
-                    if (node.ContainsKey(parts[i]))
+                    // A missing plain key ends the lookup with null.
+                    if (!node.ContainsKey(parts[i]))
+                    {
+                        return null;
+                    }
+                    else
                     {
                         if (i == parts.Length - 1)
                         {
@@ -852,16 +855,19 @@ namespace Summoner.DB
                                 if (!node[nodename].AsDocument[str].IsDocument)
                                 {
                                     ULogger.LogError(string.Format("No more property {0} here", parts[i + 1]));
+                                    return null;
                                 }
                                 node = node[nodename].AsDocument[str].AsDocument;
                             }
                         }
                     }
+                    else
+                    {
+                        return null;
+                    }
                 }
             }
 
-            // This is reached when the last segment is missing or skipped. Callers get null, not
-            // an exception.
             return null;
         }
         #endregion

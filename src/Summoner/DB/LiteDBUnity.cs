@@ -34,19 +34,19 @@ namespace Summoner.DB
         /// </summary>
         public void InitDB(Stream stream, BsonMapper mapper = null, string password = null)
         {
-            _db = new LiteDatabase(stream, mapper, password);
+            _db = new LiteDatabase(new LiteDB.Engine.LiteEngine(new LiteDB.Engine.EngineSettings { DataStream = stream, Password = password }), mapper);
         }
 
         /// <summary>
         /// The collection name is passed explicitly, so the same T can be stored in several named
         /// collections. Every call here fetches a fresh collection handle.
         /// </summary>
-        public LiteCollection<T> GetCollection<T> (string tableName) where T : new ()
+        public ILiteCollection<T> GetCollection<T> (string tableName) where T : new ()
         {
             return _db.GetCollection<T> (tableName);
         }
 
-        public LiteCollection<BsonDocument> GetCollection (string tableName)
+        public ILiteCollection<BsonDocument> GetCollection (string tableName)
         {
             return _db.GetCollection (tableName);
         }
@@ -73,14 +73,14 @@ namespace Summoner.DB
 
         public long Shrink ()
         {
-            return _db.Shrink ();
+            return _db.Rebuild ();
         }
 
 
 
         public long Shrink (string password)
         {
-            return _db.Shrink (password);
+            return _db.Rebuild (new LiteDB.Engine.RebuildOptions { Password = password });
         }
 
         public int Count<T> (string tableName) where T : new ()
@@ -93,7 +93,7 @@ namespace Summoner.DB
             return GetCollection<T> (tableName).Count (predicate);
         }
 
-        public int Count<T> (string tableName, Query query) where T : new ()
+        public int Count<T> (string tableName, BsonExpression query) where T : new ()
         {
             return GetCollection<T> (tableName).Count (query);
         }
@@ -108,7 +108,7 @@ namespace Summoner.DB
             GetCollection<T> (tableName).EnsureIndex (property, unique);
         }
 
-        public bool Exists<T> (string tableName, Query query) where T : new ()
+        public bool Exists<T> (string tableName, BsonExpression query) where T : new ()
         {
             return GetCollection<T> (tableName).Exists (query);
         }
@@ -118,19 +118,19 @@ namespace Summoner.DB
             return GetCollection<T> (tableName).Exists (predicate);
         }
 
-        public int Delete<T> (string tableName, Query query) where T : new ()
+        public int Delete<T> (string tableName, BsonExpression query) where T : new ()
         {
-            return GetCollection<T> (tableName).Delete (query);
+            return GetCollection<T> (tableName).DeleteMany (query);
         }
 
         public int Delete<T> (string tableName, Expression<Func<T, bool>> predicate) where T : new ()
         {
-            return GetCollection<T> (tableName).Delete (predicate);
+            return GetCollection<T> (tableName).DeleteMany (predicate);
         }
 
         public void DropIndex<T> (string tableName, BsonValue id) where T : new ()
         {
-            GetCollection<T> (tableName).Delete (id);
+            GetCollection<T> (tableName).DropIndex (id.AsString);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Summoner.DB
             return GetCollection<T> (tableName).Find (predicate, skip, limit);
         }
 
-        public IEnumerable<T> Find<T> (string tableName, Query query, int skip = 0, int limit = Int32.MaxValue) where T : new ()
+        public IEnumerable<T> Find<T> (string tableName, BsonExpression query, int skip = 0, int limit = Int32.MaxValue) where T : new ()
         {
             return GetCollection<T> (tableName).Find (query, skip, limit);
         }
@@ -157,7 +157,7 @@ namespace Summoner.DB
             return GetCollection<T> (tableName).FindById (id);
         }
 
-        public T FindOne<T> (string tableName, Query query) where T : new ()
+        public T FindOne<T> (string tableName, BsonExpression query) where T : new ()
         {
             return GetCollection<T> (tableName).FindOne (query);
         }
@@ -167,21 +167,21 @@ namespace Summoner.DB
             return GetCollection<T> (tableName).FindOne (predicate);
         }
 
-        public IEnumerable<IndexInfo> GetIndexes<T> (string tableName) where T : new ()
+        public IEnumerable<BsonDocument> GetIndexes<T> (string tableName) where T : new ()
         {
-            return GetCollection<T> (tableName).GetIndexes ();
+            return _db.GetCollection ("$indexes").Find (BsonExpression.Create ("collection = @0", tableName));
         }
 
         /// <summary>
         /// The include applies only to the returned collection, so query through it. The Find
         /// helpers here fetch their own handle, which does not carry this include.
         /// </summary>
-        public LiteCollection<T> Include<T> (string tableName, string path) where T : new ()
+        public ILiteCollection<T> Include<T> (string tableName, string path) where T : new ()
         {
             return GetCollection<T> (tableName).Include (path);
         }
 
-        public LiteCollection<T> Include<T, K> (string tableName, Expression<Func<T, K>> dbref) where T : new ()
+        public ILiteCollection<T> Include<T, K> (string tableName, Expression<Func<T, K>> dbref) where T : new ()
         {
             return GetCollection<T> (tableName).Include (dbref);
         }
@@ -204,7 +204,7 @@ namespace Summoner.DB
             return GetCollection<T> (tableName).LongCount (predicate);
         }
 
-        public long LongCount<T> (string tableName, Query query) where T : new ()
+        public long LongCount<T> (string tableName, BsonExpression query) where T : new ()
         {
             return GetCollection<T> (tableName).LongCount (query);
         }
@@ -224,7 +224,7 @@ namespace Summoner.DB
 
         public BsonValue Max<T, K> (string tableName, Expression<Func<T, K>> property) where T : new ()
         {
-            return GetCollection<T> (tableName).Max (property);
+            return new BsonValue (GetCollection<T> (tableName).Max (property));
         }
 
         public BsonValue Min<T> (string tableName) where T : new ()
@@ -239,7 +239,7 @@ namespace Summoner.DB
 
         public BsonValue Min<T, K> (string tableName, Expression<Func<T, K>> property) where T : new ()
         {
-            return GetCollection<T> (tableName).Min (property);
+            return new BsonValue (GetCollection<T> (tableName).Min (property));
         }
 
         /// <summary>
@@ -282,12 +282,12 @@ namespace Summoner.DB
         /// <summary>
         /// Reads the local file at filename and stores it in file storage under the key id.
         /// </summary>
-        public LiteFileInfo Upload (string id, string filename)
+        public LiteFileInfo<string> Upload (string id, string filename)
         {
             return _db.FileStorage.Upload (id, filename);
         }
 
-        public LiteFileInfo Upload (string id, string filename, Stream stream)
+        public LiteFileInfo<string> Upload (string id, string filename, Stream stream)
         {
             return _db.FileStorage.Upload (id, filename, stream);
         }
@@ -310,17 +310,17 @@ namespace Summoner.DB
         /// <summary>
         /// Matches file ids by prefix, not file names.
         /// </summary>
-        public IEnumerable<LiteFileInfo> Find (string startsWith)
+        public IEnumerable<LiteFileInfo<string>> Find (string startsWith)
         {
-            return _db.FileStorage.Find (startsWith);
+            return _db.FileStorage.Find ("_id LIKE @0", startsWith + "%");
         }
 
-        public IEnumerable<LiteFileInfo> FindAll ()
+        public IEnumerable<LiteFileInfo<string>> FindAll ()
         {
             return _db.FileStorage.FindAll ();
         }
 
-        public LiteFileInfo FindById (string id)
+        public LiteFileInfo<string> FindById (string id)
         {
             return _db.FileStorage.FindById (id);
         }
@@ -328,7 +328,7 @@ namespace Summoner.DB
         /// <summary>
         /// The caller owns the returned stream and must dispose it.
         /// </summary>
-        public LiteFileStream OpenRead (string id)
+        public LiteFileStream<string> OpenRead (string id)
         {
             return _db.FileStorage.OpenRead (id);
         }
@@ -337,7 +337,7 @@ namespace Summoner.DB
         /// The caller must dispose the returned stream so that the written data is completed in
         /// storage.
         /// </summary>
-        public LiteFileStream OpenWrite (string id, string filename, BsonDocument metadata = null)
+        public LiteFileStream<string> OpenWrite (string id, string filename, BsonDocument metadata = null)
         {
             return _db.FileStorage.OpenWrite (id, filename, metadata);
         }
