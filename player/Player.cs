@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using EventSystems = UnityEngine.EventSystems.EventSystem;
 
 public static class Player
 {
@@ -20,7 +21,7 @@ public static class Player
     {
         if (args.Length == 0 || args[0].StartsWith("--"))
         {
-            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--net-path URL] [--update-path URL] [--dump]");
+            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--click NAME] [--down|--drag|--up NAME@x,y] [--net-path URL] [--update-path URL] [--dump]");
             return 2;
         }
         Type script = FindScript(args[0]);
@@ -52,6 +53,10 @@ public static class Player
                     i++;
                     break;
                 case "--dump": dump = true; break;
+                case "--click": inputs.Enqueue(() => Click(value)); i++; break;
+                case "--down": inputs.Enqueue(() => Pointer(value, EventSystems.PointerDown)); i++; break;
+                case "--drag": inputs.Enqueue(() => Pointer(value, EventSystems.PointerDrag)); i++; break;
+                case "--up": inputs.Enqueue(() => Pointer(value, EventSystems.PointerUp)); i++; break;
                 case "--net-path": Summoner.AssetPath.NetPath = value; i++; break;
                 case "--update-path": Summoner.AssetPath.UpdatePath = value; i++; break;
                 default:
@@ -62,9 +67,11 @@ public static class Player
 
         Engine.Reset();
         System.IO.Directory.CreateDirectory(Application.dataPath);
+        Prefabs.RegisterAll();
         var scene = new GameObject(script.Name);
         scene.SetActive(false);
         Component component = scene.AddComponent(script);
+        SceneObjects(component);
         foreach (var set in sets) SetField(component, set.Key, set.Value);
         scene.SetActive(true);
 
@@ -82,6 +89,60 @@ public static class Player
         if (dump) Engine.Dump(Console.Out);
         Engine.Quit();
         return 0;
+    }
+
+    /// <summary>The objects the scene would hold for its component's inspector: a canvas for a `parent`.</summary>
+    private static void SceneObjects(Component component)
+    {
+        FieldInfo parent = component.GetType().GetField("parent");
+        if (parent != null && parent.FieldType == typeof(Transform))
+        {
+            var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler));
+            parent.SetValue(component, canvas.transform);
+        }
+    }
+
+    /// <summary>
+    /// The active object a name stands for: names joined by '/' go down from an object of the
+    /// first name; "name#k" is the k-th (from 1) of that name, as the dump prints it.
+    /// </summary>
+    public static GameObject Find(string path)
+    {
+        IEnumerable<GameObject> found = null;
+        foreach (string part in path.Split('/'))
+        {
+            string name = part;
+            int k = 1;
+            int hash = part.LastIndexOf('#');
+            if (hash > 0) { name = part.Substring(0, hash); k = int.Parse(part.Substring(hash + 1), CultureInfo.InvariantCulture); }
+            IEnumerable<GameObject> candidates = found == null
+                ? Engine.AllGameObjects().Where(g => g.activeInHierarchy)
+                : found.SelectMany(g => g.transform.Cast<Transform>().Select(t => t.gameObject)).Where(g => g.activeInHierarchy);
+            GameObject match = candidates.Where(g => g.name == name).Skip(k - 1).FirstOrDefault();
+            if (match == null) throw new ArgumentException("no active object " + path);
+            found = new[] { match };
+        }
+        return found.First();
+    }
+
+    private static Vector2 Center(GameObject go)
+    {
+        return go.transform.position;
+    }
+
+    private static void Click(string name)
+    {
+        GameObject target = Find(name);
+        EventSystems.PointerDown(target, Center(target));
+        EventSystems.PointerUp(target, Center(target));
+    }
+
+    /// <summary>One pointer event, from "NAME@x,y".</summary>
+    private static void Pointer(string value, Action<GameObject, Vector2> send)
+    {
+        int at = value.LastIndexOf('@');
+        string[] xy = value.Substring(at + 1).Split(',');
+        send(Find(value.Substring(0, at)), new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
     }
 
     private static Type FindScript(string name)

@@ -956,8 +956,8 @@ namespace IxlaTia
         {
             CreateDialogue("StepingDialogue",
                 new Step2RankModule(""),
-                parent: null,
-                align: TextAnchor.MiddleCenter);
+                null,
+                TextAnchor.MiddleCenter);
         }
 
         /// <summary>
@@ -968,8 +968,8 @@ namespace IxlaTia
         {
             CreateDialogue("RankingDialogue",
                 new RankingModule(""),
-                parent: null,
-                align: TextAnchor.MiddleCenter);
+                null,
+                TextAnchor.MiddleCenter);
         }
 
         /// <summary>
@@ -980,8 +980,8 @@ namespace IxlaTia
         {
             CreateDialogue("SettingDialogue",
                 new SettingModule(""),
-                parent: null,
-                align: TextAnchor.MiddleCenter);
+                null,
+                TextAnchor.MiddleCenter);
         }
     }
 }

@@ -145,7 +145,7 @@ namespace IxlaTia
                     _m.ShowAnswerNum();
                     _m.AddStep();
                 }
-                else if (_m.right != null && _m.right.isClick)
+                else if (_m.right != null && _m.right.isClick && _m.right.entity == Entity.RedFire)
                 {
                     _m.right.isClick = false;
                     _m.block = _m.right.block;

@@ -63,21 +63,27 @@ namespace UnityEngine
         /// state of its parts.</summary>
         public static void Dump(System.IO.TextWriter writer)
         {
-            foreach (GameObject root in RootGameObjects()) Dump(writer, root, 0);
+            GameObject[] roots = RootGameObjects().ToArray();
+            foreach (GameObject root in roots) Dump(writer, root, 0, roots);
         }
 
-        private static void Dump(System.IO.TextWriter writer, GameObject go, int depth)
+        /// <summary>One line per active object: its name (with #k when siblings share it), position and parts.</summary>
+        private static void Dump(System.IO.TextWriter writer, GameObject go, int depth, GameObject[] siblings)
         {
             if (!go.m_ActiveSelf) return;
             var line = new System.Text.StringBuilder(new string(' ', depth * 2));
-            line.Append(go.name).Append(' ').Append(go.m_Transform.position);
+            GameObject[] same = siblings.Where(g => g.m_ActiveSelf && g.name == go.name).ToArray();
+            line.Append(go.name);
+            if (same.Length > 1) line.Append('#').Append(Array.IndexOf(same, go) + 1);
+            line.Append(' ').Append(go.m_Transform.position);
             foreach (Component c in go.m_Components)
             {
                 string state = c.Describe();
                 if (state != null) line.Append(" | ").Append(state);
             }
             writer.WriteLine(line);
-            foreach (Transform child in go.m_Transform.m_Children.ToArray()) Dump(writer, child.m_GameObject, depth + 1);
+            GameObject[] children = go.m_Transform.m_Children.Select(t => t.m_GameObject).ToArray();
+            foreach (GameObject child in children) Dump(writer, child, depth + 1, children);
         }
 
         /// <summary>Runs one frame of the player loop.</summary>

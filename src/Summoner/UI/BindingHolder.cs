@@ -75,8 +75,9 @@ namespace Summoner.UI {
             if (_uiController == null) {
                 // TypeString holds a full type name, and Type.GetType resolves it only from the
                 // calling assembly or mscorlib unless it is assembly-qualified. The controller
-                // must have a constructor taking this holder.
-                _uiController = Activator.CreateInstance(Type.GetType(TypeString), this) as UIControllerBase;
+                // must have a constructor taking this holder, which is passed as the argument array
+                // (a bare holder would convert to bool and pick the nonPublic overload).
+                _uiController = Activator.CreateInstance(Type.GetType(TypeString), new object[] { this }) as UIControllerBase;
             }
         }
 
@@ -528,9 +529,9 @@ namespace Summoner.UI {
                     } else if (parameterInfos[i].ParameterType.Equals(typeof(int))) {
                         parameters.Add("0");
                     } else if (parameterInfos[i].ParameterType.Equals(typeof(long))) {
-                        parameters.Add("0L");
+                        parameters.Add("0");
                     } else if (parameterInfos[i].ParameterType.Equals(typeof(float))) {
-                        parameters.Add("0f");
+                        parameters.Add("0");
                     } else if (parameterInfos[i].ParameterType.Equals(typeof(double))) {
                         parameters.Add("0.0");
                     } else if (parameterInfos[i].ParameterType.Equals(typeof(string))) {
@@ -654,9 +655,9 @@ namespace Summoner.UI {
                     } else if (parameterInfos[i].ParameterType.Equals(typeof(int))) {
                         parameters.Add("0");
                     } else if (parameterInfos[i].ParameterType.Equals(typeof(long))) {
-                        parameters.Add("0L");
+                        parameters.Add("0");
                     } else if (parameterInfos[i].ParameterType.Equals(typeof(float))) {
-                        parameters.Add("0f");
+                        parameters.Add("0");
                     } else if (parameterInfos[i].ParameterType.Equals(typeof(double))) {
                         parameters.Add("0.0");
                     } else if (parameterInfos[i].ParameterType.Equals(typeof(string))) {

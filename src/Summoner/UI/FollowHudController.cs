@@ -57,18 +57,14 @@ namespace Summoner.UI
         }
 
         /// <summary>
-        /// The module entry is removed first, then the pooled object is returned before the
-        /// controller is disposed.
+        /// The module entry is removed first; disposing the controller returns its pooled object
+        /// once.
         /// </summary>
         public void RemoveFollowHud(string name)
         {
             if (_name2controller.ContainsKey(name))
             {
                 _name2module.Remove(name);
-                if (_name2controller[name].Holder != null)
-                {
-                    AssetManager.DeleteAsset(_name2controller[name].Holder.gameObject);
-                }
                 _name2controller[name].Dispose();
                 _name2controller.Remove(name);
             }

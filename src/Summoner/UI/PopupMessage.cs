@@ -30,7 +30,7 @@ namespace Summoner.UI
             // Reset because the object comes from a pool; any layout group on the anchor then
             // positions it.
             holder.transform.localPosition = Vector3.zero;
-            holder.transform.GetComponent<RectTransform>().localScale = Vector2.one;
+            holder.transform.GetComponent<RectTransform>().localScale = Vector3.one;
 
             return holder.UIController;
         }

@@ -163,12 +163,12 @@ namespace Summoner.UI
                                     {
                                         if ((bool)obj)
                                         {
-                                            methodParams[0].Key.Invoke(this, methodParams[0].Value);
+                                            methodParams[0].Key.Invoke(Target(methodParams[0].Key), methodParams[0].Value);
 
                                         }
                                         else
                                         {
-                                            methodParams[1].Key.Invoke(this, methodParams[1].Value);
+                                            methodParams[1].Key.Invoke(Target(methodParams[1].Key), methodParams[1].Value);
                                         }
                                     }
                                 }
@@ -187,7 +187,6 @@ namespace Summoner.UI
                         var methodParams = GetMethod2Params(_holder.ButtonActionList[i].funChoList[j]);
                         if (_holder.Name2UIObjects.ContainsKey(_holder.ButtonActionList[i].name))
                         {
-                            ((Button)_holder.Name2UIObjects[_holder.ButtonActionList[i].name].obj).onClick.RemoveAllListeners();
                             ((Button)_holder.Name2UIObjects[_holder.ButtonActionList[i].name].obj).onClick.AddListener(
                                 () =>
                                 {
@@ -202,12 +201,12 @@ namespace Summoner.UI
                                         {
                                             if ((bool)obj)
                                             {
-                                                methodParams[0].Key.Invoke(this, methodParams[0].Value);
+                                                methodParams[0].Key.Invoke(Target(methodParams[0].Key), methodParams[0].Value);
 
                                             }
                                             else
                                             {
-                                                methodParams[1].Key.Invoke(this, methodParams[1].Value);
+                                                methodParams[1].Key.Invoke(Target(methodParams[1].Key), methodParams[1].Value);
                                             }
                                         }
                                     }
@@ -217,6 +216,14 @@ namespace Summoner.UI
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// A sub-event runs on the object its method was found on: UIRouter or this controller.
+        /// </summary>
+        private object Target(MethodInfo mi)
+        {
+            return mi.DeclaringType == typeof(UIRouter) ? (object)UIRouter.Instance : this;
         }
 
         /// <summary>
@@ -414,7 +421,7 @@ namespace Summoner.UI
                 this._holder.transform.localPosition = Vector3.zero;
                 this._holder.GetComponent<RectTransform>().localScale = Vector3.one;
                 this._holder.GetComponent<RectTransform>().offsetMin = Vector2.zero;
-                this._holder.GetComponent<RectTransform>().offsetMax = Vector2.one;
+                this._holder.GetComponent<RectTransform>().offsetMax = Vector2.zero;
             }
         }
         /// <summary>
