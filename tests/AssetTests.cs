@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Summoner;
@@ -30,9 +31,18 @@ public class AssetTests
         using (var world = new World())
         {
             string first = Scene.Capture(world.InitAssets);
-            Assert.Equal(new[] { "/assetinfos.json", "/protocols.json", "/login.json", "/config.txt", "/StreamingAssets", "/StreamingAssets.manifest" }, Requests(first));
-            foreach (string file in new[] { "assetinfos.json", "protocols.json", "login.json", "StreamingAssets" })
-                Assert.True(File.Exists(Path.Combine(AssetPath.DocumentsPath, file)), file);
+            var listed = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(world.ServerRoot, "assetinfos.json")));
+            var expected = new List<string> { "/assetinfos.json" };
+            foreach (var asset in listed["assets"])
+            {
+                string name = ((string)asset["assetName"]).ToLower();
+                if ((string)asset["type"] == "UnityEngine.TextAsset") expected.Add("/" + name + Path.GetExtension((string)asset["pathInEditor"]));
+                else expected.AddRange(new[] { "/" + name + ".unity3d", "/" + name + ".unity3d.manifest" });
+            }
+            expected.AddRange(new[] { "/StreamingAssets", "/StreamingAssets.manifest" });
+            Assert.Equal(expected, Requests(first));
+            foreach (string file in expected)
+                Assert.True(File.Exists(AssetPath.DocumentsPath + file), file);
 
             world.Reset();
             Assert.Equal(new[] { "/assetinfos.json" }, Requests(Scene.Capture(world.InitAssets)));
