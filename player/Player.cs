@@ -21,7 +21,7 @@ public static class Player
     {
         if (args.Length == 0 || args[0].StartsWith("--"))
         {
-            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--click NAME] [--down|--drag|--up NAME@x,y] [--net-path URL] [--update-path URL] [--dump]");
+            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--click NAME] [--down|--drag|--up NAME@x,y] [--net-path URL] [--update-path URL] [--seed N] [--timescale K] [--dump]");
             return 2;
         }
         Type script = FindScript(args[0]);
@@ -32,12 +32,13 @@ public static class Player
         }
 
         int frames = 30;
+        float timescale = 1f;
         // No run calls the addresses the code names: both servers default to this machine.
         Summoner.AssetPath.NetPath = "http://127.0.0.1:8080";
         Summoner.AssetPath.UpdatePath = "http://127.0.0.1:8080";
         bool dump = false;
         var sets = new List<KeyValuePair<string, string>>();
-        var inputs = new Queue<Action>();
+        var inputs = new Queue<Func<bool>>();
         for (int i = 1; i < args.Length; i++)
         {
             string option = args[i];
@@ -45,14 +46,16 @@ public static class Player
             switch (option)
             {
                 case "--frames": frames = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
-                case "--press": inputs.Enqueue(() => Engine.Press(value)); i++; break;
-                case "--type": inputs.Enqueue(() => Engine.Type(value)); i++; break;
+                case "--press": inputs.Enqueue(() => { Engine.Press(value); return true; }); i++; break;
+                case "--type": inputs.Enqueue(() => { Engine.Type(value); return true; }); i++; break;
                 case "--set":
                     int eq = value.IndexOf('=');
                     sets.Add(new KeyValuePair<string, string>(value.Substring(0, eq), value.Substring(eq + 1)));
                     i++;
                     break;
                 case "--dump": dump = true; break;
+                case "--seed": UnityEngine.Random.InitState(int.Parse(value, CultureInfo.InvariantCulture)); i++; break;
+                case "--timescale": timescale = float.Parse(value, CultureInfo.InvariantCulture); i++; break;
                 case "--click": inputs.Enqueue(() => Click(value)); i++; break;
                 case "--down": inputs.Enqueue(() => Pointer(value, EventSystems.PointerDown)); i++; break;
                 case "--drag": inputs.Enqueue(() => Pointer(value, EventSystems.PointerDrag)); i++; break;
@@ -68,6 +71,7 @@ public static class Player
         Engine.Reset();
         System.IO.Directory.CreateDirectory(Application.dataPath);
         Prefabs.RegisterAll();
+        UnityEngine.Time.timeScale = timescale;
         var scene = new GameObject(script.Name);
         scene.SetActive(false);
         Component component = scene.AddComponent(script);
@@ -78,14 +82,15 @@ public static class Player
         var clock = System.Diagnostics.Stopwatch.StartNew();
         for (int frame = 1; frame <= frames && !Engine.QuitRequested; frame++)
         {
-            if (Engine.PendingInput == null && inputs.Count > 0) inputs.Dequeue()();
+            // One input a frame; one whose object is not there yet waits for it.
+            if (Engine.PendingInput == null && inputs.Count > 0 && inputs.Peek()()) inputs.Dequeue();
             Engine.RunFrame();
             // Unpaced runs still give background work (downloads, file reads) a moment each frame.
             int wait = paced ? (int)(frame * 1000 * UnityEngine.Time.FrameLength - clock.ElapsedMilliseconds) : 1;
             if (wait > 0) Thread.Sleep(wait);
         }
         if (Engine.PendingInput != null) Console.WriteLine("[Player] input not taken: " + Engine.PendingInput);
-        if (inputs.Count > 0) Console.WriteLine("[Player] " + inputs.Count + " input(s) left unplayed");
+        if (inputs.Count > 0) Console.WriteLine("[Player] " + inputs.Count + " input(s) left unplayed: the first waits for its object");
         if (dump) Engine.Dump(Console.Out);
         Engine.Quit();
         return 0;
@@ -119,7 +124,7 @@ public static class Player
                 ? Engine.AllGameObjects().Where(g => g.activeInHierarchy)
                 : found.SelectMany(g => g.transform.Cast<Transform>().Select(t => t.gameObject)).Where(g => g.activeInHierarchy);
             GameObject match = candidates.Where(g => g.name == name).Skip(k - 1).FirstOrDefault();
-            if (match == null) throw new ArgumentException("no active object " + path);
+            if (match == null) return null;
             found = new[] { match };
         }
         return found.First();
@@ -130,19 +135,24 @@ public static class Player
         return go.transform.position;
     }
 
-    private static void Click(string name)
+    private static bool Click(string name)
     {
         GameObject target = Find(name);
+        if (target == null) return false;
         EventSystems.PointerDown(target, Center(target));
         EventSystems.PointerUp(target, Center(target));
+        return true;
     }
 
     /// <summary>One pointer event, from "NAME@x,y".</summary>
-    private static void Pointer(string value, Action<GameObject, Vector2> send)
+    private static bool Pointer(string value, Action<GameObject, Vector2> send)
     {
         int at = value.LastIndexOf('@');
         string[] xy = value.Substring(at + 1).Split(',');
-        send(Find(value.Substring(0, at)), new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
+        GameObject target = Find(value.Substring(0, at));
+        if (target == null) return false;
+        send(target, new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
+        return true;
     }
 
     private static Type FindScript(string name)

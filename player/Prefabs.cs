@@ -2,6 +2,7 @@
 // through the project's own editor-side binding API; the art is a blank placeholder.
 using System;
 using System.Linq;
+using Summoner;
 using Summoner.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,6 +14,13 @@ public static class Prefabs
     {
         Engine.RegisterAsset("Start", Start());
         Engine.RegisterAsset("ModelPanelBG", ModelPanelBG());
+        Engine.RegisterAsset("Game", Game());
+        Engine.RegisterAsset("Chess", Chess());
+        Engine.RegisterAsset("StepingDialogue", Dialogue("StepingDialogue", "Step2RankController", ("Btn_CloseStep2Rank", "Step2RankCloseWindow", null)));
+        Engine.RegisterAsset("RankingDialogue", Dialogue("RankingDialogue", "RankingController", ("Btn_CloseRanking", "RankingCloseWindows", null)));
+        Engine.RegisterAsset("SettingDialogue", Dialogue("SettingDialogue", "SettingController",
+            ("Btn_CloseSetting", "SettingCloseWindows", null), ("Btn_Main", "Reset", null), ("Btn_Exit", "ExitGame", null)));
+        Engine.RegisterAsset("Sprites", Sprites());
     }
 
     /// <summary>A UI object with a RectTransform and the given parts, under the parent.</summary>
@@ -93,6 +101,92 @@ public static class Prefabs
         Button(holder, "Btn_StartGame", "Start Game");
         Action(holder, "Btn_StartGame", "Forward", "Game");
         return root;
+    }
+
+    /// <summary>A text bound to a field of the controller or of its logic module.</summary>
+    public static Text Label(BindingHolder holder, string field, string text = "")
+    {
+        Text label = UI(field, holder.transform, typeof(Text)).GetComponent<Text>();
+        label.text = text;
+        Element(holder, field, label);
+        return label;
+    }
+
+    /// <summary>An image bound to a controller field.</summary>
+    public static Image Picture(BindingHolder holder, string field, Transform parent = null)
+    {
+        Image image = UI(field, parent ?? holder.transform, typeof(Image)).GetComponent<Image>();
+        Element(holder, field, image);
+        return image;
+    }
+
+    /// <summary>IxlaTia's game panel: the board, the target and current counts, the countdown and its buttons.</summary>
+    public static GameObject Game()
+    {
+        GameObject root = Panel("Game");
+        BindingHolder holder = Bind(root, "GameUIController");
+        foreach (string q in new[] { "oneQ", "twoQ", "threeQ", "fourQ", "setpNum", "rankNum" }) Label(holder, q);
+        foreach (string a in new[] { "Tex_OneA", "Tex_TwoA", "Tex_ThreeA", "Tex_FourA" }) Label(holder, a, "0");
+        Button(holder, "Btn_Steping", "Steps");
+        Action(holder, "Btn_Steping", "ShowHelpingDialogue");
+        Button(holder, "Btn_Ranking", "Ranking");
+        Action(holder, "Btn_Ranking", "ShowRankingDialogue");
+        Button(holder, "Btn_Setting", "Settings");
+        Action(holder, "Btn_Setting", "ShowSettingDialogue");
+        Button(holder, "Btn_Overing", "Time is up").gameObject.SetActive(false);
+        Action(holder, "Btn_Overing", "Over");
+        Button(holder, "Btn_Gooning", "Next level").gameObject.SetActive(false);
+        Action(holder, "Btn_Gooning", "Next");
+        Picture(holder, "Img_Watting").gameObject.SetActive(false);
+        Image countdown = Picture(holder, "TimeCountDown");
+        countdown.type = Image.Type.Filled;
+        GameObject board = UI("chessBoardRect", root.transform, typeof(GridLayoutGroup));
+        ((RectTransform)board.transform).sizeDelta = new Vector2(600f, 600f);
+        Element(holder, "chessBoardRect", board.transform);
+        return root;
+    }
+
+    /// <summary>One cell of the board: its block, piece, selection frame and the button over it.</summary>
+    public static GameObject Chess()
+    {
+        GameObject root = UI("Chess", null);
+        BindingHolder holder = Bind(root, "ItemChessController");
+        Picture(holder, "block");
+        Picture(holder, "piece");
+        Picture(holder, "frame");
+        Element(holder, "Btn_Click", UI("Btn_Click", root.transform, typeof(Image), typeof(Button)).GetComponent<Button>());
+        Action(holder, "Btn_Click", "ClickButton");
+        return root;
+    }
+
+    /// <summary>A dialogue whose buttons call the controller's (or UIRouter's) functions.</summary>
+    public static GameObject Dialogue(string name, string controller, params (string button, string function, string arg)[] buttons)
+    {
+        GameObject root = UI(name, null);
+        ((RectTransform)root.transform).sizeDelta = new Vector2(800f, 600f);
+        BindingHolder holder = Bind(root, controller);
+        foreach (Name2Object field in holder.Name2ObjectList)
+            if (!buttons.Any(b => b.button == field.name)) Element(holder, field.name, UI(field.name, root.transform).transform);
+        foreach (var b in buttons)
+        {
+            Button(holder, b.button, b.button.Substring(4));
+            if (b.arg == null) Action(holder, b.button, b.function);
+            else Action(holder, b.button, b.function, b.arg);
+        }
+        return root;
+    }
+
+    /// <summary>The sprite atlas: a blank sprite for each name the board shows.</summary>
+    public static AtlasObject Sprites()
+    {
+        var atlas = ScriptableObject.CreateInstance<AtlasObject>();
+        foreach (string name in new[] { "Marshmallow", "Sausage", "Rib", "Chickens", "Fire", "BlueBack", "EmptyFrame", "CommonBack" })
+        {
+            Sprite sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            atlas.tileSprites.Add(sprite);
+        }
+        return atlas;
     }
 
     /// <summary>The backdrop under modal dialogues.</summary>

@@ -68,7 +68,7 @@ public class AssetTests
             var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
             sprite.name = "star";
             atlas.tileSprites.Add(sprite);
-            world.AddBundle("Sprites", atlas, "Summoner.AtlasObject");
+            world.AddBundle("Atlas", atlas, "Summoner.AtlasObject");
             world.InitAssets();
 
             GameObject cube = AssetManager.LoadGameObjectSync("Cube");
@@ -77,7 +77,7 @@ public class AssetTests
             Assert.Contains("\"protocols\"", AssetManager.LoadConfigSync("protocols"));
             Assert.Null(AssetManager.LoadConfigSync("missing"));
             Assert.Null(AssetManager.LoadBytesSync("missing"));
-            Assert.Same(sprite, AssetManager.FetchSpriteSync("Sprites", "star"));
+            Assert.Same(sprite, AssetManager.FetchSpriteSync("Atlas", "star"));
 
             GameObject pooled = AssetManager.LoadGameObjectPooledSync("Cube");
             Assert.True(AssetManager.HasPooledObject("Cube"));

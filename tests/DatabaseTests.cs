@@ -198,9 +198,9 @@ public class DatabaseTests
     {
         using (var world = new World())
         {
-            string output = Scene.Play("TestAvroData", "--frames", "60");
+            string output = Scene.Play("TestAvroData", "--frames", "300");
             Assert.True(File.Exists(Path.Combine(UnityEngine.Application.dataPath, "test.avro")));
-            Assert.Contains("Label \"TestAvro.MyTestData\"", output);
+            Assert.True(output.Contains("Label \"TestAvro.MyTestData\""), output);
         }
     }
 

@@ -38,7 +38,8 @@ public sealed class World : IDisposable
         AssetPath.NetPath = Server.Url;
         AssetPath.UpdatePath = Server.Url;
         AssetPath.UseResources = false;
-        foreach (Type t in new[] { typeof(AssetObtainer), typeof(AssetBundleManager), typeof(ProtocolManager) })
+        Prefabs.RegisterAll();
+        foreach (Type t in new[] { typeof(AssetObtainer), typeof(AssetBundleManager), typeof(ProtocolManager), typeof(Summoner.UI.UIRouter) })
             t.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
@@ -73,6 +74,15 @@ public sealed class World : IDisposable
         string md5 = BitConverter.ToString(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(file))).Replace("-", "").ToLower();
         assets.Add(new JObject { ["assetName"] = name, ["type"] = type, ["Name"] = name, ["pathInEditor"] = pathInEditor, ["Md5"] = md5 });
         File.WriteAllText(catalogue, info.ToString());
+    }
+
+    /// <summary>Starts the asset system and opens the panel on a new canvas, as DefualtUILauncher does.</summary>
+    public RectTransform OpenPanel(string panel)
+    {
+        InitAssets();
+        var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+        Summoner.UI.UIRouter.Instance.InitPanel(canvas.transform, null, panel);
+        return (RectTransform)canvas.transform;
     }
 
     /// <summary>Starts the asset system (hot update included) and waits for its callback.</summary>

@@ -193,6 +193,8 @@ namespace UnityEngine
     {
         private static System.Random s_Random = new System.Random();
 
+        public static void InitState(int seed) { s_Random = new System.Random(seed); }
+
         /// <summary>A float in [min, max].</summary>
         public static float Range(float min, float max) { return min + (float)s_Random.NextDouble() * (max - min); }
 
