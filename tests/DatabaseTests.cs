@@ -243,4 +243,27 @@ public class DatabaseTests
             DBMgr.Instance.Dispose();
         }
     }
+
+    [Fact]
+    public void UITextTranslater_shows_its_sign_and_follows_the_language()
+    {
+        using (var world = OpenDatabase())
+        {
+            new LocalizeUtil();
+            var go = new UnityEngine.GameObject("Title");
+            go.SetActive(false);
+            var translater = go.AddComponent<UITextTranslater>();
+            typeof(UITextTranslater).GetField("_curLanuage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(translater, SystemLanguage.English);
+            go.SetActive(true);
+            var text = go.GetComponent<UnityEngine.UI.Text>();
+            Assert.Equal(new[] { "ui_exit", "ui_settings", "ui_start" }, translater.SignList);
+            Assert.Equal("Exit", text.text);
+            translater.Selected = 2;
+            Assert.Equal("Start", text.text);
+            translater.CurLanguage = SystemLanguage.Chinese;
+            Assert.Equal("开始", text.text);
+            UnityEngine.Object.DestroyImmediate(go);
+            DBMgr.Instance.Dispose();
+        }
+    }
 }

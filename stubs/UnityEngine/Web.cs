@@ -18,51 +18,56 @@ namespace UnityEngine
         internal long m_Code;
         internal string m_Error;
 
+        /// <summary>Runs the transfer on a thread of its own, so a busy thread pool can't hold it up.</summary>
         internal static Task<Transfer> Start(string url, string method, byte[] body, Dictionary<string, string> headers)
         {
-            return Task.Run(async () =>
+            return Task.Factory.StartNew(() => Run(url, method, body, headers), TaskCreationOptions.LongRunning);
+        }
+
+        private static Transfer Run(string url, string method, byte[] body, Dictionary<string, string> headers)
+        {
+            var t = new Transfer();
+            try
             {
-                var t = new Transfer();
-                try
+                if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                 {
-                    if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+                    var request = new HttpRequestMessage(new HttpMethod(method), url);
+                    if (body != null) request.Content = new ByteArrayContent(body);
+                    foreach (var h in headers)
+                        if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
+                            request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                    using (HttpResponseMessage response = s_Http.Send(request))
                     {
-                        var request = new HttpRequestMessage(new HttpMethod(method), url);
-                        if (body != null) request.Content = new ByteArrayContent(body);
-                        foreach (var h in headers)
-                            if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
-                                request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                        using (HttpResponseMessage response = await s_Http.SendAsync(request))
-                        {
-                            t.m_Code = (long)response.StatusCode;
-                            t.m_Data = await response.Content.ReadAsByteArrayAsync();
-                            if (!response.IsSuccessStatusCode) t.m_Error = t.m_Code + " " + response.ReasonPhrase;
-                        }
-                    }
-                    else if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) || Path.IsPathRooted(url) || !url.Contains("://"))
-                    {
-                        string path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url;
-                        t.m_Data = File.ReadAllBytes(path);
-                    }
-                    else
-                    {
-                        t.m_Error = "Unsupported URL: " + url;
+                        t.m_Code = (long)response.StatusCode;
+                        var data = new MemoryStream();
+                        response.Content.ReadAsStream().CopyTo(data);
+                        t.m_Data = data.ToArray();
+                        if (!response.IsSuccessStatusCode) t.m_Error = t.m_Code + " " + response.ReasonPhrase;
                     }
                 }
-                catch (HttpRequestException e)
+                else if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) || Path.IsPathRooted(url) || !url.Contains("://"))
                 {
-                    t.m_Error = "Cannot connect to destination host: " + e.Message;
+                    string path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url;
+                    t.m_Data = File.ReadAllBytes(path);
                 }
-                catch (IOException e)
+                else
                 {
-                    t.m_Error = "Cannot read file: " + e.Message;
+                    t.m_Error = "Unsupported URL: " + url;
                 }
-                catch (UnauthorizedAccessException e)
-                {
-                    t.m_Error = "Cannot read file: " + e.Message;
-                }
-                return t;
-            });
+            }
+            catch (HttpRequestException e)
+            {
+                t.m_Error = "Cannot connect to destination host: " + e.Message;
+            }
+            catch (IOException e)
+            {
+                t.m_Error = "Cannot read file: " + e.Message;
+            }
+            catch (UnauthorizedAccessException e)
+            {
+                t.m_Error = "Cannot read file: " + e.Message;
+            }
+            return t;
         }
     }
 
