@@ -262,7 +262,10 @@ namespace UnityEngine.UI
         public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 
-        internal override string Describe() { return "Text \"" + m_Text.Replace("\n", "\\n") + "\""; }
+        internal override string Describe()
+        {
+            return "Text \"" + m_Text.Replace("\n", "\\n") + "\"" + (color != Color.white ? " " + color : "");
+        }
     }
 
     public class Image : MaskableGraphic
