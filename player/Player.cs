@@ -96,7 +96,8 @@ public static class Player
         return 0;
     }
 
-    /// <summary>The objects the scene would hold for its component's inspector: a canvas for a `parent`.</summary>
+    /// <summary>The objects and values the scene would hold for its component's inspector: a canvas
+    /// for a `parent`, the asset server for a `netPath`.</summary>
     private static void SceneObjects(Component component)
     {
         FieldInfo parent = component.GetType().GetField("parent");
@@ -105,6 +106,9 @@ public static class Player
             var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler));
             parent.SetValue(component, canvas.transform);
         }
+        // An address the scene names for its asset server is this machine's server (--net-path).
+        FieldInfo netPath = component.GetType().GetField("netPath");
+        if (netPath != null && netPath.FieldType == typeof(string)) netPath.SetValue(component, Summoner.AssetPath.NetPath);
     }
 
     /// <summary>

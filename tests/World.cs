@@ -41,6 +41,8 @@ public sealed class World : IDisposable
         Prefabs.RegisterAll();
         foreach (Type t in new[] { typeof(AssetObtainer), typeof(AssetBundleManager), typeof(ProtocolManager), typeof(Summoner.UI.UIRouter) })
             t.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        foreach (string field in new[] { "_started", "_ready", "_onReady" })
+            typeof(AssetManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, field == "_onReady" ? null : (object)false);
     }
 
     public static string RepoRoot

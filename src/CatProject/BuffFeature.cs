@@ -284,13 +284,12 @@ namespace CatProject
 
             if (buff.MinProperty != PropertyEnum.None)
             {
-                // The lower bound is always 0, whatever MinProperty names; MinProperty only
-                // selects between this branch and the one below.
-                if (cube.GetResult((int)buff.ActionProperty) <= 0)
+                // The lower bound is the result of MinProperty.
+                if (cube.GetResult((int)buff.ActionProperty) <= cube.GetResult((int)buff.MinProperty))
                 {
-                    if (0 != cube.GetResult((int)buff.ActionProperty))
+                    if (cube.GetResult((int)buff.MinProperty) != cube.GetResult((int)buff.ActionProperty))
                     {
-                        float f = 0 - cube.GetResult((int)buff.ActionProperty);
+                        float f = cube.GetResult((int)buff.MinProperty) - cube.GetResult((int)buff.ActionProperty);
                         PropertyCube cubeFix = new PropertyCube(buff.Sort);
                         cubeFix.RegisterProperty((int)buff.ActionProperty, f, PropertyBlock.ValueAction.Addon);
                         _onAttach(cubeFix);
@@ -300,11 +299,12 @@ namespace CatProject
             }
             else
             {
+                // Without MinProperty the lower bound is 0.
                 if (cube.GetResult((int)buff.ActionProperty) <= 0)
                 {
-                    if (cube.GetResult((int)buff.ActionProperty) != cube.GetResult((int)buff.ActionProperty))
+                    if (0 != cube.GetResult((int)buff.ActionProperty))
                     {
-                        float f = cube.GetResult((int)buff.ActionProperty) - cube.GetResult((int)buff.ActionProperty);
+                        float f = 0 - cube.GetResult((int)buff.ActionProperty);
                         PropertyCube cubeFix = new PropertyCube(buff.Sort);
                         cubeFix.RegisterProperty((int)buff.ActionProperty, f, PropertyBlock.ValueAction.Addon);
                         _onAttach(cubeFix);

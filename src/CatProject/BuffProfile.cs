@@ -2,9 +2,6 @@ using Summoner;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Summoner.MapLite;
-using Battle;
-using Battle.Skill;
 
 namespace CatProject
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Summoner;
-using Summoner.MapLite;
 using Summoner.DB;
 using Summoner.UI;
 
@@ -26,14 +25,16 @@ namespace CatProject
         {
             if (parent != null)
             {
-                // NetPath, the database and the panel are set only after assets finish
-                // initializing, because the panel load depends on them.
+                // NetPath is set before the update downloads from it; the database and the panel
+                // wait until the assets are ready, because they load through them.
+                AssetPath.NetPath = netPath;
                 AssetManager.Init(() =>
                 {
-                    AssetPath.NetPath = netPath;
                     DBMgr.Instance.Init();
                     UIRouter.Instance.InitPanel(parent, null, defaultPanel);
                 });
+                _controller = new GameController();
+                _controller.Start();
             }
         }
 

@@ -10,9 +10,36 @@ namespace Summoner
     /// </summary>
     public static class AssetManager
     {
+        static bool _started = false;
+        static bool _ready = false;
+        static Action _onReady = null;
+
+        /// <summary>
+        /// The first call starts the update and the asset system; every call, also one made while
+        /// or after that runs, gets its callback once the assets are ready.
+        /// </summary>
         public static void Init(Action callback)
         {
-            UpdateFeature.TryCheckUpdate(() => AssetObtainer.instance.Init(callback));
+            if (_ready)
+            {
+                if (callback != null)
+                    callback();
+                return;
+            }
+            _onReady += callback;
+            if (_started)
+            {
+                return;
+            }
+            _started = true;
+            UpdateFeature.TryCheckUpdate(() => AssetObtainer.instance.Init(() =>
+            {
+                _ready = true;
+                Action onReady = _onReady;
+                _onReady = null;
+                if (onReady != null)
+                    onReady();
+            }));
         }
 
         /// <summary>
