@@ -21,7 +21,7 @@ public static class Player
     {
         if (args.Length == 0 || args[0].StartsWith("--"))
         {
-            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--click NAME] [--down|--drag|--up NAME@x,y] [--net-path URL] [--update-path URL] [--seed N] [--timescale K] [--dump]");
+            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--click NAME] [--down|--drag|--up NAME@x,y] [--net-path URL] [--update-path URL] [--mouse-down|--mouse-move|--mouse-up x,y] [--wheel D] [--key KEY] [--axis NAME=V] [--mobile] [--touch-begin|--touch-move|--touch-end ID@x,y] [--gyro P,Y,R] [--seed N] [--timescale K] [--dump]");
             return 2;
         }
         Type script = FindScript(args[0]);
@@ -33,6 +33,7 @@ public static class Player
 
         int frames = 30;
         float timescale = 1f;
+        bool mobile = false;
         // No run calls the addresses the code names: both servers default to this machine.
         Summoner.AssetPath.NetPath = "http://127.0.0.1:8080";
         Summoner.AssetPath.UpdatePath = "http://127.0.0.1:8080";
@@ -54,6 +55,22 @@ public static class Player
                     i++;
                     break;
                 case "--dump": dump = true; break;
+                case "--mouse-down": inputs.Enqueue(() => { UnityEngine.Input.PressMouse(Point(value)); return true; }); i++; break;
+                case "--mouse-move": inputs.Enqueue(() => { UnityEngine.Input.MoveMouse(Point(value)); return true; }); i++; break;
+                case "--mouse-up": inputs.Enqueue(() => { UnityEngine.Input.ReleaseMouse(Point(value)); return true; }); i++; break;
+                case "--wheel": inputs.Enqueue(() => { UnityEngine.Input.Scroll(float.Parse(value, CultureInfo.InvariantCulture)); return true; }); i++; break;
+                case "--key": inputs.Enqueue(() => { UnityEngine.Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), value)); return true; }); i++; break;
+                case "--axis":
+                    string axis = value.Substring(0, value.IndexOf('='));
+                    float axisValue = float.Parse(value.Substring(value.IndexOf('=') + 1), CultureInfo.InvariantCulture);
+                    inputs.Enqueue(() => { UnityEngine.Input.SetAxis(axis, axisValue); return true; });
+                    i++;
+                    break;
+                case "--touch-begin": inputs.Enqueue(() => Touch(value, TouchPhase.Began)); i++; break;
+                case "--touch-move": inputs.Enqueue(() => Touch(value, TouchPhase.Moved)); i++; break;
+                case "--touch-end": inputs.Enqueue(() => Touch(value, TouchPhase.Ended)); i++; break;
+                case "--gyro": inputs.Enqueue(() => { UnityEngine.Input.SetGyro(Point(value)); return true; }); i++; break;
+                case "--mobile": mobile = true; break;
                 case "--seed": UnityEngine.Random.InitState(int.Parse(value, CultureInfo.InvariantCulture)); i++; break;
                 case "--timescale": timescale = float.Parse(value, CultureInfo.InvariantCulture); i++; break;
                 case "--click": inputs.Enqueue(() => Click(value)); i++; break;
@@ -72,6 +89,9 @@ public static class Player
         System.IO.Directory.CreateDirectory(Application.dataPath);
         Prefabs.RegisterAll();
         UnityEngine.Time.timeScale = timescale;
+        // A mobile device has touches, a gyroscope and an accelerometer.
+        Application.isMobilePlatform = mobile;
+        SystemInfo.supportsGyroscope = SystemInfo.supportsAccelerometer = mobile;
         var scene = new GameObject(script.Name);
         scene.SetActive(false);
         Component component = scene.AddComponent(script);
@@ -105,6 +125,15 @@ public static class Player
         {
             var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler));
             parent.SetValue(component, canvas.transform);
+        }
+        // A camera script's scene holds the main camera and the target it looks at.
+        if (component.GetType().GetFields().Any(f => f.FieldType == typeof(Camera)))
+        {
+            var camera = new GameObject("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 1f, -10f);
+            FieldInfo target = component.GetType().GetField("_Target", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (target != null) target.SetValue(component, new GameObject("Target", typeof(MeshRenderer)).transform);
         }
         // An address the scene names for its asset server is this machine's server (--net-path).
         FieldInfo netPath = component.GetType().GetField("netPath");
@@ -156,6 +185,21 @@ public static class Player
         GameObject target = Find(value.Substring(0, at));
         if (target == null) return false;
         send(target, new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
+        return true;
+    }
+
+    /// <summary>A point from "x,y" (or "x,y,z").</summary>
+    private static Vector3 Point(string text)
+    {
+        float[] v = text.Split(',').Select(p => float.Parse(p, CultureInfo.InvariantCulture)).ToArray();
+        return new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0f);
+    }
+
+    /// <summary>A finger, from "ID@x,y".</summary>
+    private static bool Touch(string value, TouchPhase phase)
+    {
+        int at = value.IndexOf('@');
+        UnityEngine.Input.SetTouch(int.Parse(value.Substring(0, at), CultureInfo.InvariantCulture), phase, Point(value.Substring(at + 1)));
         return true;
     }
 

@@ -94,9 +94,7 @@ public static class CameraMethod
         float totalH = h * 2;
         float totalW = w * 2;
 
-        // The horizontal result is measured along the camera's z axis, so world x gets the
-        // camera's z position.
-        pos2.x = pos2.z * totalW + camera.transform.position.z;
+        pos2.x = pos2.z * totalW + camera.transform.position.x;
         pos2.y = pos2.y * totalH + camera.transform.position.y;
         return pos2;
     }

@@ -96,6 +96,10 @@ namespace Summoner {
         //---------------------------------------启动项---------------------------------------
         public void Start()
         {
+            // The distance and angles it starts with are what Reset returns to.
+            _defaultDist = CurValue;
+            _defaultXangle = XAngle;
+            _defaultYangle = _YAngle;
             //如果shakeCurve没有值 则创建一个默认曲线
             if (ShakeCurve == null)
             {
@@ -383,6 +387,8 @@ namespace Summoner {
             _OriginPos = this.Curcam.transform.position;
             _OriginRot = this.Curcam.transform.rotation;
             _LaunchShake = true;
+            // The shake runs as the Shake state, whose end returns to the mode it left.
+            _fsm.ChangeState(CameraMode.Shake);
         }
         /// <summary>
         /// 当前视距,当大于最小值而小于最大值时有效
@@ -513,7 +519,6 @@ namespace Summoner {
             // The pose is applied before the shake and state updates, so a shake offset written
             // this frame is replaced by the Lerp next frame.
             AdjustCamera(); //调整相机
-            UpdateShake();//更新相机状态
             if (_fsm != null)
             {
                 _fsm.Update();

@@ -323,6 +323,8 @@ namespace Summoner
             _OriginPos = Curcam.transform.position;
             _OriginRot = Curcam.transform.rotation;
             _LaunchShake = true;
+            // The shake runs as the Shake state, whose end returns to the mode it left.
+            _fsm.ChangeState(CameraMode.Shake);
         }
 
         public void FocusTarget()
@@ -407,7 +409,6 @@ namespace Summoner
         void Update()
         {
             AdjustCamera();
-            UpdateShake();
 
             if (_fsm != null)
                 _fsm.Update();

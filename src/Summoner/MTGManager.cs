@@ -296,6 +296,11 @@ namespace Summoner {
             } else {
                 _mouseInput.OnUpdate();
             }
+
+            // The gyro source is polled under the same test that wired it in Awake.
+            if (SystemInfo.supportsGyroscope && SystemInfo.supportsAccelerometer) {
+                _gyroInput.OnUpdate();
+            }
         }
     }
 }

@@ -106,6 +106,8 @@ namespace Summoner {
                     }
                 }
             } else {
+                // One pinch a frame, however many of the two fingers moved.
+                bool pinched = false;
                 // Touches with fingerId 2 or more are skipped. That keeps every index into downPos
                 // and lastPos at 0 or 1.
                 for (int i = 0; i < touchCount; ++i) {
@@ -159,9 +161,13 @@ namespace Summoner {
                         //-- ピンチイノパアクションの判定
                         if ((mainFingerId >= 0) && (subFingerId >= 0)) {
                             // Pinch handling replaces drag handling while both fingers are
-                            // tracked, so no move events fire and lastPos is not updated. Each
-                            // Moved touch re-reads both fingers, so if both move in the same
-                            // frame, TouchPinchEvent fires twice with the same value.
+                            // tracked, so no move events fire; lastPos still follows the finger,
+                            // so a drag after the pinch starts from where the finger is.
+                            lastPos[finger] = touch.position;
+                            if (pinched) {
+                                continue;
+                            }
+                            pinched = true;
                             Vector2 pos1 = Vector2.zero;
                             Vector2 pos2 = Vector2.zero;
 

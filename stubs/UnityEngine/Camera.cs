@@ -51,6 +51,11 @@ namespace UnityEngine
             }
         }
 
+        internal override string Describe()
+        {
+            return "Camera rotation " + transform.eulerAngles + (m_Orthographic ? " size " + m_OrthographicSize : " fov " + m_FieldOfView);
+        }
+
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 view = worldToCameraMatrix.MultiplyPoint3x4(position);

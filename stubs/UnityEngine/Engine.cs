@@ -47,6 +47,9 @@ namespace UnityEngine
             AssetBundle.UnloadAll();
             QuitRequested = false;
             Time.Reset();
+            Input.Reset();
+            Application.isMobilePlatform = false;
+            SystemInfo.supportsGyroscope = SystemInfo.supportsAccelerometer = false;
             GUI.Reset();
         }
 
@@ -110,6 +113,7 @@ namespace UnityEngine
                 s_PendingDestroy.Remove(pending);
                 if (Object.IsAlive(pending.Key)) DestroyNow(pending.Key);
             }
+            Input.EndFrame();
         }
 
         /// <summary>Ends the application: OnApplicationQuit on every behaviour, then the scene is torn down.</summary>

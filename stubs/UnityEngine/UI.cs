@@ -152,6 +152,8 @@ namespace UnityEngine.EventSystems
         /// <summary>True while a pointer is down on a UI object.</summary>
         public bool IsPointerOverGameObject() { return s_Pointer != null; }
 
+        public bool IsPointerOverGameObject(int pointerId) { return s_Pointer != null && s_Pointer.pointerId == pointerId; }
+
         private static GameObject Send<T>(GameObject target, Action<T> action) where T : class, IEventSystemHandler
         {
             for (Transform t = target == null ? null : target.transform; t != null; t = t.parent)
@@ -242,6 +244,7 @@ namespace UnityEngine.UI
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 
         public virtual void SetAllDirty() { }
+        public virtual void SetMaterialDirty() { }
         public virtual void SetLayoutDirty() { }
         public virtual void SetVerticesDirty() { }
 
