@@ -21,7 +21,7 @@ public static class Player
     {
         if (args.Length == 0 || args[0].StartsWith("--"))
         {
-            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--click NAME] [--down|--drag|--up NAME@x,y] [--net-path URL] [--update-path URL] [--mouse-down|--mouse-move|--mouse-up x,y] [--wheel D] [--key KEY] [--axis NAME=V] [--mobile] [--touch-begin|--touch-move|--touch-end ID@x,y] [--gyro P,Y,R] [--seed N] [--timescale K] [--dump]");
+            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--click NAME] [--down|--drag|--up NAME@x,y] [--net-path URL] [--update-path URL] [--mouse-down|--mouse-move|--mouse-up x,y] [--wheel D] [--key KEY] [--axis NAME=V] [--mobile] [--touch-begin|--touch-move|--touch-end ID@x,y] [--gyro P,Y,R] [--wait N] [--seed N] [--timescale K] [--dump]");
             return 2;
         }
         Type script = FindScript(args[0]);
@@ -71,6 +71,11 @@ public static class Player
                 case "--touch-end": inputs.Enqueue(() => Touch(value, TouchPhase.Ended)); i++; break;
                 case "--gyro": inputs.Enqueue(() => { UnityEngine.Input.SetGyro(Point(value)); return true; }); i++; break;
                 case "--mobile": mobile = true; break;
+                case "--wait":
+                    int waitFrames = int.Parse(value, CultureInfo.InvariantCulture);
+                    inputs.Enqueue(() => waitFrames-- <= 0);
+                    i++;
+                    break;
                 case "--seed": UnityEngine.Random.InitState(int.Parse(value, CultureInfo.InvariantCulture)); i++; break;
                 case "--timescale": timescale = float.Parse(value, CultureInfo.InvariantCulture); i++; break;
                 case "--click": inputs.Enqueue(() => Click(value)); i++; break;
