@@ -29,7 +29,7 @@ namespace Summoner
             _slider = UGUI.Slider(new Rect(Screen.width / 2 - 50, 40, 200, 40), null);
             _scrollbar_h = UGUI.Scrollbar(new Rect(Screen.width / 2 - 50, 80, 200, 40), Scrollbar.Direction.LeftToRight, null);
             _scrollbar_v = UGUI.Scrollbar(new Rect(Screen.width / 2 - 50, 120, 40, 200), Scrollbar.Direction.TopToBottom, null);
-            _toggle = UGUI.Toggle(new Rect(Screen.width / 2 - 50, 320, 250, 40), "Toggle", null, default(Sprite));
+            _toggle = UGUI.Toggle(new Rect(Screen.width / 2 - 50, 320, 250, 40), "Toggle", null, default(ToggleGroup));
 
             _processbar = UGUI.Processbar(new Rect(Screen.width / 2 - 50, 360, 200, 40), null);
             _processbar.value = 0.5f;

@@ -244,6 +244,12 @@ namespace UnityEngine
             return default(T);
         }
 
+        /// <summary>An object of that shape, with a renderer of a unit box.</summary>
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            return new GameObject(type.ToString(), typeof(MeshRenderer));
+        }
+
         public static GameObject Find(string name)
         {
             foreach (GameObject go in Engine.AllGameObjects())

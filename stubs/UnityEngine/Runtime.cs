@@ -144,6 +144,16 @@ namespace UnityEngine
         }
 
         public static void Quit() { Engine.QuitRequested = true; }
+
+        /// <summary>Whether this machine has a network to reach: a local one, or none.</summary>
+        public static NetworkReachability internetReachability
+        {
+            get
+            {
+                return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable()
+                    ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+            }
+        }
     }
 
     public static class Screen

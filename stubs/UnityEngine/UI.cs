@@ -261,8 +261,19 @@ namespace UnityEngine.UI
         [SerializeField] private int m_FontSize = 14;
         [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
 
-        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
+        /// <summary>A new text or size changes the layout, as Unity's Text tells its layout.</summary>
+        public virtual string text
+        {
+            get { return m_Text; }
+            set
+            {
+                if (m_Text == (value ?? "")) return;
+                m_Text = value ?? "";
+                SetLayoutDirty();
+            }
+        }
+
+        public int fontSize { get { return m_FontSize; } set { if (m_FontSize != value) { m_FontSize = value; SetLayoutDirty(); } } }
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 
         internal override string Describe()
@@ -740,5 +751,12 @@ namespace UnityEngine.UI
         public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
         public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; } }
+
+        /// <summary>With a constant pixel size, the canvas's scale factor.</summary>
+        public float scaleFactor
+        {
+            get { return GetComponent<Canvas>().scaleFactor; }
+            set { if (m_UiScaleMode == ScaleMode.ConstantPixelSize) GetComponent<Canvas>().scaleFactor = value; }
+        }
     }
 }
