@@ -21,7 +21,7 @@ public static class Player
     {
         if (args.Length == 0 || args[0].StartsWith("--"))
         {
-            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--set FIELD=VALUE] [--click NAME] [--down|--drag|--up NAME@x,y] [--net-path URL] [--update-path URL] [--mouse-down|--mouse-move|--mouse-up x,y] [--wheel D] [--key KEY] [--axis NAME=V] [--mobile] [--touch-begin|--touch-move|--touch-end ID@x,y] [--gyro P,Y,R] [--wait N] [--seed N] [--timescale K] [--dump]");
+            Console.Error.WriteLine("usage: player <Script> [--frames N] [--press CAPTION] [--type TEXT] [--slide V] [--curve NAME] [--set FIELD=VALUE] [--click NAME] [--down|--drag|--up NAME@x,y] [--net-path URL] [--update-path URL] [--mouse-down|--mouse-move|--mouse-up x,y] [--wheel D] [--key KEY] [--axis NAME=V] [--mobile] [--touch-begin|--touch-move|--touch-end ID@x,y] [--gyro P,Y,R] [--wait N] [--seed N] [--timescale K] [--dump]");
             return 2;
         }
         Type script = FindScript(args[0]);
@@ -34,6 +34,7 @@ public static class Player
         int frames = 30;
         float timescale = 1f;
         bool mobile = false;
+        string curve = null;
         // No run calls the addresses the code names: both servers default to this machine.
         Summoner.AssetPath.NetPath = "http://127.0.0.1:8080";
         Summoner.AssetPath.UpdatePath = "http://127.0.0.1:8080";
@@ -49,6 +50,8 @@ public static class Player
                 case "--frames": frames = int.Parse(value, CultureInfo.InvariantCulture); i++; break;
                 case "--press": inputs.Enqueue(() => { Engine.Press(value); return true; }); i++; break;
                 case "--type": inputs.Enqueue(() => { Engine.Type(value); return true; }); i++; break;
+                case "--slide": inputs.Enqueue(() => { Engine.Slide(float.Parse(value, CultureInfo.InvariantCulture)); return true; }); i++; break;
+                case "--curve": curve = value; i++; break;
                 case "--set":
                     int eq = value.IndexOf('=');
                     sets.Add(new KeyValuePair<string, string>(value.Substring(0, eq), value.Substring(eq + 1)));
@@ -102,6 +105,7 @@ public static class Player
         Component component = scene.AddComponent(script);
         SceneObjects(component);
         foreach (var set in sets) SetField(component, set.Key, set.Value);
+        if (curve != null) HandCurve(component, curve);
         scene.SetActive(true);
 
         var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -140,6 +144,8 @@ public static class Player
             FieldInfo target = component.GetType().GetField("_Target", BindingFlags.Instance | BindingFlags.NonPublic);
             if (target != null) target.SetValue(component, new GameObject("Target", typeof(MeshRenderer)).transform);
         }
+        // A character's scene holds its base, body and clothes; its head is a resource.
+        if (component is CharacterAssembler) Prefabs.Character(component.transform);
         // An address the scene names for its asset server is this machine's server (--net-path).
         FieldInfo netPath = component.GetType().GetField("netPath");
         if (netPath != null && netPath.FieldType == typeof(string)) netPath.SetValue(component, Summoner.AssetPath.NetPath);
@@ -191,6 +197,14 @@ public static class Player
         if (target == null) return false;
         send(target, new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
         return true;
+    }
+
+    /// <summary>Hands the scene the entry of that name in a curve library, as its editor would.</summary>
+    private static void HandCurve(Component component, string name)
+    {
+        var library = ScriptableObject.CreateInstance<Summoner.CurveLib>();
+        library.Reset();
+        ((Summoner.CurveDemo)component).OnSetCurve(library.CurveList.First(c => c.Name == name));
     }
 
     /// <summary>A point from "x,y" (or "x,y,z").</summary>

@@ -21,6 +21,7 @@ public static class Prefabs
         Engine.RegisterAsset("SettingDialogue", Dialogue("SettingDialogue", "SettingController",
             ("Btn_CloseSetting", "SettingCloseWindows", null), ("Btn_Main", "Reset", null), ("Btn_Exit", "ExitGame", null)));
         Engine.RegisterAsset("Sprites", Sprites());
+        Engine.RegisterAsset("Heads/BaseHead", BaseHead());
     }
 
     /// <summary>A UI object with a RectTransform and the given parts, under the parent.</summary>
@@ -187,6 +188,53 @@ public static class Prefabs
             atlas.tileSprites.Add(sprite);
         }
         return atlas;
+    }
+
+    private static readonly string[] Bones = { "Hips", "Spine", "Neck", "Head" };
+
+    /// <summary>A skinned quad: four vertices in the unit square, each weighted to one of the bones.</summary>
+    private static SkinnedMeshRenderer SkinnedQuad(string name, Transform parent, Transform[] bones, float y)
+    {
+        var renderer = new GameObject(name, typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
+        renderer.transform.SetParent(parent, false);
+        var mesh = new Mesh { name = name };
+        mesh.vertices = new[] { new Vector3(0f, y, 0f), new Vector3(1f, y, 0f), new Vector3(0f, y + 1f, 0f), new Vector3(1f, y + 1f, 0f) };
+        mesh.triangles = new[] { 0, 2, 1, 2, 3, 1 };
+        mesh.uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
+        mesh.boneWeights = Enumerable.Range(0, 4).Select(i => new BoneWeight { boneIndex0 = i % bones.Length, weight0 = 1f }).ToArray();
+        renderer.sharedMesh = mesh;
+        renderer.bones = bones;
+        return renderer;
+    }
+
+    /// <summary>The character's skeleton and its base, body, uniform and shirt meshes, under the root.</summary>
+    public static void Character(Transform root)
+    {
+        Transform parent = root;
+        var bones = new Transform[Bones.Length];
+        for (int i = 0; i < Bones.Length; i++)
+        {
+            bones[i] = new GameObject(Bones[i]).transform;
+            bones[i].SetParent(parent, false);
+            bones[i].localPosition = new Vector3(0f, i == 0 ? 1f : 0.5f, 0f);
+            parent = bones[i];
+        }
+        SkinnedQuad("base", root, bones, 0f);
+        SkinnedQuad("body", root, bones, 1f);
+        SkinnedQuad("uniform", root, new[] { bones[0], bones[1] }, 1f);
+        SkinnedQuad("shirt", root, new[] { bones[1], bones[2] }, 2f);
+    }
+
+    /// <summary>The head resource: its own neck and head bones, named as the base's, and its mesh.</summary>
+    public static GameObject BaseHead()
+    {
+        var head = new GameObject("BaseHead");
+        Transform neck = new GameObject("Neck").transform;
+        neck.SetParent(head.transform, false);
+        Transform bone = new GameObject("Head").transform;
+        bone.SetParent(neck, false);
+        SkinnedQuad("cabeca", head.transform, new[] { neck, bone }, 3f);
+        return head;
     }
 
     /// <summary>The backdrop under modal dialogues.</summary>

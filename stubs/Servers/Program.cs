@@ -1,5 +1,5 @@
-// Starts the stand-in servers: the file server for ServerData/ on http://127.0.0.1:8080 (or
-// --port/--root), until the process is stopped.
+// Starts the stand-in servers until the process is stopped: the file server for ServerData/ on
+// http://127.0.0.1:8080 (or --port/--root) and the websocket echo server on ws://127.0.0.1:8088/Echo.
 using System;
 using System.Threading;
 
@@ -17,8 +17,9 @@ namespace Servers
                 else if (args[i] == "--root") root = args[i + 1];
             }
             using (var files = new FileServer(root, port))
+            using (new EchoServer(8088))
             {
-                Console.WriteLine("[Server] serving " + root + " on " + files.Url);
+                Console.WriteLine("[Server] serving " + root + " on " + files.Url + " and echoing on ws://127.0.0.1:8088/Echo");
                 Thread.Sleep(Timeout.Infinite);
             }
         }

@@ -59,6 +59,9 @@ namespace UnityEngine
         /// <summary>The host's script: the next IMGUI text field reports this text.</summary>
         public static void Type(string text) { GUI.Type(text); }
 
+        /// <summary>The host's script: the next IMGUI slider reports this value.</summary>
+        public static void Slide(float value) { GUI.Slide(value); }
+
         /// <summary>A scripted press or text that no IMGUI control has taken yet, or null.</summary>
         public static string PendingInput { get { return GUI.HasPendingInput ? GUI.PendingDescription : null; } }
 

@@ -13,6 +13,7 @@ namespace UnityEngine
         private static string s_LastPrinted;
         private static string s_PendingPress;
         private static string s_PendingText;
+        private static float? s_PendingSlide;
 
         internal static void Reset()
         {
@@ -20,6 +21,7 @@ namespace UnityEngine
             s_LastPrinted = null;
             s_PendingPress = null;
             s_PendingText = null;
+            s_PendingSlide = null;
         }
 
         /// <summary>The host's script: the next button or toggle with this caption reports a click.</summary>
@@ -28,8 +30,27 @@ namespace UnityEngine
         /// <summary>The host's script: the next text field reports this text.</summary>
         internal static void Type(string text) { s_PendingText = text; }
 
-        internal static bool HasPendingInput { get { return s_PendingPress != null || s_PendingText != null; } }
-        internal static string PendingDescription { get { return s_PendingPress != null ? "press \"" + s_PendingPress + "\"" : "type \"" + s_PendingText + "\""; } }
+        /// <summary>The host's script: the next slider reports this value.</summary>
+        internal static void Slide(float value) { s_PendingSlide = value; }
+
+        internal static bool HasPendingInput { get { return s_PendingPress != null || s_PendingText != null || s_PendingSlide != null; } }
+
+        internal static string PendingDescription
+        {
+            get
+            {
+                if (s_PendingPress != null) return "press \"" + s_PendingPress + "\"";
+                return s_PendingText != null ? "type \"" + s_PendingText + "\"" : "slide " + s_PendingSlide;
+            }
+        }
+
+        internal static float Slid(float current, float min, float max)
+        {
+            if (s_PendingSlide == null) return current;
+            float value = Mathf.Clamp(s_PendingSlide.Value, min, max);
+            s_PendingSlide = null;
+            return value;
+        }
 
         internal static void BeginFrame() { s_Frame.Clear(); }
 
@@ -101,6 +122,7 @@ namespace UnityEngine
 
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
         {
+            value = GUI.Slid(value, leftValue, rightValue);
             GUI.Record("Slider", value.ToString("0.###", CultureInfo.InvariantCulture));
             return value;
         }

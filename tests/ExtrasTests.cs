@@ -1,0 +1,188 @@
+using System.Collections.Generic;
+using System.Linq;
+using Servers;
+using SRF.UI;
+using Summoner;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class ExtrasTests
+{
+    [Fact]
+    public void uGUITest_builds_its_controls_on_a_canvas()
+    {
+        string dump = Scene.Play("Summoner.uGUITest", "--frames", "1", "--dump").Replace("\r", "");
+        Assert.Contains("\n  Button (960.00, 1060.00, 0.00) | Image (none) | Button\n    Text (960.00, 1060.00, 0.00) | Text \"Enter\"", dump);
+        Assert.Contains("Slider 0\n", dump);
+        Assert.Contains("  Scrollbar#2 ", dump);
+        Assert.Contains("Toggle on", dump);
+        Assert.Contains("  Processbar (1010.00, 700.00, 0.00) | Slider 0.5", dump);
+        Assert.Contains("Dropdown 1 \"Test B\"", dump);
+        Assert.Contains("Text \"Item_30\"", dump);
+        Assert.Contains("  Radial360Bar (100.00, 530.00, 0.00) | Image (none) fill 0.23", dump);
+    }
+
+    [Fact]
+    public void UGuiUtil_SetAnchor_keeps_a_control_in_place()
+    {
+        Scene.New();
+        UGUI.Canvas();
+        Image image = UGUI.Image(new Rect(100, 200, 300, 100));
+        RectTransform rt = image.rectTransform;
+        var before = new Vector3[4];
+        rt.GetWorldCorners(before);
+        UGuiUtil.SetAnchor(ref rt, LayoutMode.Stretch, LayoutMode.Min);
+        var after = new Vector3[4];
+        rt.GetWorldCorners(after);
+        Assert.Equal(new Vector2(0f, 1f), rt.anchorMin);
+        Assert.Equal(new Vector2(1f, 1f), rt.anchorMax);
+        for (int i = 0; i < 4; i++) Assert.True(before[i] == after[i], before[i] + " " + after[i]);
+    }
+
+    [Fact]
+    public void CurveLib_lists_each_easing_but_punch_with_an_eight_digit_id()
+    {
+        var lib = ScriptableObject.CreateInstance<CurveLib>();
+        lib.Reset();
+        Assert.Equal(System.Enum.GetNames(typeof(EaseType)).Where(n => n != "punch"), lib.CurveList.Select(c => c.Name));
+        Assert.All(lib.CurveList, c => Assert.Matches("^[1-9][0-9]{7}$", c.Guid));
+        Assert.Equal(lib.CurveList.Count, lib.CurveList.Select(c => c.Guid).Distinct().Count());
+        AnimationCurve quad = lib.CurveList.First(c => c.Name == "easeInQuad").Curve;
+        Assert.Equal(0.25f, quad.Evaluate(0.5f), 2);
+        Assert.Equal(1f, quad.Evaluate(1f), 3);
+        Assert.Equal(5f, new EaseFunction().customEase(2f, 8f, 0.5f, lib.CurveList.First(c => c.Name == "linear").Curve), 3);
+    }
+
+    [Fact]
+    public void CurveDemo_moves_its_cube_along_the_curve_as_the_toggles_and_sliders_say()
+    {
+        string output = Scene.Play("Summoner.CurveDemo", "--curve", "linear", "--frames", "20", "--slide", "1", "--press", "Use Scale", "--dump");
+        Assert.Contains("Slider \"1\" | Label \"1\"", output);
+        Assert.Contains("Toggle \"[x] Use Scale\"", output);
+
+        Scene.New();
+        var demo = new GameObject("demo").AddComponent<CurveDemo>();
+        var lib = ScriptableObject.CreateInstance<CurveLib>();
+        lib.Reset();
+        demo.OnSetCurve(lib.CurveList.First(c => c.Name == "linear"));
+        GameObject cube = GameObject.Find("Cube");
+        Scene.Frames(15);
+        Assert.Equal(1.5f, cube.transform.position.y, 2);
+        Scene.Frames(30);
+        Assert.Equal(3f, cube.transform.position.y, 3);
+
+        demo.tweenType = MotionType.PingPong;
+        Scene.Frames(60);
+        Assert.InRange(cube.transform.position.y, 0f, 3.01f);
+        demo.typSw = new[] { false, true, true };
+        Scene.Frames(1);
+        Assert.NotEqual(0f, cube.transform.eulerAngles.y);
+        Assert.True(cube.transform.localScale.x > 1f);
+
+        demo.tweenType = MotionType.Loop;
+        var seen = new List<float>();
+        for (int i = 0; i < 40; i++) { Scene.Frames(1); seen.Add(cube.transform.localScale.x); }
+        Assert.Contains(seen, s => s < 1.2f);
+        Assert.Contains(seen, s => s > 2.8f);
+    }
+
+    [Fact]
+    public void CharacterAssembler_combines_the_parts_into_one_skinned_mesh()
+    {
+        Scene.New();
+        Prefabs.RegisterAll();
+        var root = new GameObject("Character");
+        root.SetActive(false);
+        root.AddComponent<CharacterAssembler>();
+        Prefabs.Character(root.transform);
+        string log = Scene.Capture(() => { root.SetActive(true); Scene.Frames(1); });
+        Assert.Contains("[Log] Base mesh successfully loaded with 4 bones.", log);
+        Assert.DoesNotContain("[Error]", log);
+        SkinnedMeshRenderer combined = root.GetComponent<SkinnedMeshRenderer>();
+        Assert.Equal(new[] { "Hips", "Spine", "Neck", "Head" }, combined.bones.Select(b => b.name));
+        Mesh mesh = combined.sharedMesh;
+        Assert.Equal(16, mesh.vertexCount);
+        Vector2[] uv = mesh.uv;
+        Assert.All(uv.Take(8), p => Assert.InRange(p.x, 0f, 0.5f));
+        Assert.All(uv.Skip(8), p => Assert.InRange(p.x, 0.5f, 1f));
+        Assert.Equal(new[] { 2, 3 }, mesh.boneWeights.Skip(4).Take(2).Select(w => w.boneIndex0));
+        Assert.Equal(4, mesh.bindposes.Length);
+        Assert.DoesNotContain(root.GetComponentsInChildren<SkinnedMeshRenderer>(), r => r != combined);
+    }
+
+    [Fact]
+    public void WebsocketTest_echoes_what_is_sent_and_logs_its_close()
+    {
+        string output;
+        using (new EchoServer(8088))
+        {
+            output = Scene.Play("WebsocketTest", "--frames", "60", "--type", "Hi", "--press", "Send", "--wait", "40");
+        }
+        string[] logs = output.Split('\n').Where(l => l.StartsWith("[Log]")).Select(l => l.TrimEnd('\r')).ToArray();
+        Assert.Equal("[Log] System.EventArgs", logs[0]);
+        Assert.Contains("[Log] Hi", logs);
+        Assert.EndsWith(" - 1005", logs.Last());
+
+        string refused = Scene.Play("WebsocketTest", "--frames", "2");
+        Assert.Contains("[Log] An exception has occurred while connecting. - 1006", refused);
+    }
+
+    [Fact]
+    public void SRF_components_resize_scale_style_unselect_and_report_layout()
+    {
+        Scene.New();
+        var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasScaler));
+        var panel = (RectTransform)Prefabs.UI("Panel", canvas.transform).transform;
+        panel.sizeDelta = new Vector2(600f, 100f);
+        var target = (RectTransform)Prefabs.UI("Target", panel, typeof(LayoutElement)).transform;
+        var resize = panel.gameObject.AddComponent<ResponsiveResize>();
+        resize.Elements = new[] { new ResponsiveResize.Element { Target = target, SizeDefinitions = new[]
+        {
+            new ResponsiveResize.Element.SizeDefinition { ThresholdWidth = 800f, ElementWidth = 300f },
+            new ResponsiveResize.Element.SizeDefinition { ThresholdWidth = 400f, ElementWidth = 200f },
+            new ResponsiveResize.Element.SizeDefinition { ThresholdWidth = 0f, ElementWidth = 100f },
+        } } };
+        Screen.dpi = 300f;
+        canvas.AddComponent<SRRetinaScaler>();
+        Scene.Frames(1);
+        Assert.Equal(200f, target.rect.width);
+        Assert.Equal(200f, target.GetComponent<LayoutElement>().preferredWidth);
+        Assert.Equal(2f, canvas.GetComponent<Canvas>().scaleFactor);
+        Screen.dpi = 96f;
+
+        var parent = ScriptableObject.CreateInstance<StyleSheet>();
+        var sheet = ScriptableObject.CreateInstance<StyleSheet>();
+        sheet.Parent = parent;
+        var keys = typeof(StyleSheet).GetField("_keys", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        var styles = typeof(StyleSheet).GetField("_styles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        ((List<string>)keys.GetValue(parent)).Add("Button");
+        var style = new Style { NormalColor = Color.red };
+        ((List<Style>)styles.GetValue(parent)).Add(style);
+        Assert.Same(style, sheet.GetStyle("Button"));
+        Assert.Null(sheet.GetStyle("Button", false));
+        Assert.Equal(Color.red, style.Copy().NormalColor);
+
+        var field = Prefabs.UI("Field", canvas.transform, typeof(Unselectable));
+        EventSystem.current.SetSelectedGameObject(field);
+        Scene.Frames(2);
+        Assert.Null(EventSystem.current.currentSelectedGameObject);
+
+        var text = Prefabs.UI("Label", canvas.transform, typeof(SRText)).GetComponent<SRText>();
+        int dirty = 0;
+        text.LayoutDirty += t => dirty++;
+        text.text = "Hello";
+        Assert.Equal(1, dirty);
+    }
+
+    [Fact]
+    public void Battery_is_full_and_the_network_is_read_off_Android()
+    {
+        Assert.Equal(100f, BatteryLevel.GetBatteryLevel());
+        bool reachable = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+        Assert.Equal(!reachable, NetworkState.NotReachability);
+        Assert.Equal(reachable, NetworkState.ReachableViaLocalAreaNetwork);
+        Assert.False(NetworkState.ReachableViaCarrierDataNetwork);
+    }
+}
