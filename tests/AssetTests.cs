@@ -73,7 +73,7 @@ public class AssetTests
 
             GameObject cube = AssetManager.LoadGameObjectSync("Cube");
             Assert.Equal(7, cube.GetComponent<Marker>().value);
-            Assert.Equal("Child", cube.transform.GetChild(0).name);
+            Assert.Equal("Child", cube.transform.Children()[0].name);
             Assert.Contains("\"protocols\"", AssetManager.LoadConfigSync("protocols"));
             Assert.Null(AssetManager.LoadConfigSync("missing"));
             Assert.Null(AssetManager.LoadBytesSync("missing"));

@@ -44,12 +44,12 @@ public class CatProjectTests
             Scene.Capture(() =>
             {
                 launcher = Launch(world);
-                Scene.Until(() => launcher.parent.childCount > 0);
+                Scene.Until(() => launcher.parent.Children().Length > 0);
             });
             Assert.Equal(world.Server.Url, AssetPath.NetPath);
             Assert.True(File.Exists(Path.Combine(AssetPath.DocumentsPath, "start.unity3d")));
             Assert.True(File.Exists(Path.Combine(AssetPath.DocumentsPath, "profile.txt")));
-            Assert.Equal("Start(Clone)", launcher.parent.GetChild(0).name);
+            Assert.Equal("Start(Clone)", launcher.parent.Children()[0].name);
             var controller = (GameController)Field(launcher, "_controller");
             var fsm = (FsmLitFactory<GamePart>)Field(controller, "_fsm");
             Assert.Equal(GamePart.Login, fsm.curState);

@@ -31,14 +31,12 @@ public class ExtrasTests
         UGUI.Canvas();
         Image image = UGUI.Image(new Rect(100, 200, 300, 100));
         RectTransform rt = image.rectTransform;
-        var before = new Vector3[4];
-        rt.GetWorldCorners(before);
+        Vector3 min = rt.TransformPoint(rt.rect.min), max = rt.TransformPoint(rt.rect.max);
         UGuiUtil.SetAnchor(ref rt, LayoutMode.Stretch, LayoutMode.Min);
-        var after = new Vector3[4];
-        rt.GetWorldCorners(after);
         Assert.Equal(new Vector2(0f, 1f), rt.anchorMin);
         Assert.Equal(new Vector2(1f, 1f), rt.anchorMax);
-        for (int i = 0; i < 4; i++) Assert.True(before[i] == after[i], before[i] + " " + after[i]);
+        Assert.True(min == rt.TransformPoint(rt.rect.min), min + " " + rt.TransformPoint(rt.rect.min));
+        Assert.True(max == rt.TransformPoint(rt.rect.max), max + " " + rt.TransformPoint(rt.rect.max));
     }
 
     [Fact]
@@ -67,7 +65,7 @@ public class ExtrasTests
         var lib = ScriptableObject.CreateInstance<CurveLib>();
         lib.Reset();
         demo.OnSetCurve(lib.CurveList.First(c => c.Name == "linear"));
-        GameObject cube = GameObject.Find("Cube");
+        GameObject cube = Scene.Named("Cube");
         Scene.Frames(15);
         Assert.Equal(1.5f, cube.transform.position.y, 2);
         Scene.Frames(30);
@@ -158,11 +156,11 @@ public class ExtrasTests
         var keys = typeof(StyleSheet).GetField("_keys", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
         var styles = typeof(StyleSheet).GetField("_styles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
         ((List<string>)keys.GetValue(parent)).Add("Button");
-        var style = new Style { NormalColor = Color.red };
+        var style = new Style { NormalColor = new Color(1f, 0f, 0f) };
         ((List<Style>)styles.GetValue(parent)).Add(style);
         Assert.Same(style, sheet.GetStyle("Button"));
         Assert.Null(sheet.GetStyle("Button", false));
-        Assert.Equal(Color.red, style.Copy().NormalColor);
+        Assert.Equal(new Color(1f, 0f, 0f), style.Copy().NormalColor);
 
         var field = Prefabs.UI("Field", canvas.transform, typeof(Unselectable));
         EventSystem.current.SetSelectedGameObject(field);

@@ -22,7 +22,7 @@ public class IxlaTiaTests
         UnityEngine.Random.InitState(seed);
         Click(((StartUIController)UIRouter.Instance.CurrentUI).Btn_StartGame);
         var game = (GameUIController)UIRouter.Instance.CurrentUI;
-        Scene.Until(() => game.chessBoardRect.childCount == Module(game).width * Module(game).height);
+        Scene.Until(() => game.chessBoardRect.Children().Length == Module(game).width * Module(game).height);
         Scene.Frames(1);
         return game;
     }
@@ -34,7 +34,7 @@ public class IxlaTiaTests
 
     private static Button Cell(GameUIController game, int col, int row)
     {
-        return game.chessBoardRect.GetChild(row * Module(game).width + col).Find("Btn_Click").GetComponent<Button>();
+        return game.chessBoardRect.Children()[row * Module(game).width + col].Child("Btn_Click").GetComponent<Button>();
     }
 
     private static int Fires(ItemChessModule m)
@@ -55,14 +55,14 @@ public class IxlaTiaTests
             GameUIController game = StartGame(world, 1);
             GameModule module = Module(game);
             Assert.Equal(1, module.level);
-            Assert.Equal(9, game.chessBoardRect.childCount);
+            Assert.Equal(9, game.chessBoardRect.Children().Length);
             Assert.Equal(module.fireNum, module.pos2Module.Values.Count(m => m.entity == Entity.RedFire));
             foreach (ItemChessModule cell in module.pos2Module.Values.Where(m => m.entity != Entity.RedFire))
                 Assert.Equal(Fires(cell), (int)cell.entity);
             Assert.Equal(Counts(module).Select(c => c.ToString()), new[] { game.Tex_OneA, game.Tex_TwoA, game.Tex_ThreeA, game.Tex_FourA }.Select(t => t.text));
-            Assert.Equal(module.oneQ.ToString(), game.Holder.transform.Find("oneQ").GetComponent<Text>().text);
+            Assert.Equal(module.oneQ.ToString(), game.Holder.transform.Child("oneQ").GetComponent<Text>().text);
             Assert.NotEqual(new[] { module.oneQ, module.twoQ, module.threeQ, module.fourQ }.Select(q => (int)q), Counts(module));
-            Image fire = game.chessBoardRect.Cast<Transform>().First(t => t.Find("piece").gameObject.activeSelf && t.Find("piece").GetComponent<Image>().sprite.name == "Fire").Find("block").GetComponent<Image>();
+            Image fire = game.chessBoardRect.Cast<Transform>().First(t => t.Child("piece").gameObject.activeSelf && t.Child("piece").GetComponent<Image>().sprite.name == "Fire").Child("block").GetComponent<Image>();
             Assert.Equal("BlueBack", fire.sprite.name);
         }
     }
@@ -152,24 +152,24 @@ public class IxlaTiaTests
             {
                 Click(button);
                 Scene.Frames(1);
-                Transform shown = canvas.Find("MiddleCenter/" + dialogue);
+                Transform shown = canvas.Child("MiddleCenter/" + dialogue);
                 Assert.True(shown.gameObject.activeSelf);
-                Click(shown.Find(close));
+                Click(shown.Child(close));
                 Assert.False(shown.gameObject.activeSelf);
             }
 
             Click(game.Btn_Setting);
             Scene.Frames(1);
-            Click(canvas.Find("MiddleCenter/SettingDialogue/Btn_Main"));
+            Click(canvas.Child("MiddleCenter/SettingDialogue/Btn_Main"));
             Assert.IsType<StartUIController>(UIRouter.Instance.CurrentUI);
             Scene.Frames(1);
-            Assert.Null(canvas.Find("Game(Clone)"));
+            Assert.Null(canvas.Child("Game(Clone)"));
 
             Click(((StartUIController)UIRouter.Instance.CurrentUI).Btn_StartGame);
             game = (GameUIController)UIRouter.Instance.CurrentUI;
             Click(game.Btn_Setting);
             Scene.Frames(1);
-            Click(canvas.Find("MiddleCenter/SettingDialogue/Btn_Exit"));
+            Click(canvas.Child("MiddleCenter/SettingDialogue/Btn_Exit"));
             Assert.True(Engine.QuitRequested);
         }
     }

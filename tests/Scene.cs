@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +10,29 @@ using Xunit;
 /// <summary>Plays scenes through the player and captures what they print.</summary>
 public static class Scene
 {
+    /// <summary>The child down a path of names joined by '/', or null.</summary>
+    public static Transform Child(this Transform parent, string path)
+    {
+        Transform current = parent;
+        foreach (string name in path.Split('/'))
+        {
+            current = current?.Cast<Transform>().FirstOrDefault(t => t.name == name);
+        }
+        return current;
+    }
+
+    /// <summary>The children of a transform, in order.</summary>
+    public static Transform[] Children(this Transform parent)
+    {
+        return parent.Cast<Transform>().ToArray();
+    }
+
+    /// <summary>The first active object of that name in the scene.</summary>
+    public static GameObject Named(string name)
+    {
+        return Engine.AllGameObjects().First(g => g.activeInHierarchy && g.name == name);
+    }
+
     /// <summary>Runs the player with these arguments, unpaced, and returns its output.</summary>
     public static string Play(params string[] args)
     {

@@ -150,7 +150,7 @@ public class UITests
             var modules = new List<LogicModuleBase> { new ItemChessModule(), new ItemChessModule(), new ItemChessModule() };
             UIListController list = panel.AddList("Chess", content, modules);
             Scene.Until(() => list.Count == 3);
-            Assert.Equal(3, content.childCount);
+            Assert.Equal(3, content.Children().Length);
             Assert.All(Enumerable.Range(0, 3), i => Assert.IsType<ItemChessController>(list[i]));
 
             modules.Add(new Step2RankModule("StepingDialogue"));
@@ -190,7 +190,7 @@ public class UITests
             panel.CreateDialogue("StepingDialogue", new Step2RankModule("", 0f, true), results.Add, TextAnchor.MiddleCenter);
             panel.CreateDialogue("RankingDialogue", new RankingModule("", 0.1f), results.Add, TextAnchor.MiddleCenter);
             Scene.Frames(1);
-            Transform root = canvas.Find("MiddleCenter");
+            Transform root = canvas.Child("MiddleCenter");
             Assert.Equal(new[] { "ModelPanelBG", "StepingDialogue" }, root.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
 
             string log = Scene.Capture(() => Click(Child(root, "Btn_CloseStep2Rank")));
@@ -212,10 +212,10 @@ public class UITests
             RectTransform canvas = world.OpenPanel("Start");
             UIPanelControllerBase panel = UIRouter.Instance.CurrentUI;
             panel.PopupMessage("StepingDialogue", new Step2RankModule(""), TextAnchor.UpperCenter, 0.1f);
-            Transform popup = canvas.Find("UpperCenter").GetChild(0);
+            Transform popup = canvas.Child("UpperCenter").Children()[0];
             Assert.True(popup.gameObject.activeSelf);
             Assert.Equal(Vector3.one, popup.localScale);
-            Assert.NotNull(canvas.Find("UpperCenter").GetComponent<VerticalLayoutGroup>());
+            Assert.NotNull(canvas.Child("UpperCenter").GetComponent<VerticalLayoutGroup>());
             Scene.Frames(4);
             Assert.False(popup.gameObject.activeSelf);
         }
@@ -266,7 +266,7 @@ public class UITests
             panel.Rollback(other);
             Assert.Same(other, panel.Holder);
             Assert.Same(canvas, other.transform.parent);
-            Assert.Same(other.GetComponentInChildren<Button>(), ((StartUIController)panel).Btn_StartGame);
+            Assert.Same(other.GetComponentsInChildren<Button>()[0], ((StartUIController)panel).Btn_StartGame);
         }
     }
 }

@@ -128,8 +128,6 @@ namespace UnityEngine
             name = "AssetBundleManifest";
         }
 
-        public string[] GetAllAssetBundles() { return m_Dependencies.Keys.ToArray(); }
-
         public string[] GetAllDependencies(string assetBundleName)
         {
             var all = new List<string>();
@@ -187,8 +185,6 @@ namespace UnityEngine
             s_Loaded.Add(name);
             return new AssetBundle(name, entries);
         }
-
-        public string[] GetAllAssetNames() { return m_Entries.Keys.ToArray(); }
 
         public Object LoadAsset(string name)
         {

@@ -206,11 +206,6 @@ namespace UnityEngine
             go.m_InScene = true;
         }
 
-        internal static int RootIndex(GameObject go)
-        {
-            return s_Objects.Where(g => g.m_Transform.m_Parent == null).ToList().IndexOf(go);
-        }
-
         internal static void ComponentAdded(Component c)
         {
             if (c.m_GameObject.m_InScene && c.m_GameObject.activeInHierarchy) Wake(c);
@@ -466,6 +461,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; internal set; }
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
     }
 }

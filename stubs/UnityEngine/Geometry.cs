@@ -98,7 +98,6 @@ namespace UnityEngine
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
         public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(m_Normal, point) + m_Distance; }
-        public bool GetSide(Vector3 point) { return GetDistanceToPoint(point) > 0f; }
     }
 
     public static class GeometryUtility
@@ -139,9 +138,6 @@ namespace UnityEngine
         [SerializeField] private Bounds m_LocalBounds = new Bounds(Vector3.zero, Vector3.one);
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-
-        /// <summary>The box in the renderer's own space: a unit cube unless its mesh says otherwise.</summary>
-        public Bounds localBounds { get { return m_LocalBounds; } set { m_LocalBounds = value; } }
 
         /// <summary>The world-space box around the local box.</summary>
         public Bounds bounds

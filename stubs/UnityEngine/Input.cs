@@ -70,11 +70,9 @@ namespace UnityEngine
         public static Gyroscope gyro { get; } = new Gyroscope();
         public static int touchCount { get { return s_Touches.Count; } }
 
-        public static bool GetMouseButton(int button) { return button == 0 && s_Held; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_Down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_Up; }
         public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
         public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out float v) ? v : 0f; }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
 

@@ -13,9 +13,6 @@ namespace UnityEngine
         public int boneIndex2 { get; set; }
         public int boneIndex3 { get; set; }
         public float weight0 { get; set; }
-        public float weight1 { get; set; }
-        public float weight2 { get; set; }
-        public float weight3 { get; set; }
     }
 
     public struct CombineInstance

@@ -22,8 +22,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public int GetInstanceID() { return m_InstanceID; }
-
         public override string ToString()
         {
             return IsAlive(this) ? name + " (" + GetType().FullName + ")" : "null";
@@ -58,8 +56,6 @@ namespace UnityEngine
         }
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
-
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static T Instantiate<T>(T original) where T : Object
         {
@@ -204,16 +200,6 @@ namespace UnityEngine
             return m_Components.Where(c => IsAlive(c) && type.IsInstanceOfType(c)).ToArray();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
@@ -250,12 +236,6 @@ namespace UnityEngine
             return new GameObject(type.ToString(), typeof(MeshRenderer));
         }
 
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in Engine.AllGameObjects())
-                if (go.activeInHierarchy && go.name == name) return go;
-            return null;
-        }
     }
 
     public class Component : Object
@@ -275,12 +255,9 @@ namespace UnityEngine
         internal virtual string Describe() { return null; }
 
         public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-        public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
     }
@@ -305,8 +282,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -321,8 +296,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine); }
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
         public void StopAllCoroutines() { Engine.StopAllCoroutines(this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object

@@ -79,12 +79,6 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
-            return dot > 0.999999f ? 0f : Mathf.Acos(dot) * 2f * Mathf.Rad2Deg;
-        }
-
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
         public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
@@ -92,35 +86,6 @@ namespace UnityEngine
             float sign = Dot(a, b) < 0f ? -1f : 1f;
             return new Quaternion(a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t,
                 a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t).normalized;
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float dot = Dot(a, b);
-            if (dot < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); dot = -dot; }
-            if (dot > 0.9995f) return LerpUnclamped(a, b, t);
-            float theta = Mathf.Acos(dot);
-            float s = Mathf.Sin(theta);
-            float wa = Mathf.Sin((1f - t) * theta) / s;
-            float wb = Mathf.Sin(t * theta) / s;
-            return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-        }
-
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-        {
-            Vector3 f = forward.normalized;
-            if (f == Vector3.zero) return identity;
-            Vector3 r = Vector3.Cross(upwards, f).normalized;
-            if (r == Vector3.zero) r = Vector3.Cross(Vector3.forward, f).normalized;
-            Vector3 u = Vector3.Cross(f, r);
-            Matrix4x4 m = Matrix4x4.identity;
-            m.SetColumn(0, r);
-            m.SetColumn(1, u);
-            m.SetColumn(2, f);
-            return m.rotation;
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
@@ -201,11 +166,6 @@ namespace UnityEngine
         public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
         public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
 
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-        }
-
         public static Matrix4x4 Translate(Vector3 v)
         {
             Matrix4x4 m = identity;
@@ -257,52 +217,6 @@ namespace UnityEngine
             m.m13 = -(top + bottom) / (top - bottom);
             m.m23 = -(zFar + zNear) / (zFar - zNear);
             return m;
-        }
-
-        /// <summary>The rotation of a matrix whose first three columns are orthogonal.</summary>
-        public Quaternion rotation
-        {
-            get
-            {
-                Vector3 c0 = ((Vector3)GetColumn(0)).normalized;
-                Vector3 c1 = ((Vector3)GetColumn(1)).normalized;
-                Vector3 c2 = ((Vector3)GetColumn(2)).normalized;
-                float trace = c0.x + c1.y + c2.z;
-                Quaternion q;
-                if (trace > 0f)
-                {
-                    float s = Mathf.Sqrt(trace + 1f) * 2f;
-                    q = new Quaternion((c1.z - c2.y) / s, (c2.x - c0.z) / s, (c0.y - c1.x) / s, 0.25f * s);
-                }
-                else if (c0.x > c1.y && c0.x > c2.z)
-                {
-                    float s = Mathf.Sqrt(1f + c0.x - c1.y - c2.z) * 2f;
-                    q = new Quaternion(0.25f * s, (c1.x + c0.y) / s, (c2.x + c0.z) / s, (c1.z - c2.y) / s);
-                }
-                else if (c1.y > c2.z)
-                {
-                    float s = Mathf.Sqrt(1f + c1.y - c0.x - c2.z) * 2f;
-                    q = new Quaternion((c1.x + c0.y) / s, 0.25f * s, (c2.y + c1.z) / s, (c2.x - c0.z) / s);
-                }
-                else
-                {
-                    float s = Mathf.Sqrt(1f + c2.z - c0.x - c1.y) * 2f;
-                    q = new Quaternion((c2.x + c0.z) / s, (c2.y + c1.z) / s, 0.25f * s, (c0.y - c1.x) / s);
-                }
-                return q.normalized;
-            }
-        }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 t = new Matrix4x4();
-                for (int r = 0; r < 4; r++)
-                    for (int c = 0; c < 4; c++)
-                        t[r, c] = this[c, r];
-                return t;
-            }
         }
 
         public Matrix4x4 inverse
@@ -369,12 +283,6 @@ namespace UnityEngine
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {
             Vector4 r = this * new Vector4(p.x, p.y, p.z, 1f);
-            return new Vector3(r.x, r.y, r.z);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            Vector4 r = this * new Vector4(v.x, v.y, v.z, 0f);
             return new Vector3(r.x, r.y, r.z);
         }
 

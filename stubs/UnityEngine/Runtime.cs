@@ -80,8 +80,6 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
@@ -89,15 +87,13 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             frameCount++;
-            unscaledDeltaTime = FrameLength;
             deltaTime = FrameLength * timeScale;
-            unscaledTime += unscaledDeltaTime;
             time += deltaTime;
         }
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+            time = deltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;
         }

@@ -236,14 +236,11 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_RaycastTarget = true;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 
-        public virtual void SetAllDirty() { }
         public virtual void SetMaterialDirty() { }
         public virtual void SetLayoutDirty() { }
         public virtual void SetVerticesDirty() { }
@@ -258,10 +255,9 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = "";
-        [SerializeField] private int m_FontSize = 14;
         [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
 
-        /// <summary>A new text or size changes the layout, as Unity's Text tells its layout.</summary>
+        /// <summary>A new text changes the layout, as Unity's Text tells its layout.</summary>
         public virtual string text
         {
             get { return m_Text; }
@@ -272,8 +268,6 @@ namespace UnityEngine.UI
                 SetLayoutDirty();
             }
         }
-
-        public int fontSize { get { return m_FontSize; } set { if (m_FontSize != value) { m_FontSize = value; SetLayoutDirty(); } } }
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 
         internal override string Describe()
@@ -313,10 +307,8 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         [SerializeField] private Texture m_Texture;
-        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler
@@ -328,6 +320,16 @@ namespace UnityEngine.UI
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
         internal bool IsInteractable() { return m_Interactable && isActiveAndEnabled; }
+
+        /// <summary>The share of the rect's length (times lengthScale) that a drag moves along a direction.</summary>
+        internal float DragShare(PointerEventData eventData, bool horizontal, bool reversed, float lengthScale)
+        {
+            Rect r = ((RectTransform)transform).rect;
+            float length = (horizontal ? r.width : r.height) * lengthScale;
+            if (length <= 0f) return 0f;
+            float step = (horizontal ? eventData.delta.x : eventData.delta.y) / length;
+            return reversed ? -step : step;
+        }
 
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
@@ -417,9 +419,6 @@ namespace UnityEngine.UI
         [SerializeField] private RectTransform m_HandleRect;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; } }
         public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
         public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; } }
         public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
@@ -442,12 +441,9 @@ namespace UnityEngine.UI
         public virtual void OnDrag(PointerEventData eventData)
         {
             if (!IsInteractable()) return;
-            Rect r = ((RectTransform)transform).rect;
             bool horizontal = m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft;
-            float length = horizontal ? r.width : r.height;
-            if (length <= 0f) return;
-            float step = (horizontal ? eventData.delta.x : eventData.delta.y) / length * (m_MaxValue - m_MinValue);
-            value = m_Value + (m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom ? -step : step);
+            bool reversed = m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom;
+            value = m_Value + DragShare(eventData, horizontal, reversed, 1f) * (m_MaxValue - m_MinValue);
         }
 
         internal override string Describe() { return "Slider " + m_Value.ToString("0.###", CultureInfo.InvariantCulture); }
@@ -468,7 +464,6 @@ namespace UnityEngine.UI
         [SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
 
         public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-        public int numberOfSteps { get { return m_NumberOfSteps; } set { m_NumberOfSteps = value; } }
         public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
         public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
         public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
@@ -489,12 +484,9 @@ namespace UnityEngine.UI
         public virtual void OnDrag(PointerEventData eventData)
         {
             if (!IsInteractable()) return;
-            Rect r = ((RectTransform)transform).rect;
             bool horizontal = m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft;
-            float length = (horizontal ? r.width : r.height) * (1f - m_Size);
-            if (length <= 0f) return;
-            float step = (horizontal ? eventData.delta.x : eventData.delta.y) / length;
-            value = m_Value + (m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom ? -step : step);
+            bool reversed = m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom;
+            value = m_Value + DragShare(eventData, horizontal, reversed, 1f - m_Size);
         }
 
         internal override string Describe() { return "Scrollbar " + m_Value.ToString("0.###", CultureInfo.InvariantCulture); }
@@ -522,7 +514,6 @@ namespace UnityEngine.UI
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
         public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { m_HorizontalScrollbar = value; } }
         public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
@@ -554,9 +545,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition = new Vector2(value, normalizedPosition.y); } }
-        public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition = new Vector2(normalizedPosition.x, value); } }
-
         private void Move(Vector2 delta)
         {
             if (m_Content == null) return;
@@ -578,19 +566,14 @@ namespace UnityEngine.UI
         [Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
 
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string> { }
-
         [SerializeField] private string m_Text = "";
         [SerializeField] private Text m_TextComponent;
         [SerializeField] private Graphic m_Placeholder;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 
         public string text
         {
@@ -648,19 +631,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void AddOptions(List<string> options)
-        {
-            foreach (string o in options) m_Options.Add(new OptionData(o));
-            RefreshShownValue();
-        }
-
-        public void ClearOptions()
-        {
-            m_Options.Clear();
-            m_Value = 0;
-            RefreshShownValue();
-        }
-
         public void RefreshShownValue()
         {
             if (m_CaptionText != null) m_CaptionText.text = m_Value < m_Options.Count ? m_Options[m_Value].text : "";
@@ -713,30 +683,20 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
-
         [SerializeField] private Vector2 m_CellSize = new Vector2(100f, 100f);
         [SerializeField] private Vector2 m_Spacing = Vector2.zero;
-        [SerializeField] private Constraint m_Constraint;
         [SerializeField] private int m_ConstraintCount = 2;
 
         public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
         public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-        public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
         public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Mathf.Max(1, value); } }
     }
 
     public class LayoutElement : UIBehaviour
     {
-        [SerializeField] private float m_MinWidth = -1f;
-        [SerializeField] private float m_MinHeight = -1f;
         [SerializeField] private float m_PreferredWidth = -1f;
-        [SerializeField] private float m_PreferredHeight = -1f;
 
-        public float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
-        public float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
         public float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
-        public float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
     }
 
     [RequireComponent(typeof(Canvas))]
@@ -746,11 +706,9 @@ namespace UnityEngine.UI
 
         [SerializeField] private ScaleMode m_UiScaleMode;
         [SerializeField] private Vector2 m_ReferenceResolution = new Vector2(800f, 600f);
-        [SerializeField] private float m_MatchWidthOrHeight;
 
         public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
-        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; } }
 
         /// <summary>With a constant pixel size, the canvas's scale factor.</summary>
         public float scaleFactor

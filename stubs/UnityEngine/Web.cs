@@ -105,8 +105,6 @@ namespace UnityEngine
 
     public sealed class WWWForm
     {
-        private readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
-
         public WWWForm()
         {
             boundary = Encoding.ASCII.GetBytes("----UnityFormBoundary" + Guid.NewGuid().ToString("N"));
@@ -114,16 +112,10 @@ namespace UnityEngine
 
         public byte[] boundary { get; private set; }
 
-        public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-
+        /// <summary>The form's body: no fields are added here, so it holds only its boundary's end.</summary>
         public byte[] data
         {
-            get
-            {
-                var sections = new List<Networking.IMultipartFormSection>();
-                foreach (var f in m_Fields) sections.Add(new Networking.MultipartFormDataSection(f.Key, f.Value));
-                return Networking.UnityWebRequest.SerializeFormSections(sections, boundary);
-            }
+            get { return Networking.UnityWebRequest.SerializeFormSections(new List<Networking.IMultipartFormSection>(), boundary); }
         }
     }
 }
@@ -136,20 +128,6 @@ namespace UnityEngine.Networking
         byte[] sectionData { get; }
         string fileName { get; }
         string contentType { get; }
-    }
-
-    public class MultipartFormDataSection : IMultipartFormSection
-    {
-        public MultipartFormDataSection(string name, string data)
-        {
-            sectionName = name;
-            sectionData = Encoding.UTF8.GetBytes(data);
-        }
-
-        public string sectionName { get; private set; }
-        public byte[] sectionData { get; private set; }
-        public string fileName { get { return null; } }
-        public string contentType { get { return "text/plain; charset=utf-8"; } }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
@@ -182,7 +160,6 @@ namespace UnityEngine.Networking
         public long responseCode { get { return isDone ? m_Task.Result.m_Code : 0; } }
         public string error { get { return isDone ? m_Task.Result.m_Error : null; } }
         public bool isNetworkError { get { return isDone && m_Task.Result.m_Error != null && m_Task.Result.m_Code == 0; } }
-        public bool isHttpError { get { return responseCode >= 400; } }
 
         public void SetRequestHeader(string name, string value) { m_Headers[name] = value; }
 
