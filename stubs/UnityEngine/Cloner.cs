@@ -14,7 +14,7 @@ namespace UnityEngine
     {
         private const int MaxDepth = 10;
 
-        internal static Object Clone(Object original, Transform parent, bool worldSpace, Tuple<Vector3, Quaternion> pose)
+        internal static Object Clone(Object original)
         {
             if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (!(original is GameObject) && !(original is Component))
@@ -31,23 +31,6 @@ namespace UnityEngine
             foreach (var pair in new List<KeyValuePair<Object, Object>>(map))
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map, 0);
             root.name = source.name + "(Clone)";
-
-            Transform rt = root.m_Transform;
-            if (parent != null)
-            {
-                rt.m_Parent = parent;
-                parent.m_Children.Add(rt);
-            }
-            if (pose != null)
-            {
-                rt.position = pose.Item1;
-                rt.rotation = pose.Item2;
-            }
-            else if (worldSpace && parent != null)
-            {
-                rt.position = source.m_Transform.position;
-                rt.rotation = source.m_Transform.rotation;
-            }
             Engine.Instantiated(root);
             return map[original];
         }

@@ -100,18 +100,15 @@ namespace UnityEngine.EventSystems
     {
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public Vector2 scrollDelta { get; set; }
         public int pointerId { get; set; }
         public bool dragging { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
@@ -170,10 +167,10 @@ namespace UnityEngine.EventSystems
         /// <summary>The host's input: a pointer goes down on the target at a screen position.</summary>
         public static void PointerDown(GameObject target, Vector2 position)
         {
-            s_Pointer = new PointerEventData { position = position, pressPosition = position };
+            s_Pointer = new PointerEventData { position = position };
             s_PressTarget = target;
             s_DragTarget = null;
-            s_Pointer.pointerPress = Send<IPointerDownHandler>(target, h => h.OnPointerDown(s_Pointer));
+            Send<IPointerDownHandler>(target, h => h.OnPointerDown(s_Pointer));
         }
 
         /// <summary>The host's input: the pressed pointer moves to a screen position.</summary>
@@ -311,7 +308,7 @@ namespace UnityEngine.UI
         public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
@@ -333,10 +330,6 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
-        public virtual void OnPointerEnter(PointerEventData eventData) { }
-        public virtual void OnPointerExit(PointerEventData eventData) { }
-        public virtual void OnSelect(BaseEventData eventData) { }
-        public virtual void Select() { EventSystem.current.SetSelectedGameObject(gameObject); }
     }
 
     public class Button : Selectable, IPointerClickHandler
