@@ -403,9 +403,6 @@ namespace UnityEngine.UI
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
 
-        [SerializeField] private float m_MinValue;
-        [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
         [SerializeField] private Direction m_Direction;
         [SerializeField] private RectTransform m_FillRect;
@@ -422,8 +419,7 @@ namespace UnityEngine.UI
             get { return m_Value; }
             set
             {
-                float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-                if (m_WholeNumbers) v = Mathf.Round(v);
+                float v = Mathf.Clamp01(value);
                 if (v == m_Value) return;
                 m_Value = v;
                 m_OnValueChanged.Invoke(v);
@@ -436,7 +432,7 @@ namespace UnityEngine.UI
             if (!IsInteractable()) return;
             bool horizontal = m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft;
             bool reversed = m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom;
-            value = m_Value + DragShare(eventData, horizontal, reversed, 1f) * (m_MaxValue - m_MinValue);
+            value = m_Value + DragShare(eventData, horizontal, reversed, 1f);
         }
 
         internal override string Describe() { return "Slider " + m_Value.ToString("0.###", CultureInfo.InvariantCulture); }
@@ -451,7 +447,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private float m_Value;
         [SerializeField] private float m_Size = 0.2f;
-        [SerializeField] private int m_NumberOfSteps;
         [SerializeField] private Direction m_Direction;
         [SerializeField] private RectTransform m_HandleRect;
         [SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
@@ -467,7 +462,6 @@ namespace UnityEngine.UI
             set
             {
                 float v = Mathf.Clamp01(value);
-                if (m_NumberOfSteps > 1) v = Mathf.Round(v * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1);
                 if (v == m_Value) return;
                 m_Value = v;
                 m_OnValueChanged.Invoke(v);
