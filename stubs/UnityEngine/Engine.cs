@@ -18,7 +18,7 @@ namespace UnityEngine
         private static readonly HashSet<Component> s_Awoken = new HashSet<Component>();
         private static readonly HashSet<Component> s_Started = new HashSet<Component>();
         private static readonly HashSet<Component> s_Enabled = new HashSet<Component>();
-        private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(System.Type, string), MethodInfo> s_Methods = new Dictionary<(System.Type, string), MethodInfo>();
         private static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
 
         /// <summary>Set by Application.Quit(): the host ends the run.</summary>
@@ -151,7 +151,7 @@ namespace UnityEngine
         public static object CallMessage(object target, string message)
         {
             System.Type type = target.GetType();
-            string key = type.AssemblyQualifiedName + ":" + message;
+            var key = (type, message);
             if (!s_Methods.TryGetValue(key, out MethodInfo method))
             {
                 for (System.Type t = type; t != null && method == null; t = t.BaseType)
