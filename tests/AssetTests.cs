@@ -58,6 +58,35 @@ public class AssetTests
     }
 
     [Fact]
+    public void A_failed_download_stops_the_update_and_the_next_start_resumes_it()
+    {
+        using (var world = new World())
+        {
+            world.InitAssets();
+            world.AddBundle("Late", Prefab(2));
+            string catalogue = Path.Combine(world.ServerRoot, "assetinfos.json");
+            File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("\"1.0\"", "\"1.1\""));
+            string late = Path.Combine(world.ServerRoot, "late.unity3d");
+            File.Move(late, late + ".away");
+            world.Reset();
+            bool ready = false;
+            string output = Scene.Capture(() =>
+            {
+                AssetManager.Init(() => ready = true);
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                while (clock.ElapsedMilliseconds < 1000) { Scene.Frames(1); System.Threading.Thread.Sleep(2); }
+            });
+            Assert.Contains("[Error] Download " + world.Server.Url + "/late.unity3d failed", output);
+            Assert.False(ready);
+
+            File.Move(late + ".away", late);
+            world.Reset();
+            Assert.Contains("/late.unity3d", Requests(Scene.Capture(world.InitAssets)));
+            Assert.True(File.Exists(Path.Combine(AssetPath.DocumentsPath, "late.unity3d")));
+        }
+    }
+
+    [Fact]
     public void AssetManager_loads_bundle_assets_configs_and_pooled_prefabs()
     {
         using (var world = new World())
@@ -144,18 +173,25 @@ public class AssetTests
         using (var world = new World())
         {
             world.AddBundle("Cube", Prefab(7));
+            world.AddBundle("Ball", Prefab(8));
             world.InitAssets();
             GameObject pooled = AssetManager.LoadGameObjectPooledSync("Cube");
             GameObject plain = AssetManager.LoadGameObjectSync("Cube");
             plain.AddComponent<DestroyTip>();
+            GameObject queued = null;
+            AssetManager.LoadGameObjectPooledAsync("Ball", go => queued = go);
+            Scene.Until(() => queued != null);
             string output = Scene.Capture(() =>
             {
+                Object.Destroy(queued);
                 Object.Destroy(pooled);
                 Object.Destroy(plain);
                 Scene.Frames(1);
             });
             Assert.Contains("[Warning] Cube return to pool", output);
             Assert.Contains("[Warning] Can not destory this gameObject Cube(Clone) yourself !", output);
+            Assert.Contains("[Warning] Ball return to pool", output);
+            Assert.DoesNotContain("Ball(Clone) yourself", output);
         }
     }
 

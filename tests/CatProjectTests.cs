@@ -121,7 +121,7 @@ public class CatProjectTests
     {
         Scene.New();
         var once = new Hero();
-        once.AddBuff(Buff(RuleType.Once, 20, 2, 2, removed: true));
+        once.AddBuff(Buff(RuleType.Once, 20, 2, 1, removed: true));
         Run(once, 0.1f);
         Assert.Equal(70f, once[PropertyEnum.HP]);
         Run(once, 2.1f);
@@ -135,6 +135,8 @@ public class CatProjectTests
         Assert.Equal(60f, regen[PropertyEnum.HP]);
         Run(regen, 3f);
         Assert.Equal(60f, regen[PropertyEnum.HP]);
+        ((BuffFeature)Field(regen, "_buffFeature")).RemoveAllBuff();
+        Assert.Equal(50f, regen[PropertyEnum.HP]);
 
         Scene.New();
         var hero = new Hero();
@@ -148,20 +150,52 @@ public class CatProjectTests
     }
 
     [Fact]
-    public void A_buff_stops_at_its_lower_bound()
+    public void The_configured_buffs_do_what_their_descriptions_say()
+    {
+        using (var world = DatabaseTests.OpenDatabase())
+        {
+            var hero = new Hero();
+            hero.RegisterProperty(PropertyEnum.Speed, 10);
+            hero.AddBuff(DBMgr.GetConfigTableValue<BuffDef>("1"));
+            hero.AddBuff(DBMgr.GetConfigTableValue<BuffDef>("4"));
+            Run(hero, 1f);
+            Assert.Equal(12f, hero[PropertyEnum.Speed]);
+            Run(hero, 5f);
+            Assert.Equal(70f, hero[PropertyEnum.HP]);
+            Assert.Equal(10f, hero[PropertyEnum.Speed]);
+
+            var wounded = new Hero();
+            wounded.AddBuff(DBMgr.GetConfigTableValue<BuffDef>("3"));
+            Run(wounded, 6f);
+            Assert.Equal(10f, wounded[PropertyEnum.HP]);
+            wounded.AddBuff(DBMgr.GetConfigTableValue<BuffDef>("2"));
+            Run(wounded, 2.1f);
+            Assert.Equal(15f, wounded[PropertyEnum.HP]);
+            Run(wounded, 20f);
+            Assert.Equal(50f, wounded[PropertyEnum.HP]);
+            DBMgr.Instance.Dispose();
+        }
+    }
+
+    [Fact]
+    public void A_buff_stops_at_its_lower_bound_and_its_removal_takes_the_correction_too()
     {
         Scene.New();
         var floored = new Hero();
         floored.AddBuff(Buff(RuleType.LoopNormal, -30, 1, 3, min: PropertyEnum.Level));
         var drained = new Hero();
         drained.AddBuff(Buff(RuleType.Complete, -30, 1, 0));
+        var restored = new Hero();
+        restored.AddBuff(Buff(RuleType.Complete, -30, 1, 0, removed: true));
         for (int i = 0; i < 100; i++)
         {
             Engine.RunFrame();
             floored.Update();
             drained.Update();
+            restored.Update();
         }
         Assert.Equal(10f, floored[PropertyEnum.HP]);
         Assert.Equal(0f, drained[PropertyEnum.HP]);
+        Assert.Equal(50f, restored[PropertyEnum.HP]);
     }
 }

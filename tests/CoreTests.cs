@@ -141,7 +141,7 @@ public class CoreTests
     }
 
     [Fact]
-    public void SyncTime_counts_milliseconds_and_local_stamps_invert()
+    public void SyncTime_counts_milliseconds_finds_midnight_and_local_stamps_invert()
     {
         SyncTime.SyncGMT(8, 1700000000000L);
         long before = SyncTime.GetSystemTimeLong();
@@ -150,6 +150,11 @@ public class CoreTests
         Assert.InRange(elapsed, 250, 2000);
         Assert.Equal(1700000000000L, SyncTime.TimeStampToLocal(1700000000000L).LocalToTimeStamp());
         Assert.Equal(1700000000000L, SyncTime.TimeStampToUTC(1700000000000L).UTCToTimeStamp());
+        for (int i = 0; i < 100; i++)
+        {
+            Assert.Equal(System.TimeSpan.Zero, SyncTime.UtcToday.TimeOfDay);
+            Assert.Equal(System.TimeSpan.Zero, SyncTime.Today.TimeOfDay);
+        }
         SyncTime.SyncGMT(0, 1700000000000L);
     }
 

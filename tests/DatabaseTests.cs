@@ -19,7 +19,7 @@ public class DatabaseTests
     }
 
     /// <summary>A started world with the configuration database opened through DBMgr.</summary>
-    private static World OpenDatabase()
+    internal static World OpenDatabase()
     {
         var world = new World();
         world.InitAssets();
@@ -108,10 +108,12 @@ public class DatabaseTests
         {
             BuffDef regen = DBMgr.GetConfigTableValue<BuffDef>("2");
             Assert.Equal("Regen", regen.Name);
-            Assert.Equal(3, regen.ActiveCount);
+            Assert.Equal(2, regen.Duration);
             Assert.Equal("Poison", DBMgr.GetConfigValue<string>("Buff.3.Name"));
             Assert.Equal(-10, DBMgr.GetConfigValue<int>("Buff.3.Amount"));
             Assert.Equal(new[] { "Heal", "Regen", "Poison", "Haste" }, DBMgr.GetConfigTableCollection<BuffDef>("Buff").FindAll().Select(b => b.Name));
+            Assert.Equal("Start", DBMgr.GetConfigValue<string>("LanguageEN.3.EN"));
+            Assert.Equal("ui_welcome", DBMgr.GetConfigTableValue<LanguageSCHDef>("4").LanguageID);
 
             DBMgr.SetConfigValue("Buff.3.Name", "Venom");
             DBMgr.SetConfigValue("Buff.3.Amount", -12);

@@ -81,13 +81,22 @@ public class SerializationTests
         Assert.Equal(new List<float> { 1.5f, 2f }, back.Stats);
     }
 
+    public class Badge
+    {
+        public string Name;
+        public int Level;
+    }
+
     [Fact]
-    public void MsgPackSerializer_packs_each_item_of_a_list_of_maps_and_every_field_type()
+    public void MsgPackSerializer_packs_nested_lists_and_maps_a_plain_pack_and_every_field_type()
     {
         var pack = new List<ProtocolData> { new ProtocolData { name = "v", type = "int" } };
         var schema = new List<ProtocolData>
         {
-            new ProtocolData { name = "maps", type = "list", subtype = new SubType { type = "map", packinfo = pack, subtype = new SubType { type = "pack", packinfo = pack } } },
+            new ProtocolData { name = "maps", type = "list", subtype = new SubType { type = "map", subtype = new SubType { type = "pack", packinfo = pack } } },
+            new ProtocolData { name = "grid", type = "list", subtype = new SubType { type = "list", subtype = new SubType { type = "int" } } },
+            new ProtocolData { name = "tags", type = "map", subtype = new SubType { type = "map", subtype = new SubType { type = "string" } } },
+            new ProtocolData { name = "hero", type = "pack" },
             new ProtocolData { name = "b", type = "bool" },
             new ProtocolData { name = "d", type = "double" },
             new ProtocolData { name = "f", type = "float" },
@@ -106,6 +115,9 @@ public class SerializationTests
             ["b"] = true, ["d"] = 2.5, ["f"] = 1.25f, ["l"] = 1L << 40, ["y"] = (byte)9,
             ["names"] = new[] { "x", "y" },
             ["scores"] = new Dictionary<string, object> { ["p"] = 4 },
+            ["grid"] = new object[] { new[] { 1, 2 }, new[] { 3 } },
+            ["tags"] = new Dictionary<string, object> { ["t"] = new Dictionary<string, object> { ["k"] = "v" } },
+            ["hero"] = new Badge { Name = "Ann", Level = 3 },
         };
         IDictionary<string, object> back = MsgPackSerializer.Unpack(MsgPackSerializer.Pack(values, schema), schema);
         var maps = (IList<object>)back["maps"];
@@ -119,6 +131,9 @@ public class SerializationTests
         Assert.Equal((byte)9, back["y"]);
         Assert.Equal(new object[] { "x", "y" }, (IList<object>)back["names"]);
         Assert.Equal(4, ((IDictionary<string, object>)back["scores"])["p"]);
+        Assert.Equal(new object[] { 3 }, (IList<object>)((IList<object>)back["grid"])[1]);
+        Assert.Equal("v", ((IDictionary<string, object>)((IDictionary<string, object>)back["tags"])["t"])["k"]);
+        Assert.Equal("Ann", ((IDictionary<string, object>)back["hero"])["Name"].ToString());
     }
 
     [Fact]

@@ -107,7 +107,7 @@ namespace CatProject
                         {
                             // ActiveCount equals SourceCount only before the first application, so
                             // the cube is attached once and later frames just run the timer.
-                            if (_buffList[i].ActiveCount > 0)
+                            if (_buffList[i].SourceCount > 0)
                             {
                                 if (_onAttach != null)
                                 {
@@ -258,11 +258,11 @@ namespace CatProject
                         // Example: result 120 against a maximum of 100 gives f = -20, added
                         // through an Addon cube so the result becomes 100.
                         float f = cube.GetResult((int)buff.MaxProperty) - cube.GetResult((int)buff.ActionProperty);
-                        // Correction cubes are passed to onAttach but not added to HoldCubeList,
-                        // so RemoveAllBuff does not detach them.
+                        // Correction cubes are held with the buff's own, so removal detaches them too.
                         PropertyCube cubeFix = new PropertyCube(buff.Sort);
                         cubeFix.RegisterProperty((int)buff.ActionProperty, f, PropertyBlock.ValueAction.Addon);
                         _onAttach(cubeFix);
+                        buff.HoldCubeList.Add(cubeFix);
                     }
                     buff.IsActive = false;
                 }
@@ -277,6 +277,7 @@ namespace CatProject
                         PropertyCube cubeFix = new PropertyCube(buff.Sort);
                         cubeFix.RegisterProperty((int)buff.ActionProperty, f, PropertyBlock.ValueAction.Addon);
                         _onAttach(cubeFix);
+                        buff.HoldCubeList.Add(cubeFix);
                     }
                     buff.IsActive = false;
                 }
@@ -293,6 +294,7 @@ namespace CatProject
                         PropertyCube cubeFix = new PropertyCube(buff.Sort);
                         cubeFix.RegisterProperty((int)buff.ActionProperty, f, PropertyBlock.ValueAction.Addon);
                         _onAttach(cubeFix);
+                        buff.HoldCubeList.Add(cubeFix);
                     }
                     buff.IsActive = false;
                 }
@@ -308,6 +310,7 @@ namespace CatProject
                         PropertyCube cubeFix = new PropertyCube(buff.Sort);
                         cubeFix.RegisterProperty((int)buff.ActionProperty, f, PropertyBlock.ValueAction.Addon);
                         _onAttach(cubeFix);
+                        buff.HoldCubeList.Add(cubeFix);
                     }
                     buff.IsActive = false;
                 }

@@ -281,7 +281,10 @@ public class AssetObtainer : IDisposable
                 PrepooledObject(go);
             }
                 if (_poolCtr.poolManagerEnabled && _curmission.pooled)
+                {
                     result = _poolCtr.RentPooledObject(_curmission.name);
+                    AddDestroyTip((GameObject)result, _curmission.name, true);
+                }
                 else
                     result = obj;
         }

@@ -105,8 +105,8 @@ namespace Summoner
                                     // Each item gets its own stream, as in the "pack" branch above.
                                     var ms = new MemoryStream();
                                     var itemPacker = Packer.Create(ms);
-                                    format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
-                                    PackInDeed((IDictionary<string, object>)item, itemPacker,
+                                    format.subtype.packinfo?.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
+                                    PackInDeed(item, itemPacker,
                                         new ProtocolData
                                         {
                                             type = format.subtype.type,
@@ -154,8 +154,8 @@ namespace Summoner
                                     // Each item gets its own stream, as in the "pack" branch above.
                                     var ms = new MemoryStream();
                                     var itemPacker = Packer.Create(ms);
-                                    format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
-                                    PackInDeed((IDictionary<string, object>)item.Value, itemPacker,
+                                    format.subtype.packinfo?.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
+                                    PackInDeed(item.Value, itemPacker,
                                         new ProtocolData
                                         {
                                             type = format.subtype.type,
@@ -524,7 +524,12 @@ namespace Summoner
                         format.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
                         return DoUnpack(itemUnpacker, format.packinfo);
                     }
-                    break;
+                    var packMap = new Dictionary<string, object>();
+                    foreach (var item in unpacker.ReadItemData().AsDictionary())
+                    {
+                        packMap[item.Key.ToString()] = item.Value;
+                    }
+                    return packMap;
             }
             return null;
         }

@@ -8,8 +8,8 @@ namespace Summoner
     /// <summary>
     /// One download of PartialLoadMgr's queue: the url is fetched into the temporary path, then
     /// moved to the documents path. The Md5 names the asset's version, so it keys the request past
-    /// any cached copy; a bundle and its manifest share one. onLoaded runs whatever happens, so the
-    /// queue goes on.
+    /// any cached copy; a bundle and its manifest share one. A failed download stops the queue
+    /// there: onLoaded does not run, so the saved UpdateList stays for the next start to resume.
     /// </summary>
     public class PartialLoad
     {
@@ -36,15 +36,14 @@ namespace Summoner
             if (!string.IsNullOrEmpty(www.error))
             {
                 ULogger.LogError(string.Format("Download {0} failed: {1}", _url, www.error));
+                www.Dispose();
+                yield break;
             }
-            else
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(_tmpPath));
-                File.WriteAllBytes(_tmpPath, www.bytes);
-                Directory.CreateDirectory(Path.GetDirectoryName(_documentsPath));
-                File.Copy(_tmpPath, _documentsPath, true);
-                File.Delete(_tmpPath);
-            }
+            Directory.CreateDirectory(Path.GetDirectoryName(_tmpPath));
+            File.WriteAllBytes(_tmpPath, www.bytes);
+            Directory.CreateDirectory(Path.GetDirectoryName(_documentsPath));
+            File.Copy(_tmpPath, _documentsPath, true);
+            File.Delete(_tmpPath);
             www.Dispose();
             if (_onLoaded != null)
                 _onLoaded();

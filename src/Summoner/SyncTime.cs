@@ -33,12 +33,12 @@ namespace Summoner
         public static DateTime UtcToday
         {
             // Midnight of the same day, found by removing the time of day.
-            get { return UtcNow.AddTicks(-UtcNow.TimeOfDay.Ticks); }
+            get { return UtcNow.Date; }
         }
 
         public static DateTime Today
         {
-            get { return Now.AddTicks(-Now.TimeOfDay.Ticks); }
+            get { return Now.Date; }
         }
 
         public static void Sync(long time)
