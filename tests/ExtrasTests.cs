@@ -40,6 +40,25 @@ public class ExtrasTests
     }
 
     [Fact]
+    public void UGUI_panels_fill_their_parent_and_scrollbars_line_the_view_edges()
+    {
+        Scene.New();
+        UGUI.Canvas();
+        Image parent = UGUI.Image(new Rect(100, 200, 300, 100));
+        RectTransform panel = UGUI.Panel(parent.rectTransform).rectTransform;
+        Assert.Equal(parent.rectTransform.rect, panel.rect);
+        Assert.True(parent.rectTransform.position == panel.position, panel.position.ToString());
+
+        ScrollRect view = UGUI.ScrollView(new Rect(100, 200, 300, 200), 20);
+        RectTransform rt = (RectTransform)view.transform;
+        RectTransform bottom = (RectTransform)view.horizontalScrollbar.transform, right = (RectTransform)view.verticalScrollbar.transform;
+        Assert.True(rt.TransformPoint(rt.rect.min) == bottom.TransformPoint(bottom.rect.min));
+        Assert.Equal(new Vector2(280f, 20f), bottom.rect.size);
+        Assert.True(rt.TransformPoint(rt.rect.max) == right.TransformPoint(right.rect.max));
+        Assert.Equal(new Vector2(20f, 180f), right.rect.size);
+    }
+
+    [Fact]
     public void CurveLib_lists_each_easing_but_punch_with_an_eight_digit_id()
     {
         var lib = ScriptableObject.CreateInstance<CurveLib>();
@@ -147,6 +166,9 @@ public class ExtrasTests
         Scene.Frames(1);
         Assert.Equal(200f, target.rect.width);
         Assert.Equal(200f, target.GetComponent<LayoutElement>().preferredWidth);
+        panel.sizeDelta = new Vector2(900f, 100f);
+        Scene.Frames(1);
+        Assert.Equal(300f, target.rect.width);
         Assert.Equal(2f, canvas.GetComponent<Canvas>().scaleFactor);
         Screen.dpi = 96f;
 

@@ -46,7 +46,7 @@ public class UITests
     }
 
     [Fact]
-    public void A_button_runs_every_function_chosen_for_it()
+    public void A_button_runs_every_function_chosen_for_it_and_a_failing_listener_is_logged()
     {
         using (var world = new World())
         {
@@ -56,8 +56,11 @@ public class UITests
             Prefabs.Button(holder, "Btn_Exit", "Exit");
             Prefabs.Action(holder, "Btn_Exit", "ExitGame");
             Prefabs.Action(holder, "Btn_Exit", "Popup", "x");
-            Click(holder.UIController is SettingController settings ? settings.Btn_Exit.gameObject : null);
+            var exit = ((SettingController)holder.UIController).Btn_Exit;
+            exit.onClick.AddListener(() => throw new System.InvalidOperationException("listener failed"));
+            string log = Scene.Capture(() => Click(exit.gameObject));
             Assert.True(Engine.QuitRequested);
+            Assert.Contains("[Error] System.InvalidOperationException: listener failed", log);
         }
     }
 
@@ -152,6 +155,10 @@ public class UITests
             Scene.Until(() => list.Count == 3);
             Assert.Equal(3, content.Children().Length);
             Assert.All(Enumerable.Range(0, 3), i => Assert.IsType<ItemChessController>(list[i]));
+            modules[2] = new RankingModule("RankingDialogue");
+            Scene.Until(() => list[2] is RankingController);
+            modules[2] = new ItemChessModule();
+            Scene.Frames(1);
 
             modules.Add(new Step2RankModule("StepingDialogue"));
             Scene.Until(() => list.Count == 4);
@@ -172,6 +179,10 @@ public class UITests
             list.ScrollToTop();
             Assert.Equal(1f, scroll.normalizedPosition.y);
 
+            modules.Add(new ItemChessModule());
+            modules.Add(new Step2RankModule("StepingDialogue"));
+            Scene.Until(() => list.Count == 4);
+            modules.Clear();
             list.Close();
             Assert.Equal(0, list.Count);
             Scene.Frames(1);
@@ -211,6 +222,8 @@ public class UITests
         {
             RectTransform canvas = world.OpenPanel("Start");
             UIPanelControllerBase panel = UIRouter.Instance.CurrentUI;
+            // The view comes back from the pool after a controller closed it.
+            AssetManager.LoadGameObjectPooledSync("StepingDialogue").GetComponent<BindingHolder>().UIController.Dispose();
             panel.PopupMessage("StepingDialogue", new Step2RankModule(""), TextAnchor.UpperCenter, 0.1f);
             Transform popup = canvas.Child("UpperCenter").Children()[0];
             Assert.True(popup.gameObject.activeSelf);
@@ -240,6 +253,14 @@ public class UITests
 
             huds.RemoveFollowHud("hero");
             Assert.False(huds.HasHudAlready("hero"));
+            var again = new FollowHudModuleBase { Position = new Vector3(0f, 0f, 10f) };
+            huds.AddFollowHud("StepingDialogue", "again", again);
+            huds.Update();
+            Assert.True(huds.HasHudAlready("again"));
+            Assert.Same(hud, canvas.GetComponentsInChildren<BindingHolder>().Single(h => h.name == "StepingDialogue"));
+            Assert.Equal(Vector2.zero, ((RectTransform)hud.transform).anchoredPosition);
+            huds.End();
+            Assert.Empty(canvas.GetComponentsInChildren<BindingHolder>().Where(h => h.name == "StepingDialogue"));
             GameObject first = AssetManager.LoadGameObjectPooledSync("StepingDialogue");
             GameObject second = AssetManager.LoadGameObjectPooledSync("StepingDialogue");
             Assert.NotSame(first, second);

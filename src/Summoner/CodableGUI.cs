@@ -88,9 +88,12 @@ namespace Summoner
             return Create(name, width, height, null, typeof(RawImage)).GetComponent<RawImage>();
         }
 
+        /// <summary>
+        /// Stretched to fill whatever parent it is given, like the editor's panel.
+        /// </summary>
         public static Image Panel(string name)
         {
-            Image panel = Create(name, 0, 0, null, typeof(Image)).GetComponent<Image>();
+            Image panel = Fill(name, null, parts: typeof(Image)).GetComponent<Image>();
             panel.color = new Color(1f, 1f, 1f, 0.392f);
             return panel;
         }
@@ -171,12 +174,24 @@ namespace Summoner
             {
                 Scrollbar bar = Scrollbar("Scrollbar Horizontal", width, scrollbarwidth, UnityEngine.UI.Scrollbar.Direction.LeftToRight);
                 bar.transform.SetParent(go.transform, false);
+                // Along the bottom edge, short of the vertical bar's corner.
+                RectTransform rt = (RectTransform)bar.transform;
+                rt.anchorMin = Vector2.zero;
+                rt.anchorMax = new Vector2(1f, 0f);
+                rt.pivot = Vector2.zero;
+                rt.sizeDelta = new Vector2(vertical ? -scrollbarwidth : 0, scrollbarwidth);
                 scroll.horizontalScrollbar = bar;
             }
             if (vertical)
             {
                 Scrollbar bar = Scrollbar("Scrollbar Vertical", scrollbarwidth, height, UnityEngine.UI.Scrollbar.Direction.BottomToTop);
                 bar.transform.SetParent(go.transform, false);
+                // Along the right edge, above the horizontal bar's corner.
+                RectTransform rt = (RectTransform)bar.transform;
+                rt.anchorMin = new Vector2(1f, 0f);
+                rt.anchorMax = Vector2.one;
+                rt.pivot = Vector2.one;
+                rt.sizeDelta = new Vector2(scrollbarwidth, horizontal ? -scrollbarwidth : 0);
                 scroll.verticalScrollbar = bar;
             }
             return scroll;

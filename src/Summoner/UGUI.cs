@@ -143,11 +143,11 @@ namespace Summoner
             var panel = CodableGUI.Panel("Panel");
             if (parent == null)
             {
-                panel.rectTransform.SetParent(CodableGUI.canvas.transform);
+                panel.rectTransform.SetParent(CodableGUI.canvas.transform, false);
             }
             else
             {
-                panel.rectTransform.SetParent(parent);
+                panel.rectTransform.SetParent(parent, false);
             }
             var rt = panel.rectTransform;
             // This must run after SetParent, since the anchor compensation measures the parent's

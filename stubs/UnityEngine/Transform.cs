@@ -133,10 +133,10 @@ namespace UnityEngine
         [NonSerialized] internal Vector2 m_SizeDelta = new Vector2(100f, 100f);
         [NonSerialized] internal Vector2 m_AnchoredPosition = Vector2.zero;
 
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
+        public Vector2 anchorMin { get { return m_AnchorMin; } set { Resize(() => m_AnchorMin = value); } }
+        public Vector2 anchorMax { get { return m_AnchorMax; } set { Resize(() => m_AnchorMax = value); } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
-        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
+        public Vector2 sizeDelta { get { return m_SizeDelta; } set { Resize(() => m_SizeDelta = value); } }
         public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
 
         private Rect ParentRect
@@ -184,7 +184,7 @@ namespace UnityEngine
             set
             {
                 Vector2 offset = value - offsetMin;
-                m_SizeDelta -= offset;
+                Resize(() => m_SizeDelta -= offset);
                 m_AnchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
             }
         }
@@ -195,7 +195,7 @@ namespace UnityEngine
             set
             {
                 Vector2 offset = value - offsetMax;
-                m_SizeDelta += offset;
+                Resize(() => m_SizeDelta += offset);
                 m_AnchoredPosition += Vector2.Scale(offset, m_Pivot);
             }
         }
@@ -211,7 +211,28 @@ namespace UnityEngine
             int i = (int)axis;
             Vector2 sd = m_SizeDelta;
             sd[i] = size - ParentRect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-            m_SizeDelta = sd;
+            Resize(() => m_SizeDelta = sd);
+        }
+
+        /// <summary>
+        /// Makes a change, then sends OnRectTransformDimensionsChange to each active object, this one
+        /// or below it, whose size the change altered, as Unity does.
+        /// </summary>
+        private void Resize(Action change)
+        {
+            var sizes = new List<KeyValuePair<RectTransform, Vector2>>();
+            Collect(this, sizes);
+            change();
+            foreach (var pair in sizes)
+                if (pair.Key.rect.size != pair.Value && pair.Key.m_GameObject.activeInHierarchy)
+                    foreach (Component c in pair.Key.m_GameObject.m_Components.ToArray())
+                        if (c is MonoBehaviour) Engine.CallMessage(c, "OnRectTransformDimensionsChange");
+        }
+
+        private static void Collect(Transform t, List<KeyValuePair<RectTransform, Vector2>> sizes)
+        {
+            if (t is RectTransform rt) sizes.Add(new KeyValuePair<RectTransform, Vector2>(rt, rt.rect.size));
+            foreach (Transform child in t.m_Children) Collect(child, sizes);
         }
     }
 }

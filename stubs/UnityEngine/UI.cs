@@ -157,8 +157,13 @@ namespace UnityEngine.EventSystems
             {
                 if (!t.gameObject.activeInHierarchy) continue;
                 bool handled = false;
+                // As in Unity, a handler's exception is logged and the event goes on.
                 foreach (Component c in t.gameObject.GetComponents<Component>())
-                    if (c is T handler && (!(c is Behaviour b) || b.enabled)) { action(handler); handled = true; }
+                    if (c is T handler && (!(c is Behaviour b) || b.enabled))
+                    {
+                        try { action(handler); } catch (Exception e) { Debug.LogException(e); }
+                        handled = true;
+                    }
                 if (handled) return t.gameObject;
             }
             return null;

@@ -53,6 +53,11 @@ namespace Summoner.UI
             BindingHolder holder = AssetManager.LoadGameObjectPooledSync(assetName).GetComponent<BindingHolder>();
             holder.transform.SetParent(anchor);
             holder.GetComponent<RectTransform>().localScale = Vector3.one;
+            // A view handed out again by the pool gets a new controller: the old one was disposed with it.
+            if (holder.UIController.Holder == null)
+            {
+                holder.UIController = null;
+            }
             return holder.UIController;
         }
 

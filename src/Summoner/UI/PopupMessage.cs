@@ -31,6 +31,11 @@ namespace Summoner.UI
             // positions it.
             holder.transform.localPosition = Vector3.zero;
             holder.transform.GetComponent<RectTransform>().localScale = Vector3.one;
+            // A view handed out again by the pool gets a new controller: the old one was disposed with it.
+            if (holder.UIController.Holder == null)
+            {
+                holder.UIController = null;
+            }
 
             return holder.UIController;
         }

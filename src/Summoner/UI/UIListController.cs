@@ -101,7 +101,11 @@ namespace Summoner.UI
             holder.transform.SetParent(anchor);
             holder.transform.localScale = Vector3.one;
 
-            holder.UIController.Holder = holder;
+            // A view handed out again by the pool gets a new controller: the old one was disposed with it.
+            if (holder.UIController.Holder == null)
+            {
+                holder.UIController = null;
+            }
             // Start runs before ReStart, so a reused pooled view is reinitialised after its holder
             // is attached.
             holder.UIController.Start();
@@ -283,7 +287,7 @@ namespace Summoner.UI
             }
             else
             {
-                // With equal counts, a view with a mismatched, unpooled prefab starts no preload
+                // With equal counts, a view with a mismatched, unpooled prefab starts a preload
                 // here. It is swapped on a later frame once the pool holds that prefab.
                 for (int i = 0; i < _uicontrollerList.Count; i++)
                 {
@@ -295,6 +299,12 @@ namespace Summoner.UI
                             RemoveItemUI(_uicontrollerList[i]);
                             _uicontrollerList[i] = CreateItemUIController(assetName, _anchor);
                             _uicontrollerList[i].SetModule(_moduleList[i]);
+                        }
+                        else if (!_preloadList.Contains(assetName))
+                        {
+                            _preloadList.Add(assetName);
+                            _preloadQueue.Enqueue(assetName);
+                            CheckPreloadItems();
                         }
                     }
                 }
