@@ -104,8 +104,16 @@ public static class Player
         scene.SetActive(false);
         Component component = scene.AddComponent(script);
         SceneObjects(component);
-        foreach (var set in sets) SetField(component, set.Key, set.Value);
-        if (curve != null) HandCurve(component, curve);
+        try
+        {
+            foreach (var set in sets) SetField(component, set.Key, set.Value);
+            if (curve != null) HandCurve(component, curve);
+        }
+        catch (ArgumentException e)
+        {
+            Console.Error.WriteLine(e.Message);
+            return 2;
+        }
         scene.SetActive(true);
 
         var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -204,7 +212,9 @@ public static class Player
     {
         var library = ScriptableObject.CreateInstance<Summoner.CurveLib>();
         library.Reset();
-        ((Summoner.CurveDemo)component).OnSetCurve(library.CurveList.First(c => c.Name == name));
+        Summoner.CurveData item = library.CurveList.FirstOrDefault(c => c.Name == name);
+        if (item == null) throw new ArgumentException("no curve named " + name);
+        ((Summoner.CurveDemo)component).OnSetCurve(item);
     }
 
     /// <summary>A point from "x,y" (or "x,y,z").</summary>
@@ -237,7 +247,15 @@ public static class Player
             field = t.GetField(name, flags | BindingFlags.DeclaredOnly);
         if (field == null) throw new ArgumentException("no field " + name + " on " + component.GetType().Name);
         Type type = field.FieldType;
-        object value = type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        object value;
+        try
+        {
+            value = type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+        catch (Exception e) when (e is FormatException || e is OverflowException || e is InvalidCastException || e is ArgumentException)
+        {
+            throw new ArgumentException("--set " + name + ": \"" + text + "\" is not a " + type.Name);
+        }
         field.SetValue(component, value);
     }
 }

@@ -14,10 +14,13 @@ public class WebsocketTest : MonoBehaviour
 
     string _text = "Hello";
 
+    /// <summary>The echo socket; the servers stub serves this one.</summary>
+    public string url = "ws://127.0.0.1:8088/Echo";
+
     // Use this for initialization
     void Start()
     {
-        _ws = new WebSocket("ws://127.0.0.1:8088/Echo");
+        _ws = new WebSocket(url);
         _ws.OnMessage += OnMessage;
         _ws.OnOpen += OnOpen;
         _ws.OnClose += OnClose;

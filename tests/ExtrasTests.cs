@@ -69,6 +69,8 @@ public class ExtrasTests
         AnimationCurve quad = lib.CurveList.First(c => c.Name == "easeInQuad").Curve;
         Assert.Equal(0.25f, quad.Evaluate(0.5f), 2);
         Assert.Equal(1f, quad.Evaluate(1f), 3);
+        Assert.Equal(-0.0997f, lib.CurveList.First(c => c.Name == "easeInOutBack").Curve.Evaluate(0.25f), 3);
+        Assert.Equal(-0.1175f, lib.CurveList.First(c => c.Name == "easeInOutElastic").Curve.Evaluate(0.4f), 3);
         Assert.Equal(5f, new EaseFunction().customEase(2f, 8f, 0.5f, lib.CurveList.First(c => c.Name == "linear").Curve), 3);
     }
 
@@ -78,6 +80,13 @@ public class ExtrasTests
         string output = Scene.Play("Summoner.CurveDemo", "--curve", "linear", "--frames", "20", "--slide", "1", "--press", "Use Scale", "--dump");
         Assert.Contains("Slider \"1\" | Label \"1\"", output);
         Assert.Contains("Toggle \"[x] Use Scale\"", output);
+        // A mistake in the command is named, and the player ends with 2.
+        var errors = new System.IO.StringWriter();
+        System.Console.SetError(errors);
+        Assert.Equal(2, Player.Run(new[] { "Summoner.CurveDemo", "--curve", "easeOutBoing" }, false));
+        Assert.Equal(2, Player.Run(new[] { "Summoner.CurveDemo", "--set", "endpos=far" }, false));
+        System.Console.SetError(new System.IO.StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
+        Assert.Equal("no curve named easeOutBoing\n--set endpos: \"far\" is not a Single\n", errors.ToString().Replace("\r", ""));
 
         Scene.New();
         var demo = new GameObject("demo").AddComponent<CurveDemo>();
@@ -132,17 +141,19 @@ public class ExtrasTests
     [Fact]
     public void WebsocketTest_echoes_what_is_sent_and_logs_its_close()
     {
+        // A port of the test's own, so the servers stub may run beside it.
+        int port = FileServer.FreePort();
         string output;
-        using (new EchoServer(8088))
+        using (new EchoServer(port))
         {
-            output = Scene.Play("WebsocketTest", "--frames", "60", "--type", "Hi", "--press", "Send", "--wait", "40");
+            output = Scene.Play("WebsocketTest", "--set", "url=ws://127.0.0.1:" + port + "/Echo", "--frames", "60", "--type", "Hi", "--press", "Send", "--wait", "40");
         }
         string[] logs = output.Split('\n').Where(l => l.StartsWith("[Log]")).Select(l => l.TrimEnd('\r')).ToArray();
         Assert.Equal("[Log] System.EventArgs", logs[0]);
         Assert.Contains("[Log] Hi", logs);
         Assert.EndsWith(" - 1005", logs.Last());
 
-        string refused = Scene.Play("WebsocketTest", "--frames", "2");
+        string refused = Scene.Play("WebsocketTest", "--set", "url=ws://127.0.0.1:" + FileServer.FreePort() + "/Echo", "--frames", "2");
         Assert.Contains("[Log] An exception has occurred while connecting. - 1006", refused);
     }
 

@@ -126,7 +126,8 @@ public class InputCameraTests
         var distances = new List<float>();
         rpg.onFocused += () => focused++;
         rpg.onDistanceChanged += distances.Add;
-        Scene.Capture(() => { for (int i = 0; i < 120 && focused == 0; i++) Frame(); });
+        // A shake during the opening focus plays over it, and the focus still ends in Follow.
+        Scene.Capture(() => { Frame(); rpg.Shake(); for (int i = 0; i < 120 && focused == 0; i++) Frame(); });
         Assert.Equal(1, focused);
         Assert.Equal(CameraMode.Follow, Mode(rpg));
         Assert.True(Vector3.Distance(camera.transform.position, rpg.TargetPos) < 0.01f);
@@ -143,13 +144,13 @@ public class InputCameraTests
         Assert.Contains(rpg.MaxValue, distances);
 
         rpg.Shake();
-        Assert.Equal(CameraMode.Shake, Mode(rpg));
-        for (int i = 0; i < 30; i++) Frame();
-        Assert.Equal(CameraMode.Follow, Mode(rpg));
-
+        Frame();
         rpg.Reset();
         Assert.Equal(10f, rpg.CurValue);
         Assert.Equal(30f, rpg.XAngle);
+        Frame(() => Input.Scroll(1));
+        Assert.Equal(CameraMode.Follow, Mode(rpg));
+        Assert.NotEqual(10f, rpg.CurValue);
     }
 
     [Fact]
@@ -176,11 +177,17 @@ public class InputCameraTests
 
         MSG.Broadcast("msg_enter_delay");
         Assert.Equal(CameraMode.Wait, Mode(rts));
+        rts.Shake();
+        for (int i = 0; i < 30; i++) Frame();
         MSG.Broadcast("msg_exit_delay");
         Assert.Equal(CameraMode.Follow, Mode(rts));
         rts.Shake();
-        for (int i = 0; i < 30; i++) Frame();
+        Frame();
+        rts.Reset();
+        float distance = rts.CurValue;
+        Frame(() => Input.Scroll(5));
         Assert.Equal(CameraMode.Follow, Mode(rts));
+        Assert.Equal(distance - 5f, rts.CurValue, 3);
         Engine.Quit();
     }
 

@@ -387,8 +387,6 @@ namespace Summoner {
             _OriginPos = this.Curcam.transform.position;
             _OriginRot = this.Curcam.transform.rotation;
             _LaunchShake = true;
-            // The shake runs as the Shake state, whose end returns to the mode it left.
-            _fsm.ChangeState(CameraMode.Shake);
         }
         /// <summary>
         /// 当前视距,当大于最小值而小于最大值时有效
@@ -419,7 +417,7 @@ namespace Summoner {
         /// </summary>
         public void FocusTarget()
         {
-            // Shake and Follow updates stop while Focus is active, until it reaches its target.
+            // Follow updates stop while Focus is active, until it reaches its target.
             _fsm.ChangeState(CameraMode.Focus);
         }
         /// <summary>
@@ -464,10 +462,9 @@ namespace Summoner {
                     }
                     else
                     {
-                        // The state machine is only restored here, once the decay is finished.
+                        // The shake played over the current mode, which stays as it is.
                         _LaunchShake = false;//摇晃结束
                         _ShakeStep = 0;
-                        _fsm.ReturnToLastState(); //返回到其他状态
                     }
                 }
             }
@@ -519,6 +516,7 @@ namespace Summoner {
             // The pose is applied before the shake and state updates, so a shake offset written
             // this frame is replaced by the Lerp next frame.
             AdjustCamera(); //调整相机
+            UpdateShake();//更新相机状态
             if (_fsm != null)
             {
                 _fsm.Update();

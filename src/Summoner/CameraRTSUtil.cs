@@ -323,8 +323,6 @@ namespace Summoner
             _OriginPos = Curcam.transform.position;
             _OriginRot = Curcam.transform.rotation;
             _LaunchShake = true;
-            // The shake runs as the Shake state, whose end returns to the mode it left.
-            _fsm.ChangeState(CameraMode.Shake);
         }
 
         public void FocusTarget()
@@ -366,7 +364,6 @@ namespace Summoner
                     // Clearing the step lets the next Shake call replay the curve from the start.
                     _LaunchShake = false;
                     _ShakeStep = 0f;
-                    _fsm.ReturnToLastState();
                 }
             }
         }
@@ -409,6 +406,7 @@ namespace Summoner
         void Update()
         {
             AdjustCamera();
+            UpdateShake();
 
             if (_fsm != null)
                 _fsm.Update();

@@ -89,16 +89,16 @@ namespace Summoner
             return 7.5625f * t * t + 0.984375f;
         }
 
-        static float InBack(float t)
+        static float InBack(float t, float s = 1.70158f)
         {
-            const float s = 1.70158f;
             return t * t * ((s + 1f) * t - s);
         }
 
-        static float InElastic(float t)
+        /// <summary>p is the period: 0.3 for in and out, 0.45 for in-out, as in the standard equations.</summary>
+        static float InElastic(float t, float p = 0.3f)
         {
             if (t <= 0f || t >= 1f) return t;
-            return -Mathf.Pow(2f, 10f * (t - 1f)) * Mathf.Sin((t - 1.075f) * 2f * Mathf.PI / 0.3f);
+            return -Mathf.Pow(2f, 10f * (t - 1f)) * Mathf.Sin((t - 1f - p / 4f) * 2f * Mathf.PI / p);
         }
 
         static Func<float, float> Ease(EaseType type)
@@ -130,12 +130,12 @@ namespace Summoner
                 case EaseType.easeInBounce: return t => 1f - OutBounce(1f - t);
                 case EaseType.easeOutBounce: return OutBounce;
                 case EaseType.easeInOutBounce: return t => InOut(x => 1f - OutBounce(1f - x), t);
-                case EaseType.easeInBack: return InBack;
+                case EaseType.easeInBack: return t => InBack(t);
                 case EaseType.easeOutBack: return t => 1f - InBack(1f - t);
-                case EaseType.easeInOutBack: return t => InOut(InBack, t);
-                case EaseType.easeInElastic: return InElastic;
+                case EaseType.easeInOutBack: return t => InOut(x => InBack(x, 1.70158f * 1.525f), t);
+                case EaseType.easeInElastic: return t => InElastic(t);
                 case EaseType.easeOutElastic: return t => 1f - InElastic(1f - t);
-                case EaseType.easeInOutElastic: return t => InOut(InElastic, t);
+                case EaseType.easeInOutElastic: return t => InOut(x => InElastic(x, 0.45f), t);
                 case EaseType.punch: return t => Mathf.Sin(t * Mathf.PI * 6f) * (1f - t);
                 default: return t => t;
             }
