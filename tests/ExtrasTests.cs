@@ -82,10 +82,11 @@ public class ExtrasTests
         Assert.Contains("Toggle \"[x] Use Scale\"", output);
         // A mistake in the command is named, and the player ends with 2.
         var errors = new System.IO.StringWriter();
+        System.IO.TextWriter console = System.Console.Error;
         System.Console.SetError(errors);
         Assert.Equal(2, Player.Run(new[] { "Summoner.CurveDemo", "--curve", "easeOutBoing" }, false));
         Assert.Equal(2, Player.Run(new[] { "Summoner.CurveDemo", "--set", "endpos=far" }, false));
-        System.Console.SetError(new System.IO.StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
+        System.Console.SetError(console);
         Assert.Equal("no curve named easeOutBoing\n--set endpos: \"far\" is not a Single\n", errors.ToString().Replace("\r", ""));
 
         Scene.New();

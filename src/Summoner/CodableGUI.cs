@@ -172,26 +172,24 @@ namespace Summoner
             scroll.content = content;
             if (horizontal)
             {
-                Scrollbar bar = Scrollbar("Scrollbar Horizontal", width, scrollbarwidth, UnityEngine.UI.Scrollbar.Direction.LeftToRight);
+                Scrollbar bar = Scrollbar("Scrollbar Horizontal", vertical ? -scrollbarwidth : 0, scrollbarwidth, UnityEngine.UI.Scrollbar.Direction.LeftToRight);
                 bar.transform.SetParent(go.transform, false);
-                // Along the bottom edge, short of the vertical bar's corner.
+                // Along the bottom edge, short of the vertical bar's corner: its size is relative to the view's.
                 RectTransform rt = (RectTransform)bar.transform;
                 rt.anchorMin = Vector2.zero;
                 rt.anchorMax = new Vector2(1f, 0f);
                 rt.pivot = Vector2.zero;
-                rt.sizeDelta = new Vector2(vertical ? -scrollbarwidth : 0, scrollbarwidth);
                 scroll.horizontalScrollbar = bar;
             }
             if (vertical)
             {
-                Scrollbar bar = Scrollbar("Scrollbar Vertical", scrollbarwidth, height, UnityEngine.UI.Scrollbar.Direction.BottomToTop);
+                Scrollbar bar = Scrollbar("Scrollbar Vertical", scrollbarwidth, horizontal ? -scrollbarwidth : 0, UnityEngine.UI.Scrollbar.Direction.BottomToTop);
                 bar.transform.SetParent(go.transform, false);
-                // Along the right edge, above the horizontal bar's corner.
+                // Along the right edge, above the horizontal bar's corner: its size is relative to the view's.
                 RectTransform rt = (RectTransform)bar.transform;
                 rt.anchorMin = new Vector2(1f, 0f);
                 rt.anchorMax = Vector2.one;
                 rt.pivot = Vector2.one;
-                rt.sizeDelta = new Vector2(scrollbarwidth, horizontal ? -scrollbarwidth : 0);
                 scroll.verticalScrollbar = bar;
             }
             return scroll;
