@@ -66,37 +66,46 @@ public class DatabaseTests
             DBMgr.SetCacheValue("hero.1.items[3]", 9);
             DBMgr.SetCacheValue<BsonValue>("hero.1.bag", new BsonDocument());
             DBMgr.SetCacheValue("hero.1.bag[gem]", 5);
+            DBMgr.SetCacheValue("hero.1.tags", new List<string> { "brave", "quick" });
 
             Assert.Equal("Ixla", DBMgr.GetCacheValue<string>("hero.1.name"));
             Assert.Equal(7L, DBMgr.GetCacheValue<long>("hero.1.level"));
             Assert.Equal("Tia", DBMgr.GetCacheValue<Pet>("hero.1.pet").Name);
             Assert.Equal(9, DBMgr.GetCacheValue<int>("hero.1.items[3]"));
             Assert.Equal(5, DBMgr.GetCacheValue<int>("hero.1.bag[gem]"));
-            Assert.Equal(new[] { "hero.1.name", "hero.1.level", "hero.1.pet", "hero.1.items", "hero.1.items[3]", "hero.1.bag", "hero.1.bag[gem]" }, changed);
+            Assert.Equal("quick", DBMgr.GetCacheValue<string>("hero.1.tags[1]"));
+            Assert.Equal(new[] { "hero.1.name", "hero.1.level", "hero.1.pet", "hero.1.items", "hero.1.items[3]", "hero.1.bag", "hero.1.bag[gem]", "hero.1.tags" }, changed);
             DBMgr.UnregisterValueChangedEvent(changed.Add);
             DBMgr.Instance.Dispose();
         }
     }
 
     [Fact]
-    public void Cache_paths_end_at_a_missing_step()
+    public void Cache_paths_read_a_missing_step_as_default_and_build_missing_containers()
     {
         using (var world = OpenDatabase())
         {
             DBMgr.SetCacheValue("top", 1);
             DBMgr.SetCacheValue("a.x", 2);
             DBMgr.SetCacheValue<BsonValue>("a.bag", new BsonDocument { ["gem"] = 5 });
-            Assert.Throws<NullReferenceException>(() => DBMgr.GetCacheValue<int>("a.missing.top"));
-            Assert.Throws<NullReferenceException>(() => DBMgr.GetCacheValue<int>("nothing[1]"));
+            Assert.Equal(0, DBMgr.GetCacheValue<int>("a.missing.top"));
+            Assert.Equal(0, DBMgr.GetCacheValue<int>("nothing[1]"));
+            Assert.Null(DBMgr.GetCacheValue<string>("a.bag[gem].name"));
             string log = Scene.Capture(() =>
             {
                 DBMgr.SetCacheValue("a.x.deeper", 3);
                 DBMgr.SetCacheValue("nothing[1]", 4);
                 DBMgr.SetCacheValue("a.bag[gem].deeper", 5);
+                DBMgr.SetCacheValue("slots[2].gem", 6);
+                DBMgr.SetCacheValue("box[lid].color", "red");
             });
-            Assert.Equal(3, log.Split('\n').Count(l => l.StartsWith("[Error] No more property")));
+            Assert.Equal(2, log.Split('\n').Count(l => l.StartsWith("[Error] No more property")));
             Assert.Equal(2, DBMgr.GetCacheValue<int>("a.x"));
             Assert.Equal(5, DBMgr.GetCacheValue<int>("a.bag[gem]"));
+            Assert.Equal(4, DBMgr.GetCacheValue<int>("nothing[1]"));
+            Assert.Equal(6, DBMgr.GetCacheValue<int>("slots[2].gem"));
+            Assert.Equal(0, DBMgr.GetCacheValue<int>("slots[5].gem"));
+            Assert.Equal("red", DBMgr.GetCacheValue<string>("box[lid].color"));
             DBMgr.Instance.Dispose();
         }
     }
@@ -111,6 +120,9 @@ public class DatabaseTests
             Assert.Equal(2, regen.Duration);
             Assert.Equal("Poison", DBMgr.GetConfigValue<string>("Buff.3.Name"));
             Assert.Equal(-10, DBMgr.GetConfigValue<int>("Buff.3.Amount"));
+            Assert.Equal(-10L, DBMgr.GetConfigValue<long>("Buff.3.Amount"));
+            Assert.Null(DBMgr.GetConfigTableValue<BuffDef>("9"));
+            Assert.Equal(0, DBMgr.GetConfigValue<int>("Buff.9.Amount"));
             Assert.Equal(new[] { "Heal", "Regen", "Poison", "Haste" }, DBMgr.GetConfigTableCollection<BuffDef>("Buff").FindAll().Select(b => b.Name));
             Assert.Equal("Start", DBMgr.GetConfigValue<string>("LanguageEN.3.EN"));
             Assert.Equal("ui_welcome", DBMgr.GetConfigTableValue<LanguageSCHDef>("4").LanguageID);
@@ -119,6 +131,8 @@ public class DatabaseTests
             DBMgr.SetConfigValue("Buff.3.Amount", -12);
             Assert.Equal("Venom", DBMgr.GetConfigValue<string>("Buff.3.Name"));
             Assert.Equal(-12, DBMgr.GetConfigValue<int>("Buff.3.Amount"));
+            DBMgr.SetConfigValue("Buff.3.Targets", new List<int> { 1, 2 });
+            Assert.Equal(2, DBMgr.GetConfigValue<int>("Buff.3.Targets[1]"));
             regen.Amount = 6;
             DBMgr.SetConfigValue("Buff.2", regen);
             DBMgr.SetConfigValue("Buff.2", regen);
@@ -138,6 +152,7 @@ public class DatabaseTests
             DBMgr.SetProfileValue("player.me.tweet", tweet);
             DBMgr.SetProfileValue("player.me.title", "Captain");
             DBMgr.SetProfileValue("player", "me", "gold", 120);
+            DBMgr.SetProfileValue("player.me.bag", new List<int> { 3, 4 });
             DBMgr.Instance.Dispose();
 
             new DBMgr().Init();
@@ -145,6 +160,7 @@ public class DatabaseTests
             Assert.Equal("ixla", DBMgr.GetProfileValue<MyTestData>("player", "me", "tweet").username);
             Assert.Equal("Captain", DBMgr.GetProfileValue<string>("player.me.title"));
             Assert.Equal(120, DBMgr.GetProfileValue<int>("player.me.gold"));
+            Assert.Equal(4, DBMgr.GetProfileValue<int>("player.me.bag[1]"));
             DBMgr.Instance.Dispose();
         }
     }

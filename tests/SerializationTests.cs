@@ -136,6 +136,35 @@ public class SerializationTests
         Assert.Equal("Ann", ((IDictionary<string, object>)back["hero"])["Name"].ToString());
     }
 
+    public class Loadout
+    {
+        public Badge[] badges;
+        public int[] levels;
+        public Badge[] spare;
+        public Dictionary<string, int> scores;
+        public int z;
+    }
+
+    [Fact]
+    public void MsgPackSerializer_converts_plain_arrays_and_maps_and_packs_lists_of_plain_packs()
+    {
+        var schema = new List<ProtocolData>
+        {
+            new ProtocolData { name = "badges", type = "list", subtype = new SubType { type = "pack" } },
+            new ProtocolData { name = "levels", type = "list", subtype = new SubType { type = "int" } },
+            new ProtocolData { name = "scores", type = "map", subtype = new SubType { type = "int" } },
+            new ProtocolData { name = "z", type = "int" },
+        };
+        var loadout = new Loadout { badges = new[] { new Badge { Name = "Ann", Level = 3 } }, levels = new[] { 1, 2 }, scores = new Dictionary<string, int> { ["p"] = 4 }, z = 7 };
+        SortedDictionary<string, object> values = MsgPackSerializer.ConvertToDictionary(loadout);
+        Assert.Null(values["spare"]);
+        IDictionary<string, object> back = MsgPackSerializer.Unpack(MsgPackSerializer.Pack(values, schema), schema);
+        Assert.Equal("Ann", ((IDictionary<string, object>)((IList<object>)back["badges"])[0])["Name"].ToString());
+        Assert.Equal(new object[] { 1, 2 }, (IList<object>)back["levels"]);
+        Assert.Equal(4, ((IDictionary<string, object>)back["scores"])["p"]);
+        Assert.Equal(7, back["z"]);
+    }
+
     [Fact]
     public void MsgPackSerializer_reports_a_missing_property()
     {

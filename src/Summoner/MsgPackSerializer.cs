@@ -78,7 +78,8 @@ namespace Summoner
                 case T_LIST:
                     if (format.subtype != null)
                     {
-                        if (format.subtype.type == T_PACK)
+                        // A pack without packinfo takes the generic branch below, as a plain pack.
+                        if (format.subtype.type == T_PACK && format.subtype.packinfo?.Count > 0)
                         {
                             if (format.subtype.packinfo != null && format.subtype.packinfo.Count > 0)
                             {
@@ -127,7 +128,8 @@ namespace Summoner
                 case T_MAP:
                     if (format.subtype != null)
                     {
-                        if (format.subtype.type == T_PACK)
+                        // A pack without packinfo takes the generic branch below, as a plain pack.
+                        if (format.subtype.type == T_PACK && format.subtype.packinfo?.Count > 0)
                         {
                             if (format.subtype.packinfo != null && format.subtype.packinfo.Count > 0)
                             {
@@ -185,7 +187,7 @@ namespace Summoner
                     }
                     else
                     {
-                        packer.PackDictionary(ConvertToDictionary(value));
+                        packer.PackDictionary(value as IDictionary<string, object> ?? ConvertToDictionary(value));
                     }
                     break;
                 default:
@@ -418,7 +420,8 @@ namespace Summoner
                 case T_LIST:
                     if (format.subtype != null)
                     {
-                        if (format.subtype.type == T_PACK)
+                        // A pack without packinfo takes the generic branch below, as a plain pack.
+                        if (format.subtype.type == T_PACK && format.subtype.packinfo?.Count > 0)
                         {
                             var itemData = unpacker.ReadItemData();
                             if (format.subtype.packinfo != null && format.subtype.packinfo.Count > 0)
@@ -463,7 +466,8 @@ namespace Summoner
                 case T_MAP:
                     if (format.subtype != null)
                     {
-                        if (format.subtype.type == T_PACK)
+                        // A pack without packinfo takes the generic branch below, as a plain pack.
+                        if (format.subtype.type == T_PACK && format.subtype.packinfo?.Count > 0)
                         {
                             var itemData = unpacker.ReadItemData();
                             if (format.subtype.packinfo != null && format.subtype.packinfo.Count > 0)
@@ -593,7 +597,8 @@ namespace Summoner
             var dic = new SortedDictionary<string, object>();
             foreach (var fieldInfo in fieldInfos)
             {
-                if (fieldInfo.FieldType.IsArray)
+                // Strings, numbers and null stay as they are: only objects become dictionaries.
+                if (fieldInfo.FieldType.IsArray && fieldInfo.GetValue(obj) != null && !IsPlain(fieldInfo.FieldType.GetElementType()))
                 {
                     var structList = new List<SortedDictionary<string, object>>();
                     foreach (var item in (object[])fieldInfo.GetValue(obj))
@@ -602,13 +607,13 @@ namespace Summoner
                     }
                     dic[fieldInfo.Name] = structList.ToArray();
                 }
-                else if (typeof(IDictionary).IsAssignableFrom(fieldInfo.FieldType))
+                else if (typeof(IDictionary).IsAssignableFrom(fieldInfo.FieldType) && fieldInfo.GetValue(obj) != null)
                 {
                     var structMap = new Dictionary<string, object>();
                     var idic = (IDictionary)fieldInfo.GetValue(obj);
                     foreach (var key in idic.Keys)
                     {
-                        structMap[key.ToString()] = ConvertToDictionary(idic[key]);
+                        structMap[key.ToString()] = idic[key] == null || IsPlain(idic[key].GetType()) ? idic[key] : ConvertToDictionary(idic[key]);
                     }
                     dic[fieldInfo.Name] = structMap;
                 }
@@ -618,6 +623,11 @@ namespace Summoner
                 }
             }
             return dic;
+        }
+
+        static bool IsPlain(Type type)
+        {
+            return type.IsPrimitive || type == typeof(string);
         }
     }
 }

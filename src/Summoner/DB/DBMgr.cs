@@ -187,7 +187,7 @@ namespace Summoner.DB
                     genericMethod.Invoke(null, new object[] { fullpath, value });
                 }
                 else
-                    Instance.SetValue(Instance._document, fullpath, BsonMapper.Global.ToDocument<T>(value));
+                    Instance.SetValue(Instance._document, fullpath, BsonMapper.Global.Serialize<T>(value));
             }
             else
                 Instance.SetValue(Instance._document, fullpath, ((object)value as BsonValue ?? new BsonValue(value)));
@@ -204,13 +204,17 @@ namespace Summoner.DB
             }
 
             BsonValue value = Instance.GetValue(Instance._document, fullpath);
-            if (value is BsonDocument)
+            if (value == null)
+            {
+                return default(T);
+            }
+            else if (value is BsonDocument)
             {
                 return BsonMapper.Global.ToObject<T>(value as BsonDocument);
             }
             else
             {
-                // The stored value is converted to T. A missing path gives null and throws here.
+                // The stored value is converted to T.
                 return (T)Convert.ChangeType(value.RawValue, typeof(T));
             }
         }
@@ -271,7 +275,7 @@ namespace Summoner.DB
                     genericMethod.Invoke(null, new object[] { fullpath, value });
                 }
                 else
-                    Instance.SetConfigDBValue(Instance._configdb, fullpath, BsonMapper.Global.ToDocument<T>(value));
+                    Instance.SetConfigDBValue(Instance._configdb, fullpath, BsonMapper.Global.Serialize<T>(value));
             }
             else
                 Instance.SetConfigDBValue(Instance._configdb, fullpath, ((object)value as BsonValue ?? new BsonValue(value)));
@@ -378,9 +382,9 @@ namespace Summoner.DB
                         return;
                     }
 
-                    if (value is string || typeof(T).Equals(typeof(BsonValue)) || typeof(T).IsSubclassOf(typeof(BsonValue)))
+                    if (value is string || value is System.Collections.IList || typeof(T).Equals(typeof(BsonValue)) || typeof(T).IsSubclassOf(typeof(BsonValue)))
                     {
-                        Instance.SetProfileDBValue(Instance._profiledb, fullpath, ((object)value as BsonValue ?? new BsonValue(value)));
+                        Instance.SetProfileDBValue(Instance._profiledb, fullpath, ((object)value as BsonValue ?? BsonMapper.Global.Serialize<T>(value)));
                     }
                     else
                     {
@@ -594,9 +598,10 @@ namespace Summoner.DB
             if (parts.Length == 2)
             {
                 ILiteCollection<BsonDocument> table = db.GetCollection(tableName);
-                // FindById returns null for a missing row, and document is dereferenced without a
-                // check.
+                // FindById returns null for a missing row.
                 BsonDocument document = table.FindById(new BsonValue(id));
+                if (document == null)
+                    return default(T);
                 // When the document has none of the listed id keys, _id is removed before mapping,
                 // so a type with no id member can still map. Since _id is in the list, this branch
                 // only runs if _id is already missing, which makes the Remove a no-op here.
@@ -626,7 +631,7 @@ namespace Summoner.DB
 
                 }
                 BsonDocument document = table.FindById(new BsonValue(id));
-                BsonValue bsonvalue = GetValue(document, path);
+                BsonValue bsonvalue = document == null ? null : GetValue(document, path);
 
                 if (bsonvalue == null)
                 {
@@ -651,10 +656,8 @@ namespace Summoner.DB
                 }
                 else
                 {
-                    // The cast is an unboxing cast with no conversion. If the stored raw type (for
-                    // example Int32) differs from T (for example long), it throws
-                    // InvalidCastException.
-                    return (T)bsonvalue.RawValue;
+                    // The stored raw type (for example Int32) is converted to T (for example long).
+                    return (T)Convert.ChangeType(bsonvalue.RawValue, typeof(T));
                 }
             }
         }
@@ -702,6 +705,10 @@ namespace Summoner.DB
                 {
                     int idx = parts[i].IndexOf("[");
                     string nodename = parts[i].Substring(0, idx);
+                    // A missing container is created, as missing plain keys are: an array for a
+                    // numeric bracket, a document for a key.
+                    if (!node.ContainsKey(nodename))
+                        node[nodename] = int.TryParse(parts[i].Substring(idx + 1).TrimEnd(']'), out _) ? (BsonValue)new BsonArray() : new BsonDocument();
                     if (node.ContainsKey(nodename))
                     {
                         string str = parts[i].Substring(idx + 1);
@@ -730,6 +737,8 @@ namespace Summoner.DB
                             }
                             else
                             {
+                                while (node[nodename].AsArray.Count <= index)
+                                    node[nodename].AsArray.Add(new BsonDocument());
                                 if (!node[nodename].AsArray[index].IsDocument)
                                 {
                                     ULogger.LogError(string.Format("No more item {0} here", parts[i + 1]));
@@ -755,6 +764,8 @@ namespace Summoner.DB
                             }
                             else
                             {
+                                if (!node[nodename].AsDocument.ContainsKey(str))
+                                    node[nodename].AsDocument[str] = new BsonDocument();
                                 if (!node[nodename].AsDocument[str].IsDocument)
                                 {
                                     ULogger.LogError(string.Format("No more property {0} here", parts[i + 1]));
@@ -763,12 +774,6 @@ namespace Summoner.DB
                                 node = node[nodename].AsDocument[str].AsDocument;
                             }
                         }
-                    }
-                    else
-                    {
-                        // A missing bracketed segment ends the walk: nothing is written.
-                        ULogger.LogError(string.Format("No more property {0} here", nodename));
-                        break;
                     }
                 }
             }
@@ -830,7 +835,7 @@ namespace Summoner.DB
                             }
                             else
                             {
-                                if (!node[nodename].AsArray[index].IsDocument)
+                                if (index >= node[nodename].AsArray.Count || !node[nodename].AsArray[index].IsDocument)
                                 {
                                     ULogger.LogError(string.Format("No more item {0} here", parts[i + 1]));
                                     return null;
