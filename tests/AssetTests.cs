@@ -116,12 +116,42 @@ public class AssetTests
             Assert.Same(pooled, AssetManager.LoadGameObjectPooledSync("Cube"));
 
             GameObject ball = null;
+            AssetObtainer.instance.LoadAssetAsync("Cube", null);
             AssetManager.LoadGameObjectPooledAsync("Ball", go => ball = go);
             Scene.Until(() => ball != null);
             Assert.Equal(8, ball.GetComponent<Marker>().value);
             Assert.True(AssetManager.HasPooledObject("Ball"));
             AssetManager.ClearObjectPool("Ball");
             Assert.False(AssetManager.HasPooledObject("Ball"));
+        }
+    }
+
+    [Fact]
+    public void The_update_check_compares_versions_as_numbers_and_always_calls_back()
+    {
+        using (var world = new World())
+        {
+            bool done = false;
+            PartialLoadMgr.instance.PartialLoadMissions(new List<AssetInfo>(), () => done = true);
+            Assert.True(done);
+
+            string catalogue = Path.Combine(world.ServerRoot, "assetinfos.json");
+            File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("\"1.0\"", "\"1.9\""));
+            world.InitAssets();
+            File.WriteAllText(Path.Combine(world.ServerRoot, "login.json"), "{\"group\":\"login\",\"ver\":3,\"protocols\":[]}");
+            world.AddToCatalogue("login", "UnityEngine.TextAsset", "Assets/AssetConfig/login.json", Path.Combine(world.ServerRoot, "login.json"));
+            File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("\"1.9\"", "\"1.10\""));
+            world.Reset();
+            Assert.Contains("/login.json", Requests(Scene.Capture(world.InitAssets)));
+
+            File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("\"1.10\"", "\"1.2\""));
+            world.Reset();
+            Assert.Contains("[Error] the local version number is wrong !", Scene.Capture(world.InitAssets));
+
+            world.Server.Dispose();
+            world.Reset();
+            Scene.Capture(world.InitAssets);
+            Assert.Contains("\"ver\":3", AssetManager.LoadConfigSync("login"));
         }
     }
 
@@ -246,5 +276,17 @@ public class AssetTests
         pools.PrePooled(Prefab(4), 1);
         pools.DeletePooledObject("Cube");
         Assert.Equal(0, pools.GetPoolCount("Cube"));
+
+        GameObject orc = Prefab(5);
+        orc.name = "Orc (Big)";
+        pools.PrePooled(orc, 1);
+        pools.PrePooled(orc, 1);
+        Scene.Frames(1);
+        Assert.False(orc == null);
+        Assert.Equal(2, pools.GetPoolCount("Orc (Big)"));
+        GameObject big = pools.RentPooledObject("Orc (Big)");
+        Assert.Equal("Orc (Big)", big.name);
+        pools.ReturnToPool(big);
+        Assert.Equal(2, pools.GetPoolCount("Orc (Big)"));
     }
 }

@@ -155,16 +155,53 @@ public class CoreTests
             Assert.Equal(System.TimeSpan.Zero, SyncTime.UtcToday.TimeOfDay);
             Assert.Equal(System.TimeSpan.Zero, SyncTime.Today.TimeOfDay);
         }
+        // 2023-11-14 22:13:20 UTC is already the 15th at GMT+8.
+        Assert.Equal("2023-11-15", SyncTime.TimeStampToLocalDateString(1700000000000L));
         SyncTime.SyncGMT(0, 1700000000000L);
     }
 
     [Fact]
-    public void UnityStrcutParse_reads_back_the_printed_structs()
+    public void UnityStrcutParse_reads_back_the_printed_structs_in_any_culture()
     {
+        var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        System.Globalization.CultureInfo old = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = comma;
+        try
+        {
+            Assert.Equal(new Vector3(1.5f, 2.25f, -3f), UnityStrcutParse.Vector3Parse("(1.5, 2.25, -3.0)"));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = old;
+        }
         Assert.Equal(new Vector2(1.5f, -2f), UnityStrcutParse.Vector2Parse(new Vector2(1.5f, -2f).ToString()));
         Assert.Equal(new Vector3(1f, 2.25f, -3f), UnityStrcutParse.Vector3Parse(new Vector3(1f, 2.25f, -3f).ToString()));
         Assert.Equal(new Vector4(1f, 2f, 3f, 4f), UnityStrcutParse.Vector4Parse(new Vector4(1f, 2f, 3f, 4f).ToString()));
         Assert.Equal(new Color(0f, 1f, 0.5f, 1f), UnityStrcutParse.ColorParse(new Color(0f, 1f, 0.5f, 1f).ToString()));
         Assert.Equal(new Rect(1f, 2f, 30f, 40f), UnityStrcutParse.RectParse(new Rect(1f, 2f, 30f, 40f).ToString()));
+    }
+
+    [Fact]
+    public void Vector3Extension_Formatting_cuts_the_vector_itself_to_three_decimals()
+    {
+        var v = new Vector3(1.23456f, -2.5f, 0.0004f);
+        v.Formatting();
+        Assert.Equal(1.234f, v.x, 4);
+        Assert.Equal(-2.5f, v.y, 4);
+        Assert.Equal(0f, v.z, 4);
+    }
+
+    [Fact]
+    public void PropertyCube_skips_a_block_whose_group_has_no_child_left()
+    {
+        var unit = new PropertyCube(0).RegisterProperty(1, 100, PropertyBlock.ValueAction.Addon);
+        var bonus = new PropertyCube(1).RegisterProperty(1, 20, PropertyBlock.ValueAction.Addon);
+        var percent = new PropertyCube(2).RegisterProperty(1, 10, PropertyBlock.ValueAction.Multiplication, 1);
+        unit.Attach(bonus).Attach(percent);
+        Assert.Equal(132f, unit.GetResult(1), 3);
+        unit.Detach(bonus);
+        Assert.Equal(100f, unit.GetResult(1), 3);
     }
 }

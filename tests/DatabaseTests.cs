@@ -281,6 +281,12 @@ public class DatabaseTests
             translater.CurLanguage = SystemLanguage.Chinese;
             Assert.Equal("开始", text.text);
             UnityEngine.Object.DestroyImmediate(go);
+            var blank = new UnityEngine.GameObject("Blank");
+            blank.SetActive(false);
+            blank.AddComponent<UnityEngine.UI.Text>().text = "old";
+            blank.AddComponent<UITextTranslater>();
+            blank.SetActive(true);
+            Assert.Equal("", blank.GetComponent<UnityEngine.UI.Text>().text);
             DBMgr.Instance.Dispose();
         }
     }

@@ -37,6 +37,12 @@ public class ExtrasTests
         Assert.Equal(new Vector2(1f, 1f), rt.anchorMax);
         Assert.True(min == rt.TransformPoint(rt.rect.min), min + " " + rt.TransformPoint(rt.rect.min));
         Assert.True(max == rt.TransformPoint(rt.rect.max), max + " " + rt.TransformPoint(rt.rect.max));
+
+        rt.pivot = new Vector2(0f, 1f);
+        rt.sizeDelta = new Vector2(40f, 30f);
+        UGuiUtil.SetAnchor(ref rt, LayoutMode.Stretch, LayoutMode.Stretch, false, true);
+        Assert.Equal(Vector2.zero, rt.offsetMin);
+        Assert.Equal(Vector2.zero, rt.offsetMax);
     }
 
     [Fact]

@@ -254,7 +254,7 @@ public class AssetObtainer : IDisposable
         if (obj == null)
         {
             // A failed load: the caller gets null and the queue goes on.
-            _curmission.callback(_curmission.parameter == null ? null : new LoadParam() { parameter = _curmission.parameter });
+            _curmission.callback?.Invoke(_curmission.parameter == null ? null : new LoadParam() { parameter = _curmission.parameter });
             _waitting = false;
             CheckLoadList();
             return;
@@ -294,11 +294,11 @@ public class AssetObtainer : IDisposable
         }
         if (_curmission.parameter == null)
         {
-            _curmission.callback(result);
+            _curmission.callback?.Invoke(result);
         }
         else
         {
-            _curmission.callback(new LoadParam() { obj = result, parameter = _curmission.parameter});
+            _curmission.callback?.Invoke(new LoadParam() { obj = result, parameter = _curmission.parameter});
         }
         //unload manifesttemp
         if(!AssetPath.IsEditor && !AssetPath.UseResources)

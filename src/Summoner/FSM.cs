@@ -159,8 +159,9 @@ namespace Summoner
         {
             this._isRun = false;
             // Runs the exit action but keeps the current ID. A later Resume restarts updates
-            // without calling OnStart again.
-            this.stateDict[currentStateID].OnEnd();
+            // without calling OnStart again. After End there is no state to exit.
+            if (this.stateDict.ContainsKey(currentStateID))
+                this.stateDict[currentStateID].OnEnd();
         }
 
         /// <summary>
@@ -176,7 +177,7 @@ namespace Summoner
         /// </summary>
         public void Resume()
         {
-            if (this.currentState != null)
+            if (this.stateDict.ContainsKey(this.currentStateID))
             {
                 this._isRun = true;
             }

@@ -125,10 +125,10 @@ namespace Summoner
         public void Stop()
         {
             this._isRun=false;
-            // Needs a successful Start first, since the current instance is null before it. The
+            // Before Start or after End there is no current instance and no exit action. The
             // instance is kept, so Resume continues updates without running the enter action
             // again.
-            this._curStateIns.OnEnd();
+            this._curStateIns?.OnEnd();
         }
 
         /// <summary>

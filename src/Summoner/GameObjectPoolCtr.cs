@@ -60,14 +60,15 @@ namespace Summoner
 
         GameObjectPool pool;
         string name = GetObjectName(prefab.name);
-        // The first prefab under a name is kept along with its limit. A later prefab with the same
-        // name is destroyed, after its DestroyTip is removed, and that later limit is ignored.
+        // The first prefab under a name is kept along with its limit. A later, other prefab with
+        // the same name is destroyed, after its DestroyTip is removed, and that later limit is
+        // ignored; the kept prefab itself only adds copies.
         if (!_name2prefab.ContainsKey(name))
         {
           _name2prefab[name] = prefab;
           _name2limit[name] = limit;
         }
-        else
+        else if (_name2prefab[name] != prefab)
         {
           if (prefab.GetComponent<DestroyTip>() != null)
           {
@@ -134,9 +135,8 @@ namespace Summoner
       {
         obj.SetActive(true);
       }
-      // Cuts the name at the first "(" so it matches the pool key, e.g. "Orc(Clone)" gives "Orc".
-      // Names that already contain "(" are cut there too.
-      var di = obj.name.IndexOf("(");
+      // Cuts the name at "(Clone)" so it matches the pool key, e.g. "Orc(Clone)" gives "Orc".
+      var di = obj == null ? -1 : obj.name.IndexOf("(Clone)");
       if (di > 0)
       {
         obj.name = obj.name.Substring(0, di);

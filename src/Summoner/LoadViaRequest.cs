@@ -221,6 +221,7 @@ namespace Summoner
                 // texture gives a sprite 256 by 128 units in size.
                 Sprite spr = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero, 1f);
             }
+            www.Dispose();
         }
 
         /* Download helpers and uploaders */

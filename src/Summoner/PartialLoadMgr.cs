@@ -143,6 +143,12 @@ namespace Summoner
             // Only one download runs at a time; later entries wait for OnLoaded.
             if (!_isRunning)
             {
+                // An empty queue has nothing to download: it is complete at once.
+                if (_partialqueue.Count == 0)
+                {
+                    if (this.onCompleted != null) this.onCompleted();
+                    return;
+                }
                 _isRunning = true;
 
                 _curpartial = _partialqueue.Dequeue();

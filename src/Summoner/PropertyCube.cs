@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PropertyBlockObj = Summoner.PropertyBlock;
 namespace Summoner
 {
@@ -101,9 +102,9 @@ namespace Summoner
       }
 
       chilren.Add(other);
-      // List.Sort is not stable, so children with equal groups may change order. That order
-      // matters for Replace.
-      chilren.Sort((cube1, cube2) => cube1.sortGroup.CompareTo(cube2.sortGroup));
+      // OrderBy is stable, so children with equal groups keep their attach order, which matters
+      // for Replace.
+      chilren = chilren.OrderBy(cube => cube.sortGroup).ToList();
       other.parent = this;
       rebuild();
 
@@ -151,6 +152,8 @@ namespace Summoner
     /// </summary>
     private void rebuild()
     {
+      // Snapshots are taken anew, so a group that has no child any more has none.
+      groupPropertyCubeDic.Clear();
       foreach (KeyValuePair<int, PropertyBlock> pair in propertyBlockDic)
       {
 

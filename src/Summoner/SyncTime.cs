@@ -97,9 +97,9 @@ namespace Summoner
         /// <param name="time">time stamp in milliseconds</param>
         public static string TimeStampToLocalDateString(long time)
         {
-            // Moves Now by the gap between the stamp and the current local stamp, which gives the
+            // Moves Now by the gap between the stamp and the current UTC stamp, which gives the
             // stamp's date in server local time.
-            long delta = time - GetSystemTimeStampLocal();
+            long delta = time - GetSystemTimeStampUTC();
             DateTime date = Now.AddMilliseconds(delta);
             return date.ToString("yyyy-MM-dd");
         }

@@ -70,7 +70,9 @@ namespace Summoner
                 case LayoutMode.Stretch:
                     SetAnchorSmart(ref rectTransform, 0f, axis, false, true, true);
                     SetAnchorSmart(ref rectTransform, 1f, axis, true, true, true);
-                    offsetToModify = (rectTransform.offsetMin + rectTransform.offsetMax) * 0.5f;
+                    // sizeDelta is zeroed below, and then the offsets' centre is the anchored
+                    // position, whatever the pivot.
+                    offsetToModify = rectTransform.anchoredPosition;
                     break;
             }
 

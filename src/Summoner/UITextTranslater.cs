@@ -133,13 +133,13 @@ namespace Summoner
         }
 
         /// <summary>
-        /// With an empty sign list, this indexing throws ArgumentOutOfRangeException.
+        /// Empty while the language has no entries.
         /// </summary>
         public string Sign
         {
             get 
             {
-                return SignList [Selected];
+                return SignList.Count == 0 ? string.Empty : SignList [Selected];
             }
         }
 
@@ -147,7 +147,7 @@ namespace Summoner
         {
             get
             {
-                return LocalizeUtil.Translate (Sign);
+                return SignList.Count == 0 ? string.Empty : LocalizeUtil.Translate (Sign);
             }
         }
     }

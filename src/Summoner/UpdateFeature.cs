@@ -55,7 +55,8 @@ namespace Summoner
                     // then the two are compared.
                     AssetObtainer.instance.LoadConfigFullpath(AssetPath.UpdatePath + "/" + AssetPath.AssetConfigName.ToLower() + ".json", (str) =>
                     {
-                        RemoteGameConfig = JsonSerializer.UnpackJson<GameConfigInfo>(str);
+                        // An unreachable update server leaves the local config in force.
+                        RemoteGameConfig = str == null ? LocalGameConfig : JsonSerializer.UnpackJson<GameConfigInfo>(str);
                         CheckUpdate(LocalGameConfig, RemoteGameConfig, callback);
                     });
                 }
@@ -70,9 +71,8 @@ namespace Summoner
         /// <param name="callback">回调</param>
         private static void CheckUpdate(GameConfigInfo LocalGameConfig, GameConfigInfo RemoteGameConfig, Action callback)
         {
-            // Versions are compared as strings, so "10" sorts before "9"; numbering must keep
-            // string order.
-            if (RemoteGameConfig.version.CompareTo(LocalGameConfig.version) == 0)
+            // Versions are compared part by part as numbers, so "1.10" is above "1.9".
+            if (CompareVersion(RemoteGameConfig.version, LocalGameConfig.version) == 0)
             {
                 // A saved UpdateList with equal versions means an earlier download stopped
                 // partway, so the same list is fetched again.
@@ -97,7 +97,7 @@ namespace Summoner
                     });
                 }
             }
-            else if (RemoteGameConfig.version.CompareTo(LocalGameConfig.version) > 0)
+            else if (CompareVersion(RemoteGameConfig.version, LocalGameConfig.version) > 0)
             {
                 Dictionary<string, AssetInfo> Remote_Assets = new Dictionary<string, AssetInfo>();
                 Dictionary<string, AssetInfo> Local_Assets = new Dictionary<string, AssetInfo>();
@@ -155,9 +155,31 @@ namespace Summoner
             }
             else
             {
-                // A local version above the remote one stops here and the callback never runs.
+                // A local version above the remote one is reported, and the local assets stay.
                 Debug.LogError("the local version number is wrong !");
+                if (callback != null)
+                {
+                    callback();
+                }
 			}
+        }
+
+        /// <summary>
+        /// Compares dotted versions part by part as numbers; a missing part counts as 0 and a
+        /// part that is not a number, such as the blank first-run version, as below 0.
+        /// </summary>
+        static int CompareVersion(string a, string b)
+        {
+            string[] x = a.Split('.'), y = b.Split('.');
+            for (int i = 0; i < Math.Max(x.Length, y.Length); i++)
+            {
+                int p, q;
+                p = int.TryParse(i < x.Length ? x[i] : "0", out p) ? p : -1;
+                q = int.TryParse(i < y.Length ? y[i] : "0", out q) ? q : -1;
+                if (p != q)
+                    return p.CompareTo(q);
+            }
+            return 0;
         }
 
         /// <summary>
