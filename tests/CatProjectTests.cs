@@ -84,9 +84,15 @@ public class CatProjectTests
             MSG.Broadcast("msg_change_game_part", GamePart.PveBattle);
             Assert.Equal(GamePart.PveBattle, fsm.curState);
             Assert.True(Disposed(lobby));
+            var pve = (BaseController)Field(controller, "_curController");
+            Assert.IsType<PveBattleController>(pve);
+            MSG.Broadcast("msg_change_game_part", GamePart.PvpBattle);
+            Assert.True(Disposed(pve));
+            Assert.IsType<PvpBattleController>(Field(controller, "_curController"));
+            Assert.False(Disposed(Field(controller, "_curController")));
             controller.End();
             MSG.Broadcast("msg_change_game_part", GamePart.Login);
-            Assert.Equal(GamePart.PveBattle, fsm.curState);
+            Assert.Equal(GamePart.PvpBattle, fsm.curState);
         }
     }
 
@@ -187,15 +193,23 @@ public class CatProjectTests
         drained.AddBuff(Buff(RuleType.Complete, -30, 1, 0));
         var restored = new Hero();
         restored.AddBuff(Buff(RuleType.Complete, -30, 1, 0, removed: true));
+        var lastNow = new Hero();
+        lastNow.AddBuff(Buff(RuleType.LoopNow, -30, 1, 2));
+        var lastNormal = new Hero();
+        lastNormal.AddBuff(Buff(RuleType.LoopNormal, -30, 1, 2));
         for (int i = 0; i < 100; i++)
         {
             Engine.RunFrame();
             floored.Update();
             drained.Update();
             restored.Update();
+            lastNow.Update();
+            lastNormal.Update();
         }
         Assert.Equal(10f, floored[PropertyEnum.HP]);
         Assert.Equal(0f, drained[PropertyEnum.HP]);
         Assert.Equal(50f, restored[PropertyEnum.HP]);
+        Assert.Equal(0f, lastNow[PropertyEnum.HP]);
+        Assert.Equal(0f, lastNormal[PropertyEnum.HP]);
     }
 }

@@ -173,15 +173,11 @@ namespace CatProject
                                             _buffList[i].ActiveCount--;
                                             PropertyCube cube = _onAttach(_buffList[i].Cube);
                                             _buffList[i].TimeTill = 0;
+                                            // Every periodic application is checked, the final one too.
+                                            LimitationCheckAndFix(cube, _buffList[i]);
                                             if (_buffList[i].ActiveCount == 0)
                                             {
                                                 _buffList[i].IsActive = false;
-                                            }
-                                            else
-                                            {
-                                                // The limit check runs only while applications
-                                                // remain; the final application is never clamped.
-                                                LimitationCheckAndFix(cube, _buffList[i]);
                                             }
                                         }
                                     }
@@ -206,13 +202,10 @@ namespace CatProject
                                         _buffList[i].ActiveCount--;
                                         PropertyCube cube = _onAttach(_buffList[i].Cube);
                                         _buffList[i].TimeTill = 0;
+                                        LimitationCheckAndFix(cube, _buffList[i]);
                                         if (_buffList[i].ActiveCount == 0)
                                         {
                                             _buffList[i].IsActive = false;
-                                        }
-                                        else
-                                        {
-                                            LimitationCheckAndFix(cube, _buffList[i]);
                                         }
                                     }
                                 }

@@ -86,12 +86,9 @@ namespace CatProject
             _curController.Dispose();
         }
 
-        /// <summary>
-        /// The battle stages create no controller; they start whatever _curController already
-        /// holds, which is the one the previous stage's exit disposed.
-        /// </summary>
         private void OnEnterPveBattle()
         {
+            _curController = new PveBattleController();
             _curController.Start();
         }
 
@@ -107,6 +104,7 @@ namespace CatProject
 
         private void OnEnterPvpBattle()
         {
+            _curController = new PvpBattleController();
             _curController.Start();
         }
 
