@@ -119,6 +119,21 @@ public class ExtrasTests
         for (int i = 0; i < 40; i++) { Scene.Frames(1); seen.Add(cube.transform.localScale.x); }
         Assert.Contains(seen, s => s < 1.2f);
         Assert.Contains(seen, s => s > 2.8f);
+
+        // Turning about X alone past 90 degrees stays a turn about X.
+        Scene.New();
+        demo = new GameObject("demo").AddComponent<CurveDemo>();
+        demo.OnSetCurve(lib.CurveList.First(c => c.Name == "linear"));
+        cube = Scene.Named("Cube");
+        demo.typSw = new[] { false, true, false };
+        demo.rotSw = new[] { true, false, false };
+        for (int i = 0; i < 30; i++)
+        {
+            Scene.Frames(1);
+            float angle = 270f * (float)typeof(CurveDemo).GetField("_clamp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(demo);
+            Vector3 forward = cube.transform.rotation * Vector3.forward;
+            Assert.True(Vector3.Distance(Quaternion.Euler(angle, 0f, 0f) * Vector3.forward, forward) < 0.01f, angle + " " + forward);
+        }
     }
 
     [Fact]

@@ -151,6 +151,14 @@ public class InputCameraTests
         Frame(() => Input.Scroll(1));
         Assert.Equal(CameraMode.Follow, Mode(rpg));
         Assert.NotEqual(10f, rpg.CurValue);
+
+        // Destroyed in play, the camera keeps the caller's target and hears no more input.
+        Object.Destroy(rpg);
+        Frame();
+        float last = rpg.CurValue;
+        Frame(() => Input.Scroll(1));
+        Assert.Equal(last, rpg.CurValue);
+        Assert.False(target == null);
     }
 
     [Fact]
@@ -188,6 +196,15 @@ public class InputCameraTests
         Frame(() => Input.Scroll(5));
         Assert.Equal(CameraMode.Follow, Mode(rts));
         Assert.Equal(distance - 5f, rts.CurValue, 3);
+
+        Object.Destroy(rts);
+        Frame();
+        float last = rts.CurValue;
+        Frame(() => Input.Scroll(5));
+        MSG.Broadcast("msg_enter_delay");
+        Assert.Equal(last, rts.CurValue);
+        Assert.Equal(CameraMode.Follow, Mode(rts));
+        Assert.False(target == null);
         Engine.Quit();
     }
 

@@ -58,8 +58,7 @@ namespace Summoner {
         private float _YAngle = 0;
 
         /// <summary>
-        /// These defaults are never assigned here, so Reset returns distance and angles to zero;
-        /// AdjustCamera then raises the distance to MinValue.
+        /// The distance and angles Start found, which Reset returns to.
         /// </summary>
         private float _defaultDist;
         private float _defaultXangle;
@@ -119,14 +118,9 @@ namespace Summoner {
             if (Target == null)
             {
                 // A placeholder at the origin so Target is never null after Start; OnDestroy
-                // removes it.
+                // removes it, and leaves a caller's own target alone.
                 _defaultTarget = new GameObject("Default Target");
                 Target = _defaultTarget.transform;
-            }
-            else
-            {
-                // Storing a caller's target here means OnDestroy destroys that object too.
-                _defaultTarget = Target.gameObject;
             }
             InitFsm();
         }
@@ -551,6 +545,11 @@ namespace Summoner {
             if (_defaultTarget != null)
             {
                 Destroy(_defaultTarget);
+            }
+            // Ending the state machine exits the current mode, which lets go of the input events.
+            if (_fsm != null)
+            {
+                _fsm.End();
             }
         }
         

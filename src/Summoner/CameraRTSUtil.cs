@@ -126,16 +126,11 @@ namespace Summoner
             }
 
             // A placeholder target keeps GetTargetPos and the focus code from working on a null
-            // transform; OnDestroy destroys whatever object ends up here, including a target the
-            // caller supplied.
+            // transform; OnDestroy destroys the placeholder, and leaves a caller's own target alone.
             if (Target == null)
             {
                 _defaultTarget = new GameObject("Default Target");
                 Target = _defaultTarget.transform;
-            }
-            else
-            {
-                _defaultTarget = Target.gameObject;
             }
 
             InitFsm();
@@ -413,14 +408,20 @@ namespace Summoner
         }
 
         /// <summary>
-        /// Only the target object is destroyed here; listeners and FSM hooks are released in
-        /// OnApplicationQuit.
+        /// The placeholder target is destroyed, and the message listeners and the mode's input
+        /// events are let go, so a camera destroyed in play hears nothing more.
         /// </summary>
         void OnDestroy()
         {
             if (_defaultTarget != null)
             {
                 Destroy(_defaultTarget);
+            }
+            MSG.RemoveListener(CameraMsgEnum.msg_enter_delay.ToString(), OnEnterDelay);
+            MSG.RemoveListener(CameraMsgEnum.msg_exit_delay.ToString(), OnExitDelay);
+            if (_fsm != null)
+            {
+                _fsm.End();
             }
         }
 

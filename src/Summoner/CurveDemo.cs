@@ -37,6 +37,9 @@ namespace Summoner
         private GameObject _cube = null;
         private float _clamp = 0;
         private bool _forward = true;
+        // The angles last written: eulerAngles reads back Unity's normalized angles, which past 90
+        // degrees on X turn Y and Z to 180.
+        private Vector3 _rotation = Vector3.zero;
 
         private EaseFunction _easeFun = new EaseFunction();
 
@@ -125,12 +128,12 @@ namespace Summoner
         private void TweenRotation()
         {
             var angel = _easeFun.customEase(startrot, endrot, _clamp, curve);
-            // Reading eulerAngles back returns Unity's normalized angles (0 to 360), not the
-            // values written earlier.
-            var x = rotSw[0] ? angel : _cube.transform.eulerAngles.x;
-            var y = rotSw[1] ? angel : _cube.transform.eulerAngles.y;
-            var z = rotSw[2] ? angel : _cube.transform.eulerAngles.z;
-            _cube.transform.eulerAngles = new Vector3(x, y, z);
+            // Unselected axes keep the angles written before, not the normalized read-back.
+            var x = rotSw[0] ? angel : _rotation.x;
+            var y = rotSw[1] ? angel : _rotation.y;
+            var z = rotSw[2] ? angel : _rotation.z;
+            _rotation = new Vector3(x, y, z);
+            _cube.transform.eulerAngles = _rotation;
         }
 
         private void TweenScale()
