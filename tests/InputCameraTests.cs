@@ -287,6 +287,15 @@ public class InputCameraTests
         Assert.Equal(180f, moves[moves.Count - 1].angle, 3);
         Frame(() => Input.SetAxis("Horizontal", 0f));
         Assert.Equal(2, ups);
+
+        // Switched off, the stick ignores presses and drags.
+        stick.Enabled = false;
+        int moved = moves.Count, pressed = downs;
+        EventSystem.PointerDown(area, new Vector2(300, 300));
+        EventSystem.PointerDrag(area, new Vector2(300, 500));
+        Assert.Equal(pressed, downs);
+        Assert.Equal(moved, moves.Count);
+        Assert.True(home == stick.controller.localPosition);
     }
 
     [Fact]

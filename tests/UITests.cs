@@ -82,7 +82,21 @@ public class UITests
         Assert.Equal(new List<string> { "Start" }, chooser.parameters);
         Assert.Equal("Summoner.UI.UIRouter", chooser.FunNameType);
 
+        // Choosers follow their function by name when the list is reordered or shortened.
+        FunChooser first = Prefabs.Action(holder, "Btn_First", functions[0]);
+        first.CreateSubEvents();
+        string lastName = functions[functions.Count - 1];
+        first.subEvents[1].SelectIdx = functions.Count - 1;
+        FunChooser end = Prefabs.Action(holder, "Btn_End", lastName);
+        holder.Name2TypeFunList.RemoveAt(0);
+        holder.CreateUIProperties();
+        Assert.Equal(functions[0], holder.Name2TypeFunList.Last().funName);
+        Assert.Equal(functions[0], first.FunName);
+        Assert.Equal(functions[0], first.subEvents[0].FunName);
+
         holder.SelectType = holder.UINameList.IndexOf("StartUIController");
+        Assert.Equal(lastName, end.FunName);
+        Assert.Equal(lastName, first.subEvents[1].FunName);
         Assert.Equal("IxlaTia.StartUIController", holder.TypeString);
         Assert.Equal(new[] { "Btn_StartGame" }, holder.Name2ObjectList.Select(e => e.name));
         Assert.DoesNotContain("Next", holder.Name2TypeFunList.Select(f => f.funName));
@@ -179,6 +193,16 @@ public class UITests
             list.ScrollToTop();
             Assert.Equal(1f, scroll.normalizedPosition.y);
 
+            // An item scrolled out and back in is bound to the copy the pool hands it.
+            var item = (ItemChessController)list[0];
+            BindingHolder old = item.Holder;
+            item.GetOutOfScrollRect();
+            while (AssetManager.LoadGameObjectPooledSync("Chess") != old.gameObject) { }
+            item.GetInsideOfScrollRect();
+            Assert.NotSame(old, item.Holder);
+            Assert.Same(item.Holder.Name2UIObjects["Btn_Click"].obj, item.Btn_Click);
+            Assert.Null(new ItemChessController(null).Holder);
+
             modules.Add(new ItemChessModule());
             modules.Add(new Step2RankModule("StepingDialogue"));
             Scene.Until(() => list.Count == 4);
@@ -212,6 +236,22 @@ public class UITests
             Scene.Frames(5);
             Assert.Equal(new object[] { true, null }, results);
             Assert.DoesNotContain(root.Cast<Transform>(), t => t.gameObject.activeSelf);
+
+            // A modal dialogue disposed without Hide gives its backdrop back too.
+            var modal = new DialogueMessage("StepingDialogue", new Step2RankModule("", 0f, true), (RectTransform)root, null);
+            modal.Show();
+            modal.Dispose();
+            Assert.DoesNotContain(root.Cast<Transform>(), t => t.gameObject.activeSelf);
+
+            // Ending the feature drops what is still queued.
+            panel.CreateDialogue("StepingDialogue", new Step2RankModule("", 0f, true), results.Add, TextAnchor.MiddleCenter);
+            panel.CreateDialogue("RankingDialogue", new RankingModule("", 0.1f), results.Add, TextAnchor.MiddleCenter);
+            Scene.Frames(1);
+            var feature = (DialogueFeature)typeof(UIControllerBase).GetField("_dialogueFeature", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+            feature.End();
+            string ended = Scene.Capture(() => Scene.Frames(6));
+            Assert.Equal(2, results.Count);
+            Assert.DoesNotContain("[Error]", ended);
         }
     }
 
@@ -259,6 +299,14 @@ public class UITests
             Assert.True(huds.HasHudAlready("again"));
             Assert.Same(hud, canvas.GetComponentsInChildren<BindingHolder>().Single(h => h.name == "StepingDialogue"));
             Assert.Equal(Vector2.zero, ((RectTransform)hud.transform).anchoredPosition);
+            // A marker whose view is destroyed elsewhere is dropped, and the others still follow.
+            huds.AddFollowHud("StepingDialogue", "gone", new FollowHudModuleBase());
+            Object.DestroyImmediate(canvas.GetComponentsInChildren<BindingHolder>().First(h => h.name == "StepingDialogue" && h != hud).gameObject);
+            huds.Update();
+            Assert.False(huds.HasHudAlready("gone"));
+            again.Position = camera.ViewportToWorldPoint(new Vector3(0.75f, 0.5f, 10f));
+            huds.Update();
+            Assert.Equal(new Vector2(480f, 0f), ((RectTransform)hud.transform).anchoredPosition);
             huds.End();
             Assert.Empty(canvas.GetComponentsInChildren<BindingHolder>().Where(h => h.name == "StepingDialogue"));
             GameObject first = AssetManager.LoadGameObjectPooledSync("StepingDialogue");

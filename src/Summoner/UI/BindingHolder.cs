@@ -480,6 +480,7 @@ namespace Summoner.UI {
             _type = type.ToString();
             _name2TypeFunList = funNames;
             SetParameters();
+            _curFunName = FunName;
         }
 
         /// <summary>
@@ -570,11 +571,11 @@ namespace Summoner.UI {
                 return _name2TypeFunList;
             }
             // Selection is tracked by function name, not index. When the list changes and the
-            // index now points at another function, it is moved back to the saved name. If that
-            // name is gone, the stale index is kept.
+            // index now points at another function, or past the shorter list's end, it is moved
+            // back to the saved name. If that name is gone, the stale index is kept.
             set {
                 _name2TypeFunList = value;
-                if (FunName != _curFunName) {
+                if (_selectIdx >= _name2TypeFunList.Count || FunName != _curFunName) {
                     for (int i = 0; i < _name2TypeFunList.Count; i++) {
                         if (_curFunName == _name2TypeFunList[i].funName) {
                             _selectIdx = i;
@@ -631,6 +632,7 @@ namespace Summoner.UI {
             _type = type.ToString();
             _name2TypeFunList = funNames;
             SetParameters();
+            _curFunName = FunName;
         }
 
         void SetParameters() {
@@ -697,7 +699,7 @@ namespace Summoner.UI {
             }
             set {
                 _name2TypeFunList = value;
-                if (FunName != _curFunName) {
+                if (_selectIdx >= _name2TypeFunList.Count || FunName != _curFunName) {
                     for (int i = 0; i < _name2TypeFunList.Count; i++) {
                         if (_curFunName == _name2TypeFunList[i].funName) {
                             _selectIdx = i;

@@ -137,10 +137,10 @@ namespace Summoner.UI {
         }
 
         /// <summary>
-        /// Destroys the anchor roots before Clear. Messages still queued keep references to the
-        /// destroyed roots.
+        /// Destroys the anchor roots before Clear, and drops the messages still queued for them.
         /// </summary>
         public void End() {
+            _msgQueue.Clear();
             List<TextAnchor> keys = new List<TextAnchor>(_anchor2root.Keys);
             foreach (TextAnchor key in keys) {
                 GameObject.Destroy(_anchor2root[key].gameObject);

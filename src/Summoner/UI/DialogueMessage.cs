@@ -54,11 +54,10 @@ namespace Summoner.UI
             holder.transform.SetParent(anchor);
             holder.transform.localPosition = Vector3.zero;
             holder.GetComponent<RectTransform>().localScale = Vector3.one;
-            // Only fills in the holder when the controller has none, so an existing binding is
-            // kept.
+            // A view handed out again by the pool gets a new controller: the old one was disposed with it.
             if (holder.UIController.Holder == null)
             {
-                holder.UIController.Holder = holder;
+                holder.UIController = null;
             }
             return holder.UIController;
         }
@@ -75,6 +74,7 @@ namespace Summoner.UI
                 if (_modelPanel != null)
                 {
                     AssetManager.DeleteAsset(_modelPanel);
+                    _modelPanel = null;
                 }
             }
             _controller.Close();
@@ -91,8 +91,8 @@ namespace Summoner.UI
         private bool disposedValue = false;
 
         /// <summary>
-        /// Disposing the controller also runs its Close, so calling Hide first is not required for
-        /// cleanup.
+        /// Disposing the controller also runs its Close, and a backdrop Hide has not returned is
+        /// returned here, so calling Hide first is not required for cleanup.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -100,6 +100,11 @@ namespace Summoner.UI
             {
                 if (disposing)
                 {
+                    if (_modelPanel != null)
+                    {
+                        AssetManager.DeleteAsset(_modelPanel);
+                        _modelPanel = null;
+                    }
                     _controller.Dispose();
                 }
                 disposedValue = true;

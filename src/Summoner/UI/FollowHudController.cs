@@ -105,10 +105,10 @@ namespace Summoner.UI
                     }
                     else
                     {
-                        // A controller whose holder is gone is dropped here, while its module
-                        // entry stays in _name2module.
+                        // A controller whose holder is gone is dropped here, with its module entry.
                         _name2controller[names[i]].Dispose();
                         _name2controller.Remove(names[i]);
+                        _name2module.Remove(names[i]);
                     }
                 }
             }

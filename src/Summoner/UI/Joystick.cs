@@ -338,8 +338,9 @@ namespace Summoner.UI
 
         public void OnPointerDown(PointerEventData eventData)
         {
-            // While in cooldown, presses and drags are ignored, but release still fires onTouchUp.
-            if (IsCooldown)
+            // While in cooldown or switched off, presses and drags are ignored, but release still
+            // fires onTouchUp.
+            if (IsCooldown || !enabled_)
             {
                 return;
             }
@@ -374,7 +375,7 @@ namespace Summoner.UI
 
         public void OnDrag(PointerEventData eventData)
         {
-            if (IsCooldown)
+            if (IsCooldown || !enabled_)
             {
                 return;
             }

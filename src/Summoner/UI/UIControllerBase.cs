@@ -35,7 +35,7 @@ namespace Summoner.UI
             }
             // Pool clones are named like "Name(Clone)"; the suffix is cut so the name can be
             // loaded again.
-            _prefabName = FilterName(holder.name);
+            _prefabName = holder == null ? _prefabName : FilterName(holder.name);
             this.Start();
             this.ReStart();
         }
@@ -533,6 +533,8 @@ namespace Summoner.UI
         public virtual void GetInsideOfScrollRect()
         {
             _holder = AssetManager.LoadGameObjectPooledSync(_prefabName).GetComponent<BindingHolder>();
+            // The pool may hand back another copy: elements and button actions are bound to it.
+            SetRefRelations();
         }
 
         #region IDisposable Support

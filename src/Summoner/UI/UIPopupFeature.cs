@@ -123,6 +123,12 @@ namespace Summoner.UI
 
         public void End()
         {
+            // Live messages give their views back before the roots and pools go.
+            foreach (var msg in _msgList)
+            {
+                msg.End();
+            }
+            _msgList.Clear();
             // Keys are copied first because the dictionary is cleared after the loop.
             var list = new List<TextAnchor>(_anchor2root.Keys);
             foreach (var key in list)

@@ -72,9 +72,9 @@ namespace Summoner.UI
             BindingHolder holder = AssetManager.LoadGameObjectSync(assetName).GetComponent<BindingHolder>();
             // A prefab whose controller is not a UIPanelControllerBase makes this cast throw.
             UIPanelControllerBase uIController = (UIPanelControllerBase)holder.UIController;
-            uIController.Anchor = parent;
             if (uIController != null)
             {
+                uIController.Anchor = parent;
                 if (module != null)
                 {
                     uIController.SetModule(module);
