@@ -104,7 +104,8 @@ public static class CameraMethod
     /// </summary>
     public static float GetCameraMaxSize2D(this Camera camera, Bounds bounds)
     {
-        if (bounds.size.x >= bounds.size.y)
+        // The height governs unless the width, over the camera's aspect, needs more.
+        if (bounds.size.x / camera.aspect <= bounds.size.y)
         {
 
             // Half the height rounded to 0.01: a height of 3.456 gives 346 * 0.005, which is 1.73.
@@ -118,8 +119,8 @@ public static class CameraMethod
 
             float max = Mathf.Abs(bounds.min.x - bounds.max.x) * 100;
 
-            // When the box is taller, its width divided by aspect gives the required vertical
-            // extent.
+            // When the box is wider than the view's shape, its width divided by aspect gives the
+            // required vertical extent.
             max = max / camera.aspect;
 
             return Mathf.RoundToInt(max) * 0.005f;

@@ -57,7 +57,7 @@ public class CharacterAssembler : MonoBehaviour {
 		List<Matrix4x4> bindPoses = new List<Matrix4x4>();
 		for(int i = 0; i < boneArray.Count; i++)
 		{
-			bindPoses.Add(boneArray[i].worldToLocalMatrix*transform.worldToLocalMatrix);
+			bindPoses.Add(boneArray[i].worldToLocalMatrix*transform.localToWorldMatrix);
 		}
 		
 		combinedMeshes.Add(baseMeshRenderer);
@@ -155,7 +155,8 @@ public class CharacterAssembler : MonoBehaviour {
 		CombineInstance tempCombine;
 		tempCombine = new CombineInstance ();
 		tempCombine.mesh = smr.sharedMesh;
-		tempCombine.transform = smr.transform.localToWorldMatrix;
+		// Into this object's space, the space the bind poses start from.
+		tempCombine.transform = transform.worldToLocalMatrix * smr.transform.localToWorldMatrix;
 		combineInstances.Add (tempCombine);
 	}
 

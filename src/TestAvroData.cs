@@ -54,7 +54,7 @@ public class TestAvroData : MonoBehaviour
 
     private System.Collections.IEnumerator LoadSchemaByWWW()
     {
-        using (var request = new WWW(Application.dataPath + "/test.avro"))
+        using (var request = new WWW("file://" + Application.dataPath + "/test.avro"))
         {
             // The request has finished only after this yield, so bytes and error are read after
             // it.
@@ -62,6 +62,7 @@ public class TestAvroData : MonoBehaviour
             if (!string.IsNullOrEmpty(request.error))
             {
                 _log = "string.IsNullOrEmpty(request.error): " + request.error;
+                yield break;
             }
 
             MemoryStream ms = new MemoryStream(request.bytes);

@@ -81,4 +81,15 @@ public class WebsocketTest : MonoBehaviour
             _ws.Close();
         }
     }
+
+    /// <summary>
+    /// Destroyed in play, the socket is closed too, so its threads call no handler of this object.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (_ws != null)
+        {
+            _ws.Close();
+        }
+    }
 }

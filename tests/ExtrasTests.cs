@@ -158,6 +158,30 @@ public class ExtrasTests
         Assert.Equal(new[] { 2, 3 }, mesh.boneWeights.Skip(4).Take(2).Select(w => w.boneIndex0));
         Assert.Equal(4, mesh.bindposes.Length);
         Assert.DoesNotContain(root.GetComponentsInChildren<SkinnedMeshRenderer>(), r => r != combined);
+
+        // Turned and scaled, the parts built under the character rest turned and scaled with it;
+        // the head (vertices 4 to 7), parented keeping its world pose, rests where it was.
+        var turned = new GameObject("Turned");
+        turned.SetActive(false);
+        turned.AddComponent<CharacterAssembler>();
+        Prefabs.Character(turned.transform);
+        turned.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+        turned.transform.localScale = new Vector3(2f, 2f, 2f);
+        Scene.Capture(() => { turned.SetActive(true); Scene.Frames(1); });
+        Vector3[] rest = RestPose(combined), turnedRest = RestPose(turned.GetComponent<SkinnedMeshRenderer>());
+        for (int i = 0; i < rest.Length; i++)
+        {
+            Vector3 expected = i >= 4 && i < 8 ? rest[i] : turned.transform.TransformPoint(root.transform.InverseTransformPoint(rest[i]));
+            Assert.True(Vector3.Distance(expected, turnedRest[i]) < 0.001f, i + ": " + turnedRest[i]);
+        }
+    }
+
+    /// <summary>Where skinning puts each vertex (one bone each, as the player builds them) while the bones stand as they were bound.</summary>
+    private static Vector3[] RestPose(SkinnedMeshRenderer smr)
+    {
+        Matrix4x4[] bindposes = smr.sharedMesh.bindposes;
+        return smr.sharedMesh.vertices.Zip(smr.sharedMesh.boneWeights, (v, w) =>
+            smr.bones[w.boneIndex0].localToWorldMatrix.MultiplyPoint3x4(bindposes[w.boneIndex0].MultiplyPoint3x4(v))).ToArray();
     }
 
     [Fact]

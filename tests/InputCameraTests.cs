@@ -238,7 +238,9 @@ public class InputCameraTests
         Vector3 world = camera.ScreenToWorldPos2D(new Vector2(Screen.width, Screen.height / 2f));
         Assert.Equal(3f + camera.orthographicSize * camera.aspect, world.x, 3);
         Assert.Equal(2f, world.y, 3);
-        Assert.Equal(0.5f, camera.GetCameraMaxSize2D(new Bounds(Vector3.zero, new Vector3(3f, 1f, 1f))), 3);
+        // On a 16:9 view a box 3 wide needs half a height of 3 / (16/9) / 2; one 3 tall needs 1.5.
+        Assert.Equal(0.845f, camera.GetCameraMaxSize2D(new Bounds(Vector3.zero, new Vector3(3f, 1f, 1f))), 3);
+        Assert.Equal(1.5f, camera.GetCameraMaxSize2D(new Bounds(Vector3.zero, new Vector3(1f, 3f, 1f))), 3);
         Rect worldRect = camera.InWorldRect2D(new Bounds(new Vector3(3f, 2f, 0f), new Vector3(2f, 2f, 2f)));
         Assert.Equal(3f, worldRect.center.x, 3);
         Assert.Equal(2f, worldRect.center.y, 3);
