@@ -74,6 +74,7 @@ public class DatabaseTests
             Assert.Equal(9, DBMgr.GetCacheValue<int>("hero.1.items[3]"));
             Assert.Equal(5, DBMgr.GetCacheValue<int>("hero.1.bag[gem]"));
             Assert.Equal("quick", DBMgr.GetCacheValue<string>("hero.1.tags[1]"));
+            Assert.Equal(new List<string> { "brave", "quick" }, DBMgr.GetCacheValue<List<string>>("hero.1.tags"));
             Assert.Equal(new[] { "hero.1.name", "hero.1.level", "hero.1.pet", "hero.1.items", "hero.1.items[3]", "hero.1.bag", "hero.1.bag[gem]", "hero.1.tags" }, changed);
             DBMgr.UnregisterValueChangedEvent(changed.Add);
             DBMgr.Instance.Dispose();
@@ -161,6 +162,7 @@ public class DatabaseTests
             Assert.Equal("Captain", DBMgr.GetProfileValue<string>("player.me.title"));
             Assert.Equal(120, DBMgr.GetProfileValue<int>("player.me.gold"));
             Assert.Equal(4, DBMgr.GetProfileValue<int>("player.me.bag[1]"));
+            Assert.Equal(new List<int> { 3, 4 }, DBMgr.GetProfileValue<List<int>>("player.me.bag"));
             DBMgr.Instance.Dispose();
         }
     }

@@ -212,6 +212,10 @@ namespace Summoner.DB
             {
                 return BsonMapper.Global.ToObject<T>(value as BsonDocument);
             }
+            else if (value.IsArray)
+            {
+                return BsonMapper.Global.Deserialize<T>(value);
+            }
             else
             {
                 // The stored value is converted to T.
@@ -653,6 +657,10 @@ namespace Summoner.DB
                     }
 
                     return BsonMapper.Global.ToObject<T>(bsonDoc);
+                }
+                else if (bsonvalue.IsArray)
+                {
+                    return BsonMapper.Global.Deserialize<T>(bsonvalue);
                 }
                 else
                 {
