@@ -81,19 +81,16 @@ namespace Summoner
                         // A pack without packinfo takes the generic branch below, as a plain pack.
                         if (format.subtype.type == T_PACK && format.subtype.packinfo?.Count > 0)
                         {
-                            if (format.subtype.packinfo != null && format.subtype.packinfo.Count > 0)
+                            var byteArrList = new List<byte[]>();
+                            foreach (var item in (object[])value)
                             {
-                                var byteArrList = new List<byte[]>();
-                                foreach (var item in (object[])value)
-                                {
-                                    var ms = new MemoryStream();
-                                    var itemPacker = Packer.Create(ms);
-                                    format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
-                                    DoPack((IDictionary<string, object>)item, itemPacker, format.subtype.packinfo);
-                                    byteArrList.Add(ms.ToArray());
-                                }
-                                packer.PackArray(byteArrList.ToArray());
+                                var ms = new MemoryStream();
+                                var itemPacker = Packer.Create(ms);
+                                format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
+                                DoPack((IDictionary<string, object>)item, itemPacker, format.subtype.packinfo);
+                                byteArrList.Add(ms.ToArray());
                             }
+                            packer.PackArray(byteArrList.ToArray());
                         }
                         else
                         {
@@ -131,19 +128,16 @@ namespace Summoner
                         // A pack without packinfo takes the generic branch below, as a plain pack.
                         if (format.subtype.type == T_PACK && format.subtype.packinfo?.Count > 0)
                         {
-                            if (format.subtype.packinfo != null && format.subtype.packinfo.Count > 0)
+                            var byteDic = new Dictionary<string, byte[]>();
+                            foreach (var item in (IDictionary<string, object>)value)
                             {
-                                var byteDic = new Dictionary<string, byte[]>();
-                                foreach (var item in (IDictionary<string, object>)value)
-                                {
-                                    var ms = new MemoryStream();
-                                    var itemPacker = Packer.Create(ms);
-                                    format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
-                                    DoPack((IDictionary<string, object>)item.Value, itemPacker, format.subtype.packinfo);
-                                    byteDic[item.Key] = ms.ToArray();
-                                }
-                                packer.PackMap(byteDic);
+                                var ms = new MemoryStream();
+                                var itemPacker = Packer.Create(ms);
+                                format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
+                                DoPack((IDictionary<string, object>)item.Value, itemPacker, format.subtype.packinfo);
+                                byteDic[item.Key] = ms.ToArray();
                             }
+                            packer.PackMap(byteDic);
                         }
                         else
                         {
@@ -424,18 +418,15 @@ namespace Summoner
                         if (format.subtype.type == T_PACK && format.subtype.packinfo?.Count > 0)
                         {
                             var itemData = unpacker.ReadItemData();
-                            if (format.subtype.packinfo != null && format.subtype.packinfo.Count > 0)
+                            IList<IDictionary<string, object>> resList = new List<IDictionary<string, object>>();
+                            foreach (var item in itemData.AsEnumerable())
                             {
-                                IList<IDictionary<string, object>> resList = new List<IDictionary<string, object>>();
-                                foreach (var item in itemData.AsEnumerable())
-                                {
-                                    var strSteam = new MemoryStream(item.AsBinary());
-                                    var itemUnpacker = Unpacker.Create(strSteam);
-                                    format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
-                                    resList.Add(DoUnpack(itemUnpacker, format.subtype.packinfo));
-                                }
-                                return resList;
+                                var itemStream = new MemoryStream(item.AsBinary());
+                                var itemUnpacker = Unpacker.Create(itemStream);
+                                format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
+                                resList.Add(DoUnpack(itemUnpacker, format.subtype.packinfo));
                             }
+                            return resList;
                         }
                         else
                         {
@@ -446,8 +437,8 @@ namespace Summoner
                                 if (format.subtype.type == T_LIST || format.subtype.type == T_MAP ||
                                     format.subtype.type == T_PACK)
                                 {
-                                    var strSteam = new MemoryStream(item.AsBinary());
-                                    var itemUnpacker = Unpacker.Create(strSteam);
+                                    var itemStream = new MemoryStream(item.AsBinary());
+                                    var itemUnpacker = Unpacker.Create(itemStream);
                                     resList.Add(UnpackInDeed(itemUnpacker,
                                         new ProtocolData
                                         {
@@ -470,20 +461,16 @@ namespace Summoner
                         if (format.subtype.type == T_PACK && format.subtype.packinfo?.Count > 0)
                         {
                             var itemData = unpacker.ReadItemData();
-                            if (format.subtype.packinfo != null && format.subtype.packinfo.Count > 0)
+                            var resMap = new Dictionary<string, object>();
+
+                            foreach (var item in itemData.AsDictionary())
                             {
-
-                                var resMap = new Dictionary<string, object>();
-
-                                foreach (var item in itemData.AsDictionary())
-                                {
-                                    var strSteam = new MemoryStream(item.Value.AsBinary());
-                                    var itemUnpacker = Unpacker.Create(strSteam);
-                                    format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
-                                    resMap[item.Key.ToString()] = DoUnpack(itemUnpacker, format.subtype.packinfo);
-                                }
-                                return resMap;
+                                var itemStream = new MemoryStream(item.Value.AsBinary());
+                                var itemUnpacker = Unpacker.Create(itemStream);
+                                format.subtype.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
+                                resMap[item.Key.ToString()] = DoUnpack(itemUnpacker, format.subtype.packinfo);
                             }
+                            return resMap;
                         }
                         else
                         {
@@ -496,8 +483,8 @@ namespace Summoner
                                 if (format.subtype.type == T_LIST || format.subtype.type == T_MAP ||
                                        format.subtype.type == T_PACK)
                                 {
-                                    var strSteam = new MemoryStream(item.Value.AsBinary());
-                                    var itemUnpacker = Unpacker.Create(strSteam);
+                                    var itemStream = new MemoryStream(item.Value.AsBinary());
+                                    var itemUnpacker = Unpacker.Create(itemStream);
                                     resMap[item.Key.ToString()] = UnpackInDeed(itemUnpacker,
                                         new ProtocolData
                                         {
@@ -523,8 +510,8 @@ namespace Summoner
                         {
                             throw new Exception("can not get pack byte array");
                         }
-                        var strSteam = new MemoryStream(buffers);
-                        var itemUnpacker = Unpacker.Create(strSteam);
+                        var itemStream = new MemoryStream(buffers);
+                        var itemUnpacker = Unpacker.Create(itemStream);
                         format.packinfo.Sort((s1, s2) => string.CompareOrdinal(s1.name, s2.name));
                         return DoUnpack(itemUnpacker, format.packinfo);
                     }

@@ -41,7 +41,6 @@ namespace Summoner
 
         private void OnLanguageChanged()
         {
-            string originSign = Sign;
             // Forces SignList to rebuild from the newly loaded language.
             _signList.Clear ();
             // Keeps the index if it still fits the new list, and otherwise falls back to the first

@@ -123,13 +123,13 @@ namespace Summoner.DB
         // 从本地 Resources 预拷贝一个 DB 数据库
         void CopyDBFromResource(string binaryFile)
         {
-            TextAsset assset = Resources.Load<TextAsset>(binaryFile);
-            if (assset == null)
+            TextAsset asset = Resources.Load<TextAsset>(binaryFile);
+            if (asset == null)
                 return;     // 暂时不输出任何警告信息
             using (FileStream fs = new FileStream(LiteDBUnity.DBPath + "/" + binaryFile + ".txt", FileMode.Create))
             {
                 BinaryWriter writer = new BinaryWriter(fs);
-                writer.Write(assset.bytes);
+                writer.Write(asset.bytes);
                 writer.Close();
                 fs.Close();
             }
@@ -379,7 +379,7 @@ namespace Summoner.DB
                 {
                     string[] parts = fullpath.Split('.');
                     // Split on '.' always yields at least two parts once the path contains '.', so
-                    // this check never triggers. Listeners are notified at 464 and again at 472.
+                    // this check never triggers. Listeners are notified at the end of this branch and again below.
                     if (parts.Length < 2)
                     {
                         ULogger.LogError("It is not a full path !");
