@@ -4,7 +4,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Summoner;
 
 namespace Summoner
 {
@@ -268,7 +267,7 @@ public class AssetObtainer : IDisposable
         else
         {
             _lruRef[_curmission.name].count++;
-            ChangeLRNOrder(_curmission.name);
+            ChangeLRUOrder(_curmission.name);
         }
         object result = null;
         if (_curmission.type == "UnityEngine.GameObject")
@@ -432,7 +431,7 @@ public class AssetObtainer : IDisposable
     }
     #endregion
     #region Private Functions
-    private void ChangeLRNOrder(string name)
+    private void ChangeLRUOrder(string name)
     {
     }
     /// <summary>
@@ -445,7 +444,6 @@ public class AssetObtainer : IDisposable
         string filterStr = str;
         if (idx > 0)
             filterStr = str.Substring(0, idx);
-        idx = 0;
         idx = filterStr.IndexOf("(Clone)");
         if (idx > 0)
             filterStr = filterStr.Substring(0, idx);
@@ -475,10 +473,10 @@ public class AssetObtainer : IDisposable
                     _poolCtr.ReturnToPool(obj as GameObject);
                 }
                 else
-                {           
-                    if ((obj as GameObject).GetComponent<DestroyTip>() !=null)
-                    {                                            
-                        (obj as GameObject).GetComponent<DestroyTip>().CanDestoryed = true;
+                {
+                    if (tip != null)
+                    {
+                        tip.CanDestoryed = true;
                     }
                     UnityEngine.Object.Destroy(obj);
                 }

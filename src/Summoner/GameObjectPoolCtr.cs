@@ -136,10 +136,10 @@ namespace Summoner
         obj.SetActive(true);
       }
       // Cuts the name at "(Clone)" so it matches the pool key, e.g. "Orc(Clone)" gives "Orc".
-      var di = obj == null ? -1 : obj.name.IndexOf("(Clone)");
-      if (di > 0)
+      var cloneIndex = obj == null ? -1 : obj.name.IndexOf("(Clone)");
+      if (cloneIndex > 0)
       {
-        obj.name = obj.name.Substring(0, di);
+        obj.name = obj.name.Substring(0, cloneIndex);
       }
       return obj;
     }

@@ -189,8 +189,7 @@ namespace Summoner
         {
             // Loads and returns the bundle at once; nothing is instantiated, and the caller must
             // pull the assets out itself.
-            AssetBundle _bundle = AssetBundleManager.instance.LoadAssetBundleSync(assetName.ToLower () + ".unity3d");
-            return _bundle;
+            return AssetBundleManager.instance.LoadAssetBundleSync(assetName.ToLower () + ".unity3d");
         }
 
         ///////////////AssetBundle工作流

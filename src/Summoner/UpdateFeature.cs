@@ -86,8 +86,8 @@ namespace Summoner
                 }
                 else
                 {
-                    List<AssetInfo> losterDatas = JsonSerializer.UnpackJson<List<AssetInfo>>(ppvalue);
-                    PartialLoadMgr.instance.PartialLoadMissions(losterDatas, delegate ()
+                    List<AssetInfo> pendingAssets = JsonSerializer.UnpackJson<List<AssetInfo>>(ppvalue);
+                    PartialLoadMgr.instance.PartialLoadMissions(pendingAssets, delegate ()
                     {
                         if (callback != null)
                         {
