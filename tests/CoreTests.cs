@@ -23,7 +23,7 @@ public class CoreTests
         }
         fsm[Mode.Run].TransitionList.Add(new Transition<Mode> { conditions = new Func<bool>[] { () => true, () => tired }, nextState = Mode.Idle });
         var changes = new List<Mode>();
-        fsm.RegisterStateCahngeEvent(changes.Add);
+        fsm.RegisterStateChangeEvent(changes.Add);
 
         fsm.Start(Mode.Walk);
         fsm.Update();

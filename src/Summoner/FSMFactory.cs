@@ -42,7 +42,7 @@ namespace Summoner
             _fsm.Jump(state);
         }
 
-        public void RegisterStateCahngeEvent(Action<S> action)
+        public void RegisterStateChangeEvent(Action<S> action)
         {
             _fsm.OnStateChanged += action;
         }

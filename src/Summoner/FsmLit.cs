@@ -245,7 +245,7 @@ namespace Summoner
             }
         }
 
-        public void RegisterStateCahngeEvent(Action<S> action)
+        public void RegisterStateChangeEvent(Action<S> action)
         {
             _fsm.OnStateChanged += action;
         }
