@@ -223,8 +223,8 @@ public class InputCameraTests
         Assert.True(view.CheckInViewRange(near));
         Assert.False(view.CheckInViewRange(middle));
         Assert.True(view.CheckInPreloadRange(middle));
-        Assert.True(RangeDetectUtil.CheckInRanderRange(camera, near));
-        Assert.False(RangeDetectUtil.CheckInRanderRange(camera, new Bounds(new Vector3(50f, 0f, 5f), Vector3.one)));
+        Assert.True(RangeDetectUtil.CheckInRenderRange(camera, near));
+        Assert.False(RangeDetectUtil.CheckInRenderRange(camera, new Bounds(new Vector3(50f, 0f, 5f), Vector3.one)));
         Assert.False(RangeDetectUtil.CheckInPreloadRange(camera, 70f, 2f, 12f, new Bounds(new Vector3(0f, 0f, 20f), Vector3.one)));
         List<Vector3[]> corners = RangeDetectUtil.CameraFrustumRange(camera.projectionMatrix * camera.worldToCameraMatrix);
         Assert.Equal(camera.nearClipPlane, corners[0][0].z, 3);

@@ -417,7 +417,7 @@ namespace Summoner {
         /// <summary>
         /// 计算摇晃
         /// </summary>
-        private void CaculateShake()
+        private void CalculateShake()
         {
             this.Curcam.transform.position = new Vector3(_OriginPos.x + UnityEngine.Random.Range(-_ShakeIntensity, _ShakeIntensity) * .2f,
                                                             _OriginPos.y + UnityEngine.Random.Range(-_ShakeIntensity, _ShakeIntensity) * .2f,
@@ -442,7 +442,7 @@ namespace Summoner {
                 if (_ShakeStep < 1)
                 {
                     this._ShakeIntensity = Mathf.Clamp(this.ShakeCurve.Evaluate(this._ShakeStep), 0.01f, 0.5f);
-                    CaculateShake();
+                    CalculateShake();
                     this._ShakeStep += Time.deltaTime * ShakeSpeed;
                 }
                 else //否则 在一定时间内把摇晃减小到0
@@ -451,7 +451,7 @@ namespace Summoner {
                     // it takes about 0.17 s.
                     if (_ShakeIntensity > 0)
                     {
-                        CaculateShake();
+                        CalculateShake();
                         this._ShakeIntensity -= Time.deltaTime * ShakeSpeed;
                     }
                     else

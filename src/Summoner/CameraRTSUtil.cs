@@ -325,7 +325,7 @@ namespace Summoner
             _fsm.ChangeState(CameraMode.Focus);
         }
 
-        void CaculateShake()
+        void CalculateShake()
         {
             Curcam.transform.position = new Vector3(_OriginPos.x + UnityEngine.Random.Range(-_ShakeIntensity, _ShakeIntensity) * .2f,
                  _OriginPos.y + UnityEngine.Random.Range(-_ShakeIntensity, _ShakeIntensity) * .2f,
@@ -346,12 +346,12 @@ namespace Summoner
                     // Clamped to at least 0.01 so even a zero point on the curve still shakes, and
                     // to at most 0.5.
                     _ShakeIntensity = Mathf.Clamp(ShakeCurve.Evaluate(_ShakeStep), 0.01f, 0.5f);
-                    CaculateShake();
+                    CalculateShake();
                     _ShakeStep += Time.deltaTime * ShakeSpeed;
                 }
                 else if (_ShakeIntensity > 0)
                 {
-                    CaculateShake();
+                    CalculateShake();
                     _ShakeIntensity -= Time.deltaTime * ShakeSpeed;
                 }
                 else

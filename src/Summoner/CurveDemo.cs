@@ -127,11 +127,11 @@ namespace Summoner
 
         private void TweenRotation()
         {
-            var angel = _easeFun.customEase(startrot, endrot, _clamp, curve);
+            var angle = _easeFun.customEase(startrot, endrot, _clamp, curve);
             // Unselected axes keep the angles written before, not the normalized read-back.
-            var x = rotSw[0] ? angel : _rotation.x;
-            var y = rotSw[1] ? angel : _rotation.y;
-            var z = rotSw[2] ? angel : _rotation.z;
+            var x = rotSw[0] ? angle : _rotation.x;
+            var y = rotSw[1] ? angle : _rotation.y;
+            var z = rotSw[2] ? angle : _rotation.z;
             _rotation = new Vector3(x, y, z);
             _cube.transform.eulerAngles = _rotation;
         }

@@ -16,7 +16,7 @@ namespace Summoner
         {
             CurveList.Clear();
 
-            var type = new EaseFunction();
+            var easeFunction = new EaseFunction();
 
             // Builds one entry per EaseType name, each with a fresh 8-digit id, so every reset
             // changes the Guids of all entries.
@@ -31,7 +31,7 @@ namespace Summoner
                     Guid = UniqueIdGenerator.GetDigitsID(8),
                     Name = n,
                     IsCustom = false,
-                    Curve = type.GetCurve((EaseType)Enum.Parse(typeof(EaseType), n))
+                    Curve = easeFunction.GetCurve((EaseType)Enum.Parse(typeof(EaseType), n))
                 });
             }
         }

@@ -9,16 +9,16 @@ namespace Summoner
     public float srcValue = 0;
     public float result = 0;
     public ValueAction action = ValueAction.Addon;
-    public int actionWihtSortGroup = -1;
+    public int actionWithSortGroup = -1;
 
-    public PropertyBlock(int id, float src, ValueAction action, int actionWihtSortGroup)
+    public PropertyBlock(int id, float src, ValueAction action, int actionWithSortGroup)
     {
       this.id = id;
       this.srcValue = src;
       this.action = action;
       // The result equals the source until a rebuild overwrites it.
       result = srcValue;
-      this.actionWihtSortGroup = actionWihtSortGroup;
+      this.actionWithSortGroup = actionWithSortGroup;
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PropertyBlockObj = Summoner.PropertyBlock;
 namespace Summoner
 {
   ///<summary>数值核心。
@@ -13,8 +12,8 @@ namespace Summoner
     /// above this cube's group.
     /// </summary>
     private int sortGroup = 0;
-    private Dictionary<int, PropertyBlockObj> propertyBlockDic = new Dictionary<int, PropertyBlockObj>();
-    private List<PropertyCube> chilren = new List<PropertyCube>();
+    private Dictionary<int, PropertyBlock> propertyBlockDic = new Dictionary<int, PropertyBlock>();
+    private List<PropertyCube> children = new List<PropertyCube>();
     private PropertyCube parent;
     private Dictionary<int, PropertyCube> groupPropertyCubeDic = new Dictionary<int, PropertyCube>();
 
@@ -26,19 +25,19 @@ namespace Summoner
     public PropertyCube RegisterProperty(int id, float srcVal, PropertyBlock.ValueAction action)
     {
       // Dictionary.Add throws on a duplicate id.
-      propertyBlockDic.Add(id, new PropertyBlockObj(id, srcVal, action, -1));
+      propertyBlockDic.Add(id, new PropertyBlock(id, srcVal, action, -1));
       return this;
     }
 
-    public PropertyCube RegisterProperty(int id, float srcVal, PropertyBlock.ValueAction action, int actionWihtSortGroup)
+    public PropertyCube RegisterProperty(int id, float srcVal, PropertyBlock.ValueAction action, int actionWithSortGroup)
     {
       // The target group must be below this cube's group: in a group-1 cube, 0 or -1 is accepted
       // and 1 throws.
-      if (actionWihtSortGroup >= sortGroup)
+      if (actionWithSortGroup >= sortGroup)
       {
-        throw new ArgumentException("actionWihtSortGroup", "actionWihtSortGroup must less than sortGroup!");
+        throw new ArgumentException("actionWithSortGroup", "actionWithSortGroup must less than sortGroup!");
       }
-      propertyBlockDic.Add(id, new PropertyBlockObj(id, srcVal, action, actionWihtSortGroup));
+      propertyBlockDic.Add(id, new PropertyBlock(id, srcVal, action, actionWithSortGroup));
       return this;
     }
 
@@ -101,10 +100,10 @@ namespace Summoner
         throw new ArgumentException("other", "Other's sortGroup must bigger than this!");
       }
 
-      chilren.Add(other);
+      children.Add(other);
       // OrderBy is stable, so children with equal groups keep their attach order, which matters
       // for Replace.
-      chilren = chilren.OrderBy(cube => cube.sortGroup).ToList();
+      children = children.OrderBy(cube => cube.sortGroup).ToList();
       other.parent = this;
       rebuild();
 
@@ -123,7 +122,7 @@ namespace Summoner
         return this;
       }
       // Detaching a cube that is not a child changes nothing and skips the rebuild.
-      if (chilren.Remove(child))
+      if (children.Remove(child))
       {
         child.parent = null;
         rebuild();
@@ -133,11 +132,11 @@ namespace Summoner
     }
     public void DetachAll()
     {
-      foreach (PropertyCube child in chilren)
+      foreach (PropertyCube child in children)
       {
         child.parent = null;
       }
-      chilren.Clear();
+      children.Clear();
       rebuild();
     }
     public void Clear()
@@ -164,7 +163,7 @@ namespace Summoner
         float currentSrcValue = GetSrcValue(id);
         float result = currentSrcValue;
 
-        foreach (PropertyCube cube in chilren)
+        foreach (PropertyCube cube in children)
         {
           if (cube.sortGroup != currentGroup)
           {
@@ -195,7 +194,7 @@ namespace Summoner
           PropertyBlock property = cube.GetPropertyBlock(id);
           if (property != null)
           {
-            if (property.actionWihtSortGroup == -1)
+            if (property.actionWithSortGroup == -1)
             {
               // A block with -1 takes its base from the total at the start of the current group.
               property.GetActionResult(id, currentSrcValue, ref result);
@@ -204,7 +203,7 @@ namespace Summoner
             {
               // A block naming a group uses that group's stored total. If the group has no
               // snapshot, the block is skipped.
-              PropertyCube groupCube = GetPropertyCubeByGroup(property.actionWihtSortGroup);
+              PropertyCube groupCube = GetPropertyCubeByGroup(property.actionWithSortGroup);
               if (groupCube != null)
               {
                 property.GetActionResult(id, groupCube.GetResult(id), ref result);

@@ -4,7 +4,7 @@ namespace Summoner
 {
     public class RangeDetectUtil
     {
-        public static bool CheckInRanderRange(Camera camera, Bounds bounds)
+        public static bool CheckInRenderRange(Camera camera, Bounds bounds)
         {
             // Uses the camera's full projection, the same frustum the camera renders with.
             Plane[] planes = GeometryUtility.CalculateFrustumPlanes(camera);
@@ -32,21 +32,21 @@ namespace Summoner
             Vector3[] near = new Vector3[4];
             Vector3[] far = new Vector3[4];
 
-			Plane[] panels = GeometryUtility.CalculateFrustumPlanes(mat4);
+			Plane[] planes = GeometryUtility.CalculateFrustumPlanes(mat4);
 
 			// CalculateFrustumPlanes returns left, right, bottom, top, near, far; swapping index 1
 			// and 2 gives left, bottom, right, top, so neighbouring indices are adjacent sides and
 			// each (i, i+1) pair meets at a corner.
-			Plane p = panels[1];
-			panels[1] = panels[2];
-			panels[2] = p;
+			Plane p = planes[1];
+			planes[1] = planes[2];
+			planes[2] = p;
 
 			for (int i = 0; i < 4; i++)
             {
                 // Plane 4 is near and 5 is far; each corner is where that plane meets two
                 // neighbouring side planes.
-                near[i] = Plane3Intersect(panels[4], panels[i], panels[(i + 1) % 4]);
-                far[i] = Plane3Intersect(panels[5], panels[i], panels[(i + 1) % 4]);
+                near[i] = Plane3Intersect(planes[4], planes[i], planes[(i + 1) % 4]);
+                far[i] = Plane3Intersect(planes[5], planes[i], planes[(i + 1) % 4]);
             }
 
             vecs.Add(near);

@@ -140,7 +140,7 @@ namespace Summoner
         /// </summary>
         static float Round(float value)
         {
-            return (float)Mathf.Floor(0.5f + value);
+            return Mathf.Floor(0.5f + value);
         }
 
         // Modifies the anchoredPosition of the `rect` when the anchor is changed so that the element retains its visual position.
