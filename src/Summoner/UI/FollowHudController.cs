@@ -80,7 +80,7 @@ namespace Summoner.UI
         /// Replaces only the controller's module; the position source in _name2module stays
         /// unchanged.
         /// </summary>
-        public void SetFollowHUdModule(string name, LogicModuleBase module)
+        public void SetFollowHudModule(string name, LogicModuleBase module)
         {
             if (_name2controller.ContainsKey(name))
             {

@@ -345,7 +345,6 @@ namespace Summoner.UI
                 return;
             }
             Vector3 pos = eventData.position;
-            Vector2 percentSceenPos = new Vector2(pos.x / Screen.width, pos.y / Screen.height);
             // Cancels any running spring-back so it does not fight the new touch.
             _isReset = false;
             _touchOrigin = pos;

@@ -193,8 +193,8 @@ namespace Summoner.UI
                                     // The UIRouter instance is fetched on each click through its
                                     // static Instance property.
                                     PropertyInfo pi = typeof(UIRouter).GetProperty("Instance", BindingFlags.Static | BindingFlags.Public);
-                                    var obj1 = pi.GetValue(null, null);
-                                    var obj = mi.Invoke(obj1, parameters);
+                                    var router = pi.GetValue(null, null);
+                                    var obj = mi.Invoke(router, parameters);
                                     if (obj != null && obj.GetType().Equals(typeof(bool)))
                                     {
                                         if (methodParams.Count > 0)
@@ -448,31 +448,27 @@ namespace Summoner.UI
                     {
                         if (_holder.LogicName2UIObjects.ContainsKey(_fields[i].Name))
                         {
-                            if (_holder.LogicName2UIObjects.ContainsKey(_fields[i].Name))
+                            if (_holder.LogicName2UIObjects[_fields[i].Name] != null)
                             {
-                                if (_holder.LogicName2UIObjects[_fields[i].Name] != null)
+                                Text label = (Text)_holder.LogicName2UIObjects[_fields[i].Name];
+                                object obj = _fields[i].GetValue(_module);
+                                if (obj != null)
                                 {
-                                    Text label = (Text)_holder.LogicName2UIObjects[_fields[i].Name];
-                                    object obj = _fields[i].GetValue(_module);
-                                    if (obj != null)
+                                    // Text is written only when it changed, so an unchanged
+                                    // label is not set again.
+                                    if (label.text != _fields[i].GetValue(_module).ToString())
                                     {
-                                        // Text is written only when it changed, so an unchanged
-                                        // label is not set again.
-                                        if (label.text != _fields[i].GetValue(_module).ToString())
-                                        {
-                                            label.text = _fields[i].GetValue(_module).ToString();
-                                        }
-                                    }
-                                    else
-                                    {
-                                        label.text = "";
+                                        label.text = _fields[i].GetValue(_module).ToString();
                                     }
                                 }
                                 else
                                 {
-                                    Debug.LogWarning(_fields[i].Name + " is null");
+                                    label.text = "";
                                 }
-
+                            }
+                            else
+                            {
+                                Debug.LogWarning(_fields[i].Name + " is null");
                             }
                         }
                     }

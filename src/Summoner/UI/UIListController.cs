@@ -125,7 +125,6 @@ namespace Summoner.UI
             AssetManager.DeleteAsset(itemCtrl.Holder.gameObject);
             itemCtrl.Holder = null;
             itemCtrl.Dispose();
-            itemCtrl = null;
         }
 
         /// <summary>

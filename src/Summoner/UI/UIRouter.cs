@@ -71,15 +71,15 @@ namespace Summoner.UI
         {
             BindingHolder holder = AssetManager.LoadGameObjectSync(assetName).GetComponent<BindingHolder>();
             // A prefab whose controller is not a UIPanelControllerBase makes this cast throw.
-            UIPanelControllerBase uIController = (UIPanelControllerBase)holder.UIController;
-            if (uIController != null)
+            UIPanelControllerBase uiController = (UIPanelControllerBase)holder.UIController;
+            if (uiController != null)
             {
-                uIController.Anchor = parent;
+                uiController.Anchor = parent;
                 if (module != null)
                 {
-                    uIController.SetModule(module);
+                    uiController.SetModule(module);
                 }
-                _currentUIStack.Push(uIController);
+                _currentUIStack.Push(uiController);
             }
         }
 
@@ -94,12 +94,12 @@ namespace Summoner.UI
             CurrentUI.Holder.gameObject.SetActive(false);
 
             BindingHolder holder = AssetManager.LoadGameObjectSync(assetName).GetComponent<BindingHolder>();
-            UIPanelControllerBase uIController = (UIPanelControllerBase)holder.UIController;
-            uIController.Anchor = _anchor;
+            UIPanelControllerBase uiController = (UIPanelControllerBase)holder.UIController;
+            uiController.Anchor = _anchor;
 
-            if (uIController != null)
+            if (uiController != null)
             {
-                _currentUIStack.Push(uIController);
+                _currentUIStack.Push(uiController);
             }
         }
 
@@ -111,16 +111,15 @@ namespace Summoner.UI
         public void Replace(string assetName)
         {
             //Destroy 当前栈顶ui
-            UIPanelControllerBase uIController0 = _currentUIStack.Pop();
-            uIController0.Dispose();
+            _currentUIStack.Pop().Dispose();
 
             BindingHolder holder = AssetManager.LoadGameObjectSync(assetName).GetComponent<BindingHolder>();
-            UIPanelControllerBase uIController = (UIPanelControllerBase)holder.UIController;
-            uIController.Anchor = _anchor;
+            UIPanelControllerBase uiController = (UIPanelControllerBase)holder.UIController;
+            uiController.Anchor = _anchor;
 
-            if (uIController != null)
+            if (uiController != null)
             {
-                _currentUIStack.Push(uIController);
+                _currentUIStack.Push(uiController);
             }
         }
 
@@ -129,11 +128,11 @@ namespace Summoner.UI
         public void OverLay(string assetName)
         {
             BindingHolder holder = AssetManager.LoadGameObjectSync(assetName).GetComponent<BindingHolder>();
-            UIPanelControllerBase uIController = (UIPanelControllerBase)holder.UIController;
-            uIController.Anchor = _anchor;
-            if (uIController != null)
+            UIPanelControllerBase uiController = (UIPanelControllerBase)holder.UIController;
+            uiController.Anchor = _anchor;
+            if (uiController != null)
             {
-                _currentUIStack.Push(uIController);
+                _currentUIStack.Push(uiController);
             }
         }
 
@@ -151,8 +150,7 @@ namespace Summoner.UI
             else
             {
                 //Destroy 当前栈顶ui
-                UIPanelControllerBase uIController0 = _currentUIStack.Pop();
-                uIController0.Dispose();
+                _currentUIStack.Pop().Dispose();
 
                 //启用当前栈顶ui
                 _currentUIStack.Peek().Holder.gameObject.SetActive(true);
@@ -192,8 +190,7 @@ namespace Summoner.UI
                     }
                     else
                     {
-                        UIPanelControllerBase uIController0 = _currentUIStack.Pop();
-                        uIController0.Dispose();
+                        _currentUIStack.Pop().Dispose();
                     }
                 }
             }
@@ -210,8 +207,7 @@ namespace Summoner.UI
         {
             while (_currentUIStack.Count > 0)
             {
-                UIPanelControllerBase uIController0 = _currentUIStack.Pop();
-                uIController0.Dispose();
+                _currentUIStack.Pop().Dispose();
             }
             _currentUIStack.Clear();
         }
@@ -251,8 +247,7 @@ namespace Summoner.UI
         {
             while (_currentUIStack.Count > 0)
             {
-                UIControllerBase uIController0 = _currentUIStack.Pop();
-                uIController0.Dispose();
+                _currentUIStack.Pop().Dispose();
             }
 
             _currentUIStack.Clear();
