@@ -166,7 +166,7 @@ namespace CatProject
         /// <summary>
         /// 重新计算
         /// </summary>
-        protected virtual void Recaculate()
+        protected virtual void Recalculate()
         {
 
         }

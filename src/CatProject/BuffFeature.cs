@@ -122,7 +122,7 @@ namespace CatProject
                                     // reaches Duration.
                                     if (_buffList[i].Duration > 0)
                                     {
-                                        if (_buffList[i].TimeTill < (float)_buffList[i].Duration)
+                                        if (_buffList[i].TimeTill < _buffList[i].Duration)
                                         {
                                             _buffList[i].TimeTill += UnityEngine.Time.deltaTime;
                                         }
@@ -155,16 +155,15 @@ namespace CatProject
                                         _onAttach(_buffList[i].Cube);
                                     }
 
-                                    int activeCount = _buffList[i].ActiveCount;
                                     // A source count of 1 is used up by the immediate application,
                                     // so the buff ends here without waiting.
-                                    if (activeCount == 0)
+                                    if (_buffList[i].ActiveCount == 0)
                                     {
                                         _buffList[i].IsActive = false;
                                     }
                                     else
                                     {
-                                        if (_buffList[i].TimeTill < (float)_buffList[i].Duration)
+                                        if (_buffList[i].TimeTill < _buffList[i].Duration)
                                         {
                                             _buffList[i].TimeTill += UnityEngine.Time.deltaTime;
                                         }
@@ -193,7 +192,7 @@ namespace CatProject
                             {
                                 if (_onAttach != null)
                                 {
-                                    if (_buffList[i].TimeTill < (float)_buffList[i].Duration)
+                                    if (_buffList[i].TimeTill < _buffList[i].Duration)
                                     {
                                         _buffList[i].TimeTill += UnityEngine.Time.deltaTime;
                                     }
@@ -218,7 +217,7 @@ namespace CatProject
                         {
                             if (_onAttach != null)
                             {
-                                if (_buffList[i].TimeTill < (float)_buffList[i].Duration)
+                                if (_buffList[i].TimeTill < _buffList[i].Duration)
                                 {
                                     _buffList[i].TimeTill += UnityEngine.Time.deltaTime;
                                 }

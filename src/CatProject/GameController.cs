@@ -36,11 +36,11 @@ namespace CatProject
 
                 _fsm[GamePart.Lobby].onEnterAction = OnEnterLobby;
                 _fsm[GamePart.Lobby].onUpdateAction = OnUpdateLobby;
-                _fsm[GamePart.Lobby].onExitAction = OnExistLobby;
+                _fsm[GamePart.Lobby].onExitAction = OnExitLobby;
 
                 _fsm[GamePart.PveBattle].onEnterAction = OnEnterPveBattle;
                 _fsm[GamePart.PveBattle].onUpdateAction = OnUpdatePveBattle;
-                _fsm[GamePart.PveBattle].onExitAction = OnExistPveBattle;
+                _fsm[GamePart.PveBattle].onExitAction = OnExitPveBattle;
 
                 _fsm[GamePart.PvpBattle].onEnterAction = OnEnterPvpBattle;
                 _fsm[GamePart.PvpBattle].onUpdateAction = OnUpdatePvpBattle;
@@ -81,7 +81,7 @@ namespace CatProject
             _curController.Update();
         }
 
-        private void OnExistLobby()
+        private void OnExitLobby()
         {
             _curController.Dispose();
         }
@@ -97,7 +97,7 @@ namespace CatProject
             _curController.Update();
         }
 
-        private void OnExistPveBattle()
+        private void OnExitPveBattle()
         {
             _curController.Dispose();
         }
@@ -151,11 +151,11 @@ namespace CatProject
 
             _fsm[GamePart.Lobby].onEnterAction -= OnEnterLobby;
             _fsm[GamePart.Lobby].onUpdateAction -= OnUpdateLobby;
-            _fsm[GamePart.Lobby].onExitAction -= OnExistLobby;
+            _fsm[GamePart.Lobby].onExitAction -= OnExitLobby;
 
             _fsm[GamePart.PveBattle].onEnterAction -= OnEnterPveBattle;
             _fsm[GamePart.PveBattle].onUpdateAction -= OnUpdatePveBattle;
-            _fsm[GamePart.PveBattle].onExitAction -= OnExistPveBattle;
+            _fsm[GamePart.PveBattle].onExitAction -= OnExitPveBattle;
 
             _fsm[GamePart.PvpBattle].onEnterAction -= OnEnterPvpBattle;
             _fsm[GamePart.PvpBattle].onUpdateAction -= OnUpdatePvpBattle;
