@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Summoner;
 using Summoner.UI;
-using System.Diagnostics;
-using Debug = UnityEngine.Debug;
 
 using System;
 using System.Collections.Generic;
@@ -642,8 +640,6 @@ namespace IxlaTia
         /// </summary>
         public void ShowAnswer()
         {
-            var module = (GameModule)_module;
-
             ShowChessPiece();
 
             byte one = 0;

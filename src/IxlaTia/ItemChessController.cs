@@ -42,12 +42,12 @@ namespace IxlaTia
         public override void SetValues()
         {
             base.SetValues();
-            ItemChessModule _m = (ItemChessModule)_module;
-            if (_m.entity == Entity.None)
+            ItemChessModule chess = (ItemChessModule)_module;
+            if (chess.entity == Entity.None)
             {
                 // Caching the None name resets the cache, so a piece placed here later differs
                 // from it and gets its sprite loaded.
-                _m.pieceAsset = SpriteDictionary.GetEntity(_m.entity);
+                chess.pieceAsset = SpriteDictionary.GetEntity(chess.entity);
                 if (piece.gameObject.activeSelf)
                 {
                     piece.gameObject.SetActive(false);
@@ -57,26 +57,26 @@ namespace IxlaTia
             {
                 // The piece is made visible only on a name change, so this relies on the None
                 // branch having reset the cache.
-                if (SpriteDictionary.GetEntity(_m.entity) != _m.pieceAsset)
+                if (SpriteDictionary.GetEntity(chess.entity) != chess.pieceAsset)
                 {
                     if (!piece.gameObject.activeSelf)
                     {
                         piece.gameObject.SetActive(true);
                     }
-                    _m.pieceAsset = SpriteDictionary.GetEntity(_m.entity);
-                    piece.sprite = AssetManager.FetchSpriteSync("Sprites",_m.pieceAsset);
+                    chess.pieceAsset = SpriteDictionary.GetEntity(chess.entity);
+                    piece.sprite = AssetManager.FetchSpriteSync("Sprites",chess.pieceAsset);
                 }
             }
 
             // set block
-            if (SpriteDictionary.GetBlock(_m.block) != _m.blockAsset)
+            if (SpriteDictionary.GetBlock(chess.block) != chess.blockAsset)
             {
-                _m.blockAsset = SpriteDictionary.GetBlock(_m.block);
-                block.sprite = AssetManager.FetchSpriteSync("Sprites",_m.blockAsset);
+                chess.blockAsset = SpriteDictionary.GetBlock(chess.block);
+                block.sprite = AssetManager.FetchSpriteSync("Sprites",chess.blockAsset);
             }
 
             // set click
-            if (!_m.isClick)
+            if (!chess.isClick)
             {
                 if (frame.gameObject.activeSelf)
                 {
@@ -85,7 +85,7 @@ namespace IxlaTia
             }
             // Frame visibility follows isClick, and the activeSelf checks skip SetActive calls
             // that would change nothing.
-            if (_m.isClick)
+            if (chess.isClick)
             {
                 if (!frame.gameObject.activeSelf)
                 {
@@ -101,59 +101,59 @@ namespace IxlaTia
             // so it must be assigned before the first tap.
             if (!((ItemChessModule)_module).GetOverState())
             {
-                ItemChessModule _m = (ItemChessModule)_module;
+                ItemChessModule chess = (ItemChessModule)_module;
                 
                 // Tapping a fire cell selects it. CheckClick runs first, and its return value is
                 // not used.
-                if (_m.entity == Entity.RedFire)
+                if (chess.entity == Entity.RedFire)
                 {
-                    _m.CheckClick();
-                    _m.isClick = true;
+                    chess.CheckClick();
+                    chess.isClick = true;
                 }
-                else if (_m.top != null && _m.top.isClick && _m.top.entity == Entity.RedFire)
+                else if (chess.top != null && chess.top.isClick && chess.top.entity == Entity.RedFire)
                 {
                     // Neighbours are tried top, down, left, right, and only the first match moves,
                     // so one tap makes at most one move. This cell takes the neighbour's block and
                     // piece, and the neighbour is left empty, on White and unselected.
-                    _m.top.isClick = false;
-                    _m.block = _m.top.block;
-                    _m.entity = _m.top.entity;
-                    _m.top.entity = Entity.None;
-                    _m.top.block = Block.White;
+                    chess.top.isClick = false;
+                    chess.block = chess.top.block;
+                    chess.entity = chess.top.entity;
+                    chess.top.entity = Entity.None;
+                    chess.top.block = Block.White;
                     // Both cells are updated before ShowAnswerNum and AddStep run, so both
                     // callbacks see the board after the move.
-                    _m.ShowAnswerNum();
-                    _m.AddStep();
+                    chess.ShowAnswerNum();
+                    chess.AddStep();
                 }
-                else if (_m.down != null && _m.down.isClick && _m.down.entity == Entity.RedFire)
+                else if (chess.down != null && chess.down.isClick && chess.down.entity == Entity.RedFire)
                 {
-                    _m.down.isClick = false;
-                    _m.block = _m.down.block;
-                    _m.entity = _m.down.entity;
-                    _m.down.entity = Entity.None;
-                    _m.down.block = Block.White;
-                    _m.ShowAnswerNum();
-                    _m.AddStep();
+                    chess.down.isClick = false;
+                    chess.block = chess.down.block;
+                    chess.entity = chess.down.entity;
+                    chess.down.entity = Entity.None;
+                    chess.down.block = Block.White;
+                    chess.ShowAnswerNum();
+                    chess.AddStep();
                 }
-                else if (_m.left != null &&  _m.left.isClick && _m.left.entity == Entity.RedFire)
+                else if (chess.left != null &&  chess.left.isClick && chess.left.entity == Entity.RedFire)
                 {
-                    _m.left.isClick = false;
-                    _m.block = _m.left.block;
-                    _m.entity = _m.left.entity;
-                    _m.left.entity = Entity.None;
-                    _m.left.block = Block.White;
-                    _m.ShowAnswerNum();
-                    _m.AddStep();
+                    chess.left.isClick = false;
+                    chess.block = chess.left.block;
+                    chess.entity = chess.left.entity;
+                    chess.left.entity = Entity.None;
+                    chess.left.block = Block.White;
+                    chess.ShowAnswerNum();
+                    chess.AddStep();
                 }
-                else if (_m.right != null && _m.right.isClick && _m.right.entity == Entity.RedFire)
+                else if (chess.right != null && chess.right.isClick && chess.right.entity == Entity.RedFire)
                 {
-                    _m.right.isClick = false;
-                    _m.block = _m.right.block;
-                    _m.entity = _m.right.entity;
-                    _m.right.entity = Entity.None;
-                    _m.right.block = Block.White;
-                    _m.ShowAnswerNum();
-                    _m.AddStep();
+                    chess.right.isClick = false;
+                    chess.block = chess.right.block;
+                    chess.entity = chess.right.entity;
+                    chess.right.entity = Entity.None;
+                    chess.right.block = Block.White;
+                    chess.ShowAnswerNum();
+                    chess.AddStep();
                 }
             }
            

@@ -32,7 +32,7 @@ namespace IxlaTia
     /// </summary>
     public static class SpriteDictionary
     {
-        private static Dictionary<Entity, string> name2Entity = new Dictionary<Entity, string>()
+        private static Dictionary<Entity, string> entity2Name = new Dictionary<Entity, string>()
         {
             {Entity.OneFood,"Marshmallow" },
             {Entity.TwoFood,"Sausage" },
@@ -42,7 +42,7 @@ namespace IxlaTia
             {Entity.None,"" },
         };
 
-        private static Dictionary<Block, string> name2Block = new Dictionary<Block, string>()
+        private static Dictionary<Block, string> block2Name = new Dictionary<Block, string>()
         {
             {Block.Black,"BlueBack" },
             {Block.White,"EmptyFrame" },
@@ -51,12 +51,12 @@ namespace IxlaTia
 
         public static string GetEntity(Entity entity)
         {
-            return name2Entity[entity];
+            return entity2Name[entity];
         }
 
         public static string GetBlock(Block block)
         {
-            return name2Block[block];
+            return block2Name[block];
         }
     }
 }
