@@ -3,28 +3,28 @@ using System.Collections.Generic;
 using UnityEngine;
 using Summoner;
 
+
 /// <summary>
-/// Packs a sample map with MsgPackSerializer and unpacks it again. It logs the entry count before
-/// packing, the byte length, and the entry count after unpacking.
+/// Same round trip as MsgPackMapTest, for a "list" field holding three FailClass items.
 /// </summary>
-public class MsgPackMapTest : MonoBehaviour
+public class MsgPackTest : MonoBehaviour
 {
     [NonSerialized]
-    public MapClass map = null;
+    ArrayClass array = null;
     [NonSerialized]
-    public List<ProtocolData> protocols = null;
+    List<ProtocolData> protocols = null;
 
     // Use this for initialization
     void Start()
     {
-        // The schema mirrors MapClass: one "map" field named dict whose values, through subtype,
-        // are a "pack" of FailClass's str and number fields.
+        // The entry names match the field names of ArrayClass and FailClass. A list reads its items
+        // through subtype, here a "pack" of FailClass's fields.
         protocols = new List<ProtocolData>
         {
             new ProtocolData()
             {
-                name = "dict",
-                type = "map",
+                name = "faillist",
+                type = "list",
                 subtype = new SubType()
                 {
                     type = "pack",
@@ -44,26 +44,23 @@ public class MsgPackMapTest : MonoBehaviour
                 }
             }
         };
-        // Sorting reorders only the top-level entries, by name. The nested packinfo keeps its
-        // listed order.
+        // Sorting reorders only the top-level entries, by name. With a single entry here the order
+        // is unchanged.
         protocols.Sort((ProtocolData s1, ProtocolData s2) => { return s1.name.CompareTo(s2.name); });
 
-        map = new MapClass()
+
+        // Sample data is three items, with str "1" to "3" and matching numbers 1 to 3.
+        array = new ArrayClass()
         {
-            dict = new Dictionary<string, FailClass>()
-            {
-                { "one",  new FailClass(){str = "1" ,number = 1} },
-                { "two",  new FailClass(){str = "2" ,number = 2} },
-                { "three",new FailClass(){str = "3" ,number = 3} },
-            }
+            faillist = new FailClass[3] { new FailClass { str = "1", number = 1 }, new FailClass { str = "2", number = 2 }, new FailClass { str = "3", number = 3 }, }
         };
 
-        var map_pack = MsgPackSerializer.ConvertToDictionary(map);
-        Debug.Log(map_pack.Count);
-        var map_datas = MsgPackSerializer.Pack(map_pack, this.protocols);
-        Debug.Log(map_datas.Length);
-        var parsedMap = MsgPackSerializer.Unpack(map_datas, this.protocols);
-        Debug.Log(parsedMap.Count);
+        var array_pack = MsgPackSerializer.ConvertToDictionary(array);
+        Debug.Log(array_pack.Count);
+        var array_datas = MsgPackSerializer.Pack(array_pack, this.protocols);
+        Debug.Log(array_datas.Length);
+        var parsedArray = MsgPackSerializer.Unpack(array_datas, this.protocols);
+        Debug.Log(parsedArray.Count);
     }
 
     // Update is called once per frame
@@ -72,8 +69,14 @@ public class MsgPackMapTest : MonoBehaviour
     }
 }
 
-public class MapClass
+public class FailClass
+{
+    public string str;
+    public int number;
+}
+
+public class ArrayClass
 {
     [NonSerialized]
-    public Dictionary<string, FailClass> dict;
+    public FailClass[] faillist;
 }
