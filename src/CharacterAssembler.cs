@@ -22,7 +22,7 @@ public class CharacterAssembler : MonoBehaviour {
 		// no world offset; restored at the end.
 		this.transform.position = Vector3.zero;
 		GameObject newHead = Resources.Load(headResource) as GameObject;
-		newHead = Instantiate(newHead) as GameObject;
+		newHead = Instantiate(newHead);
 		// Parented here so the head's renderer is found by GetComponentsInChildren below.
 		newHead.transform.parent = transform;
 		SkinnedMeshRenderer[] smrs = GetComponentsInChildren<SkinnedMeshRenderer>();
