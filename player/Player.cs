@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
-using EventSystems = UnityEngine.EventSystems.EventSystem;
+using EventSystem = UnityEngine.EventSystems.EventSystem;
 
 public static class Player
 {
@@ -82,9 +82,9 @@ public static class Player
                 case "--seed": UnityEngine.Random.InitState(int.Parse(value, CultureInfo.InvariantCulture)); i++; break;
                 case "--timescale": timescale = float.Parse(value, CultureInfo.InvariantCulture); i++; break;
                 case "--click": inputs.Enqueue(() => Click(value)); i++; break;
-                case "--down": inputs.Enqueue(() => Pointer(value, EventSystems.PointerDown)); i++; break;
-                case "--drag": inputs.Enqueue(() => Pointer(value, EventSystems.PointerDrag)); i++; break;
-                case "--up": inputs.Enqueue(() => Pointer(value, EventSystems.PointerUp)); i++; break;
+                case "--down": inputs.Enqueue(() => Pointer(value, EventSystem.PointerDown)); i++; break;
+                case "--drag": inputs.Enqueue(() => Pointer(value, EventSystem.PointerDrag)); i++; break;
+                case "--up": inputs.Enqueue(() => Pointer(value, EventSystem.PointerUp)); i++; break;
                 case "--net-path": Summoner.AssetPath.NetPath = value; i++; break;
                 case "--update-path": Summoner.AssetPath.UpdatePath = value; i++; break;
                 default:
@@ -191,8 +191,8 @@ public static class Player
     {
         GameObject target = Find(name);
         if (target == null) return false;
-        EventSystems.PointerDown(target, Center(target));
-        EventSystems.PointerUp(target, Center(target));
+        EventSystem.PointerDown(target, Center(target));
+        EventSystem.PointerUp(target, Center(target));
         return true;
     }
 

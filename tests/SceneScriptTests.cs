@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class ExtrasTests
+public class SceneScriptTests
 {
     [Fact]
     public void uGUITest_builds_its_controls_on_a_canvas()

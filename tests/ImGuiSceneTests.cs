@@ -4,7 +4,7 @@ using Summoner;
 using UnityEngine;
 using Xunit;
 
-public class FirstScenesTests
+public class ImGuiSceneTests
 {
     private static string[] GuiLines(string output)
     {
