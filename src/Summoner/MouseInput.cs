@@ -110,8 +110,8 @@ namespace Summoner {
                     }
                 } else if (Time.time - downTime <= flickCheckTime) {
                     Vector2 distance = pos - downPos;
-                    float sa = Mathf.Max(Time.time - downTime, Time.deltaTime);
-                    Vector2 speed = distance / sa;
+                    float elapsed = Mathf.Max(Time.time - downTime, Time.deltaTime);
+                    Vector2 speed = distance / elapsed;
                     if (Mathf.Abs(speed.x) >= flickCheckSpeed || Mathf.Abs(speed.y) >= flickCheckSpeed) {
                         if (TouchFlickEvent != null) {
                             TouchFlickEvent(speed);

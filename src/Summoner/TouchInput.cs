@@ -276,15 +276,15 @@ namespace Summoner {
                                     Vector2 distance = touch.position - downPos[finger];
 
                                     //--フリックした時間(Pinchどうしとかで指を話す時間がずれた時に困るので、ここで計算する)
-                                    float sa = Time.time - downTime;
+                                    float elapsed = Time.time - downTime;
 
                                     // Speed is in pixels per second. For example, 120 px to the
                                     // right in 0.2 s gives 600 px/s, which passes a threshold of
                                     // 50.
-                                    float speedX = distance.x / sa;
-                                    float speedY = distance.y / sa;
+                                    float speedX = distance.x / elapsed;
+                                    float speedY = distance.y / elapsed;
 
-                                    Vector2 speed = new Vector2(distance.x / sa, distance.y / sa);
+                                    Vector2 speed = new Vector2(distance.x / elapsed, distance.y / elapsed);
 
                                     // Either axis alone reaching the threshold is enough.
                                     // TouchFlickEvent receives the velocity, and
